@@ -1,0 +1,180 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace game
+{
+    /// <summary>
+    /// Enemy camp that spawns enemies along its Graf patrol path, activating one every Timer
+    /// seconds up to MaxCount.
+    /// </summary>
+    [RequireComponent(typeof(Graf))]
+    [System.Serializable]
+    public class EnemyBase : MonoBehaviour
+    {
+        public bool Enable;
+        List<Point> PathPoints;
+
+        public CEnemy enemyPrefrab;
+        [SerializeField] int MaxCount = 1;
+        [SerializeField]float Timer = 30f;
+        [SerializeField]float StartTimer = 10f;
+        [SerializeField] private CUniversalObject RespawnObject;
+
+        /// <summary>
+        /// Shared by every camp; it is cleared in each Awake, so only camps whose Start runs after
+        /// the last Awake are listed.
+        /// </summary>
+        static List<EnemyBase> enemiesBases = new List<EnemyBase>(3);
+        public EnemyBase()
+        {
+            Enable = false;
+            // Runs before serialized values are applied, so the capacity uses the default
+            // MaxCount.
+            enemies = new List<CEnemy>(MaxCount);
+            PathPoints = new List<Point>();
+        }
+
+        public static void DestroyEnemy(CEnemy _enemy)
+        {
+            foreach(var b in enemiesBases)
+            {
+                if (b.removeEnemy(_enemy))
+                {
+                    break;
+                }
+            }
+        }
+
+        public static List<CEnemy> GetEnemiesInZone(Bounds zone)
+        {
+            var list = new List<CEnemy>();
+            foreach (var b in enemiesBases)
+            {
+                foreach (var e in b.enemies)
+                {
+                    var pos = e.gameObject.transform.position;
+                    pos.z = zone.center.z;
+                    if (zone.Contains(pos) && e.isVisible() && e.isAlive())
+                    {
+                        list.Add(e);
+                    }
+                }
+            }
+            return list;
+        }
+
+        private void Awake()
+        {
+            enemiesBases.Clear();
+        }
+        void Start()
+        {
+            enemiesBases.Add(this);
+                        
+            if (!RespawnObject)
+            {
+                RespawnObject = GetComponent<CUniversalObject>();
+            }
+
+            enableBase(GetComponent<Graf>());
+        }
+
+        /// <summary>
+        /// Patrol points are snapped to the nearest map waypoints. Enemies are created inactive
+        /// only once; re-enabling reuses them.
+        /// </summary>
+        public void enableBase(Graf graf)
+        {
+            if (graf == null || RespawnObject == null)
+            {
+                return;
+            }
+            Enable = true;
+            var mapGraf = CWaypoins.Instance;
+            PathPoints.Clear();
+            foreach (var point in graf.points)
+            {
+                PathPoints.Add(mapGraf.getNearPoint(graf.transform.TransformPoint(point)));
+            }
+            if (enemies.Count == 0)
+            {
+                for (int i = 0; i < MaxCount; i++)
+                {
+                    createNewEnemy(false);
+                }
+            }
+            StartCoroutine(moveNextEnemy());
+
+        }
+
+        public void disableBase()
+        {
+            Enable = false;
+            // The coroutine was started from an IEnumerator, so stopping it by name has no effect;
+            // the loop ends through the Enable check instead.
+            StopCoroutine("moveNextEnemy");
+        }
+
+        private void createNewEnemy(bool isActive)
+        {
+            var enemy = Instantiate(enemyPrefrab);
+            enemy.setMovePositions(PathPoints);
+            enemies.Add(enemy);
+
+        }
+
+        public IEnumerator moveNextEnemy()
+        {
+            while (Enable)
+            {
+                // StartTimer is never used for the delay; the first spawn also waits the full
+                // Timer.
+                yield return new WaitForSeconds(Timer);
+                if (!RespawnObject ||
+                    !RespawnObject.gameObject.activeSelf ||
+                    RespawnObject.config.current_stage < 0)
+                {
+                    disableBase();
+                }
+                if (!Enable)
+                {
+                    yield break;
+                }
+                StartTimer = 0f;
+
+                // enemies[0..currentCount) are active. removeEnemy swaps a dead one past that
+                // range so it can be reactivated.
+                if (currentCount < MaxCount)
+                {
+                    enemies[currentCount].activateEnemy();
+                    Debug.Log("GOGOGO enemy");
+                    currentCount++;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns false when the enemy belongs to another camp, so DestroyEnemy can stop at the
+        /// first match.
+        /// </summary>
+        public bool removeEnemy(CEnemy _enemy)
+        {
+            int index = enemies.FindIndex(e => e.Equals(_enemy));
+            bool isFind = index >= 0;
+            if (isFind)
+            {
+                currentCount--;
+                var temp = enemies[index];
+                enemies[index] = enemies[currentCount];
+                enemies[currentCount] = temp;
+            }
+            return isFind;
+        }
+
+        int currentCount;
+        List<CEnemy> enemies;
+
+    }
+
+}
