@@ -336,7 +336,7 @@ namespace Majong
         /// </summary>
         void SwapChips(MajongChip chip1, MajongChip chip2, bool instant = false)
         {
-            var cs1 = chip1.GetTypeS(), cs2 = chip2.GetTypeS();
+            Sprite cs1 = chip1.GetTypeS(), cs2 = chip2.GetTypeS();
 
             chip1.ChangeTypeS(cs2);
             chip2.ChangeTypeS(cs1);

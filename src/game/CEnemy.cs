@@ -216,7 +216,7 @@ namespace game
       if( uniObj )
       {
         StateMashine.SetTrigger( trigerFight );
-        nextDirection( uniObj.getFirstWorker().transform.position, false );
+        nextDirection( ((Component)uniObj.getFirstWorker()).transform.position, false );
         StartCoroutine( destroyObjEnemy() );
       }
       else
@@ -254,7 +254,7 @@ namespace game
     {
       CUniversalObject uniObj = gameObject.GetComponent<CUniversalObject>();
       float time = uniObj.config.getCurrentStage().WorkTime;
-      uniObj.startWorking();
+      uniObj.startWorking(uniObj.getFirstWorker());
       yield return new WaitForSeconds( time );
       yield return new WaitForSeconds( 0.5f );
     }

@@ -58,7 +58,7 @@ namespace game
     IEnumerator delayedStopWorking()
     {
       yield return new WaitForSeconds( 2.0f );
-      StopWorking();
+      StopWorking(getTarget());
     }
 
     protected override bool thisIsProblem( CUniversalObject obj )

@@ -12,7 +12,7 @@ namespace game{
 	public class CMusicPanelController : MonoBehaviour {
 		public Sprite playSprite;
 		public Sprite stopSprite;
-		public string resource_path = "assets\\music";
+		public string resource_path = "assets/music";
 		public AudioClip[] AudioClips;
 		string document_path;
 		public GameObject SaveText;
@@ -93,7 +93,7 @@ namespace game{
 				Directory.CreateDirectory (document_path);
 			}
 			
-			string 	midle_path = '\\' + button.name + ".mp3";
+			string 	midle_path = '/' + button.name + ".mp3";
 			// An existing copy is never overwritten, and nothing happens if the source file is
 			// absent.
 			if (!File.Exists (document_path + midle_path) && File.Exists (resource_path + midle_path)) {

@@ -307,7 +307,7 @@ namespace game
 			}
 			data_hash += eText;
 			string file_path = Path.Combine(full_path, Instance.current_profile.User_name + ".xml"); 
-			StreamWriter sw = new StreamWriter(file_path);
+			StreamWriter sw = new StreamWriter(file_path) { NewLine = "\r\n" };
 			sw.WriteLine(data_hash); 
 			sw.Flush();
 			sw.Close(); 
