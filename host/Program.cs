@@ -49,6 +49,7 @@ namespace Host
             switch (parts[0]) {
                 case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "click": Click(arg); break;
+                case "hover": Hover(arg); Engine.Frame(FrameTime); break;
                 case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Engine.Frame(FrameTime); break;
                 case "type":
                     int split = arg.IndexOf(' ');
@@ -68,34 +69,52 @@ namespace Host
             return go;
         }
 
-        /// <summary>A Button's onClick, else the mouse messages and pointer handlers of the object, with the mouse on it.</summary>
+        static GameObject hovered;
+
+        /// <summary>Moves the mouse onto the object (or the collider under it): OnMouseExit and pointer exit
+        /// for the object it leaves, OnMouseEnter, OnMouseOver and pointer enter for the one it reaches.</summary>
+        public static GameObject Hover(string path) {
+            GameObject go = Find(path);
+            Camera cam = Camera.main;
+            if (cam != null) Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
+            // The mouse lands on the collider under it: the object's own or its parent's.
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (t.GetComponent<Collider2D>() != null || t.GetComponent<Collider>() != null) { go = t.gameObject; break; }
+            var data = new PointerEventData(EventSystem.current);
+            if (hovered != go) {
+                if (hovered) Each(hovered, b => { Engine.Send(b, "OnMouseExit"); (b as IPointerExitHandler)?.OnPointerExit(data); });
+                hovered = go;
+                Each(go, b => { Engine.Send(b, "OnMouseEnter"); (b as IPointerEnterHandler)?.OnPointerEnter(data); });
+            }
+            Each(go, b => Engine.Send(b, "OnMouseOver"));
+            return go;
+        }
+
+        static void Each(GameObject go, Action<MonoBehaviour> send) {
+            foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) if (b) send(b);
+        }
+
+        /// <summary>A Toggle turns on; a Button's onClick; else the mouse moves onto the object and clicks:
+        /// the mouse messages and pointer handlers.</summary>
         public static void Click(string path) {
             GameObject go = Find(path);
             Button button = go.GetComponent<Button>();
             Toggle toggle = go.GetComponent<Toggle>();
             if (toggle != null) {
-                if (toggle.interactable) toggle.isOn = true;
+                if (toggle.IsInteractable()) toggle.isOn = true;
             } else if (button != null) {
-                if (button.interactable && button.enabled) button.onClick.Invoke();
+                if (button.IsInteractable() && button.enabled) button.onClick.Invoke();
                 else Console.WriteLine("(" + path + " is not interactable)");
             } else {
-                Camera cam = Camera.main;
-                if (cam != null) Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
-                // The click lands on the collider under the mouse: the object's own or its parent's.
-                for (Transform t = go.transform; t != null; t = t.parent)
-                    if (t.GetComponent<Collider2D>() != null || t.GetComponent<Collider>() != null) { go = t.gameObject; break; }
+                go = Hover(path);
                 var data = new PointerEventData(EventSystem.current);
-                foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) {
-                    Engine.Send(b, "OnMouseDown");
-                    if (b is IPointerDownHandler down) down.OnPointerDown(data);
-                }
-                foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) {
-                    if (!b) continue;
+                Each(go, b => { Engine.Send(b, "OnMouseDown"); (b as IPointerDownHandler)?.OnPointerDown(data); });
+                Each(go, b => {
                     Engine.Send(b, "OnMouseUp");
                     Engine.Send(b, "OnMouseUpAsButton");
-                    if (b is IPointerUpHandler up) up.OnPointerUp(data);
-                    if (b is IPointerClickHandler click) click.OnPointerClick(data);
-                }
+                    (b as IPointerUpHandler)?.OnPointerUp(data);
+                    (b as IPointerClickHandler)?.OnPointerClick(data);
+                });
             }
             Engine.Frame(FrameTime);
         }
@@ -116,12 +135,14 @@ namespace Host
             Image image = g.GetComponent<Image>();
             if (image != null && image.enabled && image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);
             if (image != null && image.enabled && image.fillAmount < 1) sb.Append(" fill=").Append(image.fillAmount.ToString("0.00"));
+            InputField input = g.GetComponent<InputField>();
+            if (input != null) sb.Append(" input=\"").Append(input.text).Append('"');
             Toggle toggle = g.GetComponent<Toggle>();
             if (toggle != null) sb.Append(toggle.isOn ? " [x]" : " [ ]");
             Slider slider = g.GetComponent<Slider>();
             if (slider != null) sb.Append(" value=").Append(slider.value.ToString("0.##"));
             Button button = g.GetComponent<Button>();
-            if (button != null) sb.Append(button.interactable ? " (button)" : " (button, disabled)");
+            if (button != null) sb.Append(button.IsInteractable() ? " (button)" : " (button, disabled)");
             sb.Append('\n');
             foreach (Transform child in g.transform) Describe(child.gameObject, depth + 1, sb);
         }

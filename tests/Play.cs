@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,9 +14,9 @@ namespace Game.Tests
         public static readonly string Root = FindRoot();
 
         static string FindRoot() {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Program.sln"))) dir = dir.Parent;
-            return dir.FullName;
+            foreach (var a in typeof(Play).Assembly.GetCustomAttributes(typeof(AssemblyMetadataAttribute), false))
+                if (((AssemblyMetadataAttribute)a).Key == "RepoRoot") return Path.GetFullPath(((AssemblyMetadataAttribute)a).Value);
+            return Environment.CurrentDirectory;
         }
 
         public static string NewHome() {
