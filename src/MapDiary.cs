@@ -40,8 +40,9 @@ public class MapDiary : MonoBehaviour
 
         int max = StandartLevelCount;
 
-        // maxIndex becomes the number of levels with a medal before the first gap; if all have
-        // medals it stays 0 and is treated as all open.
+        // maxIndex becomes the number of levels with a medal before the first gap, or max when all
+        // have medals.
+        maxIndex = max;
         for (int i = 1; i <= max; i++)
         {
             int medalVal = CProfileManager.getProperty( "level" + i + "_medal" );
@@ -55,11 +56,6 @@ public class MapDiary : MonoBehaviour
 
         // Cheat mode enable
         if ( GameController.isMapCheats )
-        {
-            maxIndex = max;
-        }
-
-        if (maxIndex == 0)
         {
             maxIndex = max;
         }

@@ -25,13 +25,16 @@ namespace Game.Tests
             return home;
         }
 
-        /// <summary>Starts the host at scene (null: the first scene) with HOME at home, feeds the commands.</summary>
-        public static string Run(string commands, string scene = null, string home = null) {
+        /// <summary>Starts the host at scene (null: the first scene) with HOME at home, feeds the commands.
+        /// buildType sets GAME_BUILD_TYPE (e.g. "CHEATS"), which the first scene reads into GameController.</summary>
+        public static string Run(string commands, string scene = null, string home = null, string buildType = null) {
             var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe") + "\"" + (scene == null ? "" : " " + scene)) {
                 WorkingDirectory = Root, UseShellExecute = false,
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
             };
             info.EnvironmentVariables["HOME"] = home ?? NewHome();
+            if (buildType != null) info.EnvironmentVariables["GAME_BUILD_TYPE"] = buildType;
+            else info.EnvironmentVariables.Remove("GAME_BUILD_TYPE");
             using (var p = Process.Start(info)) {
                 var err = p.StandardError.ReadToEndAsync();
                 p.StandardInput.Write(commands.Replace("\r", ""));

@@ -62,8 +62,9 @@ namespace Host
             Button("Close_button", buttons.transform, npc, "closePanel");
             npc.modeButtons = new List<Toggle>();
             var modes = Obj("Modes", go.transform, true);
+            var group = Add<ToggleGroup>(modes);
             foreach (var mode in new[] { "Easy", "Normal", "Hard" }) {
-                var toggle = Add<Toggle>(Obj(mode, modes.transform, true));
+                var toggle = Add<Toggle>(Obj(mode, modes.transform, true), t => t.group = group);
                 toggle.onValueChanged.AddPersistentListener(npc, "reSetDifficulty", npc.modeButtons.Count);
                 npc.modeButtons.Add(toggle);
             }

@@ -50,9 +50,8 @@ namespace Majong{
             Collider = GetComponent<Collider2D>();
             Collider2D[] colls = new Collider2D[10];
             int colls_count = Collider.OverlapCollider(new ContactFilter2D(), colls);
-            // Starts at 1 because the first overlap is assumed to be this tile itself; only up to
-            // ten overlaps are read, and only tiles on a higher layer count as blocking.
-            for(int i = 1; i < colls_count; ++i) {
+            // Only up to ten overlaps are read, and only tiles on a higher layer count as blocking.
+            for(int i = 0; i < colls_count; ++i) {
                 var c = colls[i];
                 var chip = c.GetComponent<MajongChip>();
                 if(chip.Layer > Layer) {

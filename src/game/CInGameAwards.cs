@@ -73,6 +73,8 @@ namespace game
             // were reset to 0 and add nothing twice.
             foreach (var level_award in level_awards)
                 CProfileManager.setProperty(level_award.Key, CProfileManager.getProperty(level_award.Key) + level_award.Value);
+            foreach (var key in new List<string>(level_awards.Keys))
+                level_awards[key] = 0;
 
             CProfileManager.saveProfile();
         }
@@ -142,9 +144,8 @@ namespace game
                     return;
             }
 
-            // Add throws if the key already exists, so this expects a single call per level.
             if (award != string.Empty)
-                level_awards.Add(award, 1);
+                level_awards[award] = 1;
 
             checkAchievment(award);
         }

@@ -132,7 +132,7 @@ namespace game
 
             int sum_colection_medals = 0;
             for(int i = 1; i< extraLevelActivators.Length; i++)
-                if(CProfileManager.getProperty("level"+extraLevelActivators[i]+"_medal")>0) sum_colection_medals++;
+                if(CProfileManager.getProperty("level"+(100 + i)+"_medal")>0) sum_colection_medals++;
 
             // Same delta scheme as the stars: only new completions add award progress.
             int added_beer = sum_colection_medals - CProfileManager.getProperty("ach_beer");
@@ -282,8 +282,9 @@ namespace game
 
         public void moveToGame(Button _button)
         {
-            // A button named "level (12)" loads the scene "level_12".
+            // A button named "level (12)" makes 12 the current level and loads the scene "level_12".
             string sceneName = _button.name.Replace(")", string.Empty).Replace(" (", "_");
+            GameController.Current_level_number = int.Parse(sceneName.Substring(sceneName.LastIndexOf('_') + 1));
 
             CSoundManager.StartButtonSound(bonusLevelMove);
             CSceneManager.Instance.moveToScene(sceneName);

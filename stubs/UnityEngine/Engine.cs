@@ -377,7 +377,7 @@ namespace UnityEngine
                 else if (pair.Key is Transform ot) CopyFields(ot, pair.Value, map);
             foreach (var pair in map.ToList())
                 if (pair.Key is Component oc2) ((Component)pair.Value).EngineCloned(oc2);
-            copy.isAsset = BuildingAsset;
+            foreach (GameObject g in copy.Tree(true)) g.isAsset = BuildingAsset;
             if (!copy.isAsset) roots.Add(copy);
             bool wasLoading = loading;
             loading = true;

@@ -113,11 +113,34 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         bool m_IsOn;
-        /// <summary>Setting a different value invokes onValueChanged.</summary>
+        ToggleGroup m_Group;
+        /// <summary>Setting a different value invokes onValueChanged; in an active group, turning on first turns the
+        /// others off (their events run first), and the last one on stays on unless the group allows switching off.</summary>
         public bool isOn {
             get { return m_IsOn; }
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (m_Group != null && m_Group.isActiveAndEnabled && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)) {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this);
+                }
+                onValueChanged.Invoke(m_IsOn);
+            }
         }
+        public ToggleGroup group {
+            get { return m_Group; }
+            set { m_Group?.toggles.Remove(this); m_Group = value; m_Group?.toggles.Add(this); }
+        }
+    }
+
+    /// <summary>Radio behaviour for the Toggles whose group it is: one on at a time.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+        public void NotifyToggleOn(Toggle toggle) { foreach (Toggle t in toggles.ToList()) if (t != toggle) t.isOn = false; }
+        public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
     }
 
     public class Slider : Selectable
