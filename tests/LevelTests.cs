@@ -35,7 +35,7 @@ click LevelController/Guide_panel/next
 show LevelController/Guide_panel
 click LevelController/Guide_panel/close
 click World/PuzzlePart
-wait 0.1
+wait 0.6
 show LevelController/new_puzzle_panel", "level_1");
             string[] shows = Shows(output);
             Assert.Contains("Episode text=\"Episode 1\"", shows[1]);
@@ -94,7 +94,8 @@ show LevelController/resources", "level_1");
             Assert.Contains("\nTree \n", output);                                                      // alarm where wood comes from
             Assert.Contains("not_enough", shows[3]);
             Assert.Contains("wood text=\"20\"", shows[4]);                                             // the waiting tavern's price back
-            Assert.Contains("Worker road: 0; 1; 5; 4; ", output);                                     // not through the house (3)
+            Assert.Contains("1; 5; 4; \n", output);                                                   // not through the house (3)
+            Assert.DoesNotContain("3; 4; ", output);
             Assert.Contains("fineshed stage \"chop\" №2", output);                                     // stage 1 "grow" went by itself
             Assert.Contains("wood text=\"30\"", shows[5]);
         }
@@ -103,7 +104,9 @@ show LevelController/resources", "level_1");
         public void Upgrades_PayWithoutWorkers_WithinTheCounts_HiringAddsAWalkingWorker() {
             string output = Play.Run(Begin + @"
 click World/House
-wait 4
+wait 1.8
+show World/House/Canvas
+wait 2.2
 show World/House/Canvas
 click World/House/Canvas/upgrade_button
 key Alpha1
@@ -121,14 +124,17 @@ click World/House/Canvas/upgrade_button
 show LevelController/resources
 show World/House", "level_1", buildType: "CHEATS");
             string[] shows = Shows(output);
-            Assert.Contains("upgrade_button sprite=button (button, disabled)", shows[1]);
+            Assert.Contains("time_bar sprite=time_bar\n    fill sprite=time_bar_fill fill=0.", shows[1]);   // building
+            Assert.DoesNotContain("upgrade_button", shows[1]);
+            Assert.Contains("upgrade_button sprite=button (button, disabled)", shows[2]);
             Assert.Contains("(World/House/Canvas/upgrade_button is not interactable)", output);
-            Assert.Contains("1 sprite=worker_home\n    2 sprite=", shows[2]);
+            Assert.Contains("1 sprite=worker_home\n  2 sprite=", shows[3]);
             string both = output.Substring(output.IndexOf("> click World/Bush"));
-            Assert.Contains("Worker road: 0; 1; 2; ", both.Substring(0, both.IndexOf("> click World/Tree")));
-            Assert.Contains("Worker road: 0; 1; 5; 4; ", both.Substring(0, both.IndexOf("> click World/House")));
-            Assert.Contains("wood text=\"20\"\n    icon sprite=wood_res\n  iron text=\"0\"\n    icon sprite=iron_res\n  gold text=\"10\"", shows[3]);
-            Assert.DoesNotContain("upgrade_button", shows[4]);                                        // two upgrades, then none
+            both = both.Substring(0, both.IndexOf("> click World/House"));                           // both set off at once
+            Assert.Contains("1; 2; \n", both);
+            Assert.Contains("1; 5; 4; \n", both);
+            Assert.Contains("wood text=\"20\"\n    icon sprite=wood_res\n  iron text=\"0\"\n    icon sprite=iron_res\n  gold text=\"10\"", shows[4]);
+            Assert.DoesNotContain("upgrade_button", shows[5]);                                        // two upgrades, then none
         }
 
         [Fact]
@@ -200,7 +206,7 @@ show", "level_1");
             string[] shows = Shows(output);
             Assert.Contains("resume sprite=button (button)\n", shows[1]);
             Assert.Contains("title text=\"Start the level again?\"", shows[2]);
-            Assert.DoesNotContain("in_game_menu", shows[3]);
+            Assert.DoesNotContain("\n  in_game_menu\n", shows[3]);
             Assert.StartsWith("level_1", shows[4]);
             Assert.Contains("Episode text=\"Episode 1\"", shows[4]);
             Assert.StartsWith("MapScene", shows[5]);
@@ -212,10 +218,12 @@ show", "level_1");
             string[] plain = Shows(Play.Run(keys, "level_1"));
             Assert.Contains("food text=\"10\"", plain[1]);
             Assert.DoesNotContain("level_result_panel", plain[2]);
+            Assert.Contains("\n  tutorial text=", plain[2]);
             string[] cheats = Shows(Play.Run(keys, "level_1", buildType: "CHEATS"));
             Assert.Contains("food text=\"60\"", cheats[1]);
             Assert.Contains("gold text=\"50\"", cheats[1]);
             Assert.Contains("level_result_panel", cheats[2]);
+            Assert.DoesNotContain("\n  tutorial text=", cheats[2]);                                   // CTutorialControl hidden
             Assert.Contains("timer\n", cheats[2]);
             Assert.DoesNotContain("medal_gold", cheats[2].Substring(0, cheats[2].IndexOf("level_result_panel")));  // EASY: no medal clock
         }

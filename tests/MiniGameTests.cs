@@ -24,17 +24,9 @@ namespace Game.Tests
 
         static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
 
-        [Fact]
-        public void Majong_CoveredAndSideBlockedTilesRefused_PairsGo_ShuffleWhenNoOpenPair_ThenMedalSaved() {
-            // Types: A2 B4 C4 D1 below; X1 Y2 over A and D, Z3 W3 beside them. EASY: no medal is lost.
-            string output = Play.Run(@"
-click Board/Layer1/Z
-click Majong/start_panel/play
-click Board/Layer1/Y
-click Board/Layer0/A
-click Board/Layer0/B
-click Board/Layer1/X
-wait 61
+        /// <summary>Clears level_4's board: Z+W, then X+Y (a pair after the shuffle), A+D and B+C, showing the board
+        /// after the first two pairs.</summary>
+        const string MajongSolve = @"
 click Board/Layer1/Z
 click Board/Layer1/W
 wait 2
@@ -48,12 +40,36 @@ click Board/Layer0/D
 click Board/Layer0/B
 click Board/Layer0/C
 wait 2
-show Majong/level_result_panel", "level_4");
+show Majong/level_result_panel";
+
+        [Fact]
+        public void Majong_CoveredAndSideBlockedTilesRefused_PairsGo_ShuffleWhenNoOpenPair_ThenMedalSaved() {
+            // Types: A2 B4 C4 D1 below; X1 Y2 over A and D, Z3 W3 beside them. EASY: no medal is lost.
+            string output = Play.Run(@"
+click Board/Layer1/Z
+click Majong/start_panel/play
+click Board/Layer1/Y
+click Board/Layer0/A
+click Board/Layer0/B
+click Board/Layer1/X
+wait 61" + MajongSolve, "level_4");
             string[] shows = Shows(output);
             Assert.Equal("Board Layer0 A B C D Layer1 X Y", Names(shows[1]));   // Y+A, X+Y refused; Z+W went
             Assert.Equal("Board Layer0 A B C D Layer1", Names(shows[2]));       // the shuffle paired X and Y
             Assert.Contains("time text=\"Time: 1:05\"", shows[3]);
             Assert.Contains("<item key=\"level4_medalEASY\" value=\"3\" />", output);
+        }
+
+        [Fact]
+        public void Majong_ReachedFromTheMap_FinishedTwiceInASession_ShowsItsResultBothTimes() {
+            string output = Play.Run("click Majong/start_panel/play" + MajongSolve + @"
+click Majong/level_result_panel/continue_button
+wait 3
+click Canvas/Map/Viewport/Move/StandartLevels/level (4)
+wait 3
+click Majong/start_panel/play" + MajongSolve, "level_4");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("title text=\"Stone Hills\"\n  time text=\"Time: 0:04\"", Shows(output).Last());
         }
 
         static string Names(string show) {

@@ -45,6 +45,9 @@ namespace Host
             Add<BoxCollider2D>(puzzle, c => c.size = new Vector2(0.3f, 0.3f));
             Add<PuzzlePart>(puzzle);
 
+            // The level's tutorial hint; the controller hides every CTutorialControl when the level is complete.
+            Add<CTutorialControl>(Label("tutorial", p.Hud, "Click an object to send a worker to it.").gameObject);
+
             var c = p.Config;
             c.start_resorce = Res(p.Food, 10, p.Wood, 20);
             c.wood_upgrade_count = 2;

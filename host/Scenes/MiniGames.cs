@@ -18,7 +18,7 @@ namespace Host
         // ------------------------------------------------------------------ level_4: Majong
         /// <summary>Majong's board, bottom layer first, in rows of MajongWidth slots: a letter names a tile and the
         /// digit after it is its type (sprite "chip_&lt;digit&gt;"); "." is an empty slot (an inactive tile).
-        /// X and Y lie on A and D; B and C block each other's inner side; only Z and W match at first.</summary>
+        /// X and Y lie on A and D, B and C have a tile on both sides, and only Z and W match at first.</summary>
         static readonly string[] MajongLayers = { "A2 B4 C4 D1", "X1 . . Y2  Z3 . . W3" };
         const int MajongWidth = 4;
 
@@ -45,7 +45,7 @@ namespace Host
             }
 
             var ui = Canvas("Majong");
-            var mc = Add<MajongController>(ui.gameObject, m => { m.Layers = layers; m.LayerFullWidth = MajongWidth; m.DifferentChipTypes = 4; });
+            var mc = Add<MajongController>(ui.gameObject, m => { m.Layers = layers; m.LayerFullWidth = MajongWidth; });
             var timer = Add<MajongTimer>(ui.gameObject);
             MiniTimerHud(ui, out timer.TimerImage, out timer.Stars);
             Button("Menu", ui, mc, "ShowInGameMenu", true);
