@@ -80,13 +80,15 @@ namespace Host
             // The mouse lands on the collider under it: the object's own or its parent's.
             for (Transform t = go.transform; t != null; t = t.parent)
                 if (t.GetComponent<Collider2D>() != null || t.GetComponent<Collider>() != null) { go = t.gameObject; break; }
+            // A disabled collider catches no mouse.
+            if (go.GetComponents<Collider2D>().Length > 0 && go.GetComponents<Collider2D>().All(c => !c.enabled)) go = null;
             var data = new PointerEventData(EventSystem.current);
             if (hovered != go) {
                 if (hovered) Each(hovered, b => { Engine.Send(b, "OnMouseExit"); (b as IPointerExitHandler)?.OnPointerExit(data); });
                 hovered = go;
-                Each(go, b => { Engine.Send(b, "OnMouseEnter"); (b as IPointerEnterHandler)?.OnPointerEnter(data); });
+                if (go) Each(go, b => { Engine.Send(b, "OnMouseEnter"); (b as IPointerEnterHandler)?.OnPointerEnter(data); });
             }
-            Each(go, b => Engine.Send(b, "OnMouseOver"));
+            if (go) Each(go, b => Engine.Send(b, "OnMouseOver"));
             return go;
         }
 
@@ -105,8 +107,9 @@ namespace Host
             } else if (button != null) {
                 if (button.IsInteractable() && button.enabled) button.onClick.Invoke();
                 else Console.WriteLine("(" + path + " is not interactable)");
+            } else if (!(go = Hover(path))) {
+                Console.WriteLine("(" + path + " catches no click)");
             } else {
-                go = Hover(path);
                 var data = new PointerEventData(EventSystem.current);
                 Each(go, b => { Engine.Send(b, "OnMouseDown"); (b as IPointerDownHandler)?.OnPointerDown(data); });
                 Each(go, b => {

@@ -94,6 +94,7 @@ wait 0.6
 click Shard/Targets/minus(Clone)
 wait 1.7
 show Shard/Panel
+wait 0.5
 click Shard/Targets/time(Clone)
 wait 1
 show Shard/Panel
@@ -112,7 +113,7 @@ show Shard", "level_5", NormalHome());
             Assert.Contains("Timer sprite=timer_bar fill=0.97", shows[1]);
             Assert.Contains("Timer sprite=timer_bar fill=0.99", shows[2]);        // 4 s given back
             Assert.DoesNotContain("level_result_panel", shows[3]);                // 3 - 3 + 3 + 2: a second tap scored nothing
-            Assert.Contains("time text=\"Time: 0:09\"", shows[4]);
+            Assert.Contains("time text=\"Time: 0:10\"", shows[4]);
             Assert.Contains("<item key=\"level5_medalNORMAL\" value=\"3\" />", output);
         }
 

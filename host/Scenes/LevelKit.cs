@@ -255,9 +255,14 @@ namespace Host
             });
         }
 
-        /// <summary>A worker prefab: CWorker with an "image" child holding the Animator (WorkerAnimator),
-        /// ToolsActivator (child 0 the body, then one tool per work animation) and AnimationHelper.</summary>
         public static CWorker WorkerPrefab(string name, E_PEOPLE_TYPE type, params string[] workAnimations) {
+            return WorkerPrefab<CWorker>(name, type, workAnimations);
+        }
+
+        /// <summary>A worker prefab (CWorker or a subclass such as CHero) with an "image" child holding the
+        /// Animator (WorkerAnimator), ToolsActivator (child 0 the body, then one tool per work animation) and
+        /// AnimationHelper.</summary>
+        public static T WorkerPrefab<T>(string name, E_PEOPLE_TYPE type, params string[] workAnimations) where T : CWorker {
             Engine.BuildingAsset = true;
             var go = Obj(name);
             var image = Obj("image", go.transform);
@@ -269,7 +274,7 @@ namespace Host
             Add<Animator>(image, a => a.runtimeAnimatorController = WorkerAnimator(workAnimations));
             Add<ToolsActivator>(image);
             Add<AnimationHelper>(image, h => h.AudioClips = new AudioClip[0]);
-            var worker = Add<CWorker>(go, w => { w.hero_type = type; Set(w, "walk_speed", 0.5f); });
+            var worker = Add<T>(go, w => { w.hero_type = type; Set(w, "walk_speed", 0.5f); });
             Engine.BuildingAsset = false;
             return worker;
         }
