@@ -39,7 +39,7 @@ namespace Host
             for (int i = 0, n = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime)); i < n && !Engine.QuitRequested; i++) Engine.Frame(FrameTime);
         }
 
-        /// <summary>Runs one command line: wait, click, key, type, show, quit.</summary>
+        /// <summary>Runs one command line: wait, click, key, type, show, inspect, quit.</summary>
         public static void Run(string line) {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) return;
@@ -58,6 +58,7 @@ namespace Host
                     Engine.Frame(FrameTime);
                     break;
                 case "show": Console.Write(Show(arg)); break;
+                case "inspect": Console.Write(Show(arg, true)); break;
                 case "quit": Application.Quit(); break;
                 default: Console.WriteLine("! unknown command " + parts[0]); break;
             }
@@ -123,14 +124,14 @@ namespace Host
         }
 
         /// <summary>The active scene's name, then the active objects under path with their visible state.</summary>
-        public static string Show(string path) {
+        public static string Show(string path, bool details = false) {
             var sb = new System.Text.StringBuilder("scene " + Engine.ActiveScene + "\n");
             var tops = path.Length > 0 ? new[] { Find(path) } : Engine.Roots.Where(g => g.activeInHierarchy).ToArray();
-            foreach (GameObject g in tops) Describe(g, 0, sb);
+            foreach (GameObject g in tops) Describe(g, 0, sb, details);
             return sb.ToString();
         }
 
-        static void Describe(GameObject g, int depth, System.Text.StringBuilder sb) {
+        static void Describe(GameObject g, int depth, System.Text.StringBuilder sb, bool details) {
             if (!g.activeInHierarchy) return;
             sb.Append(new string(' ', depth * 2)).Append(g.name);
             Text text = g.GetComponent<Text>();
@@ -146,8 +147,9 @@ namespace Host
             if (slider != null) sb.Append(" value=").Append(slider.value.ToString("0.##"));
             Button button = g.GetComponent<Button>();
             if (button != null) sb.Append(button.IsInteractable() ? " (button)" : " (button, disabled)");
+            if (details) sb.Append(Scenes.Details(g));   // inspect: the values decorations set (Decorations.cs)
             sb.Append('\n');
-            foreach (Transform child in g.transform) Describe(child.gameObject, depth + 1, sb);
+            foreach (Transform child in g.transform) Describe(child.gameObject, depth + 1, sb, details);
         }
     }
 }

@@ -78,8 +78,8 @@ public class CBird_3D : MonoBehaviour {
 		Vector3 pointNear1 = point0 + halfWay + turn;
 		Vector3 pointNear2 = point0 + halfWay - turn;
 
-		if (pointNear2.sqrMagnitude < pointNear1.sqrMagnitude) {
-			pointNear1 = pointNear2;
+		if (pointNear1.sqrMagnitude < pointNear2.sqrMagnitude) {
+			pointNear2 = pointNear1;
 		}
 		Debug.Log (point0);
 		Debug.Log (pointNear2);

@@ -61,7 +61,7 @@ click {Level}(4)
 hover {Level}(3)
 show Canvas/bubble
 click {Level}(3)
-wait 1
+wait 0.2
 show Canvas", "MapScene", Home(DIFFICULTY_NAMES.NORMAL, profile));
             string[] shows = Shows(output);
             Assert.Contains("level (1) sprite=map_medal3 (button)\n    Text text=\"1\"\n    medal1 sprite=map_medal_mark\n    medal2 sprite=map_medal_mark\n    medal3", shows[1]);

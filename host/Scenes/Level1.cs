@@ -48,6 +48,7 @@ namespace Host
             // The level's tutorial hint; the controller hides every CTutorialControl when the level is complete.
             Add<CTutorialControl>(Label("tutorial", p.Hud, "Click an object to send a worker to it.").gameObject);
 
+            LevelDecorations(p.World);
             var c = p.Config;
             c.start_resorce = Res(p.Food, 10, p.Wood, 20);
             c.wood_upgrade_count = 2;

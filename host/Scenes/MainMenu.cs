@@ -37,6 +37,7 @@ namespace Host
 
             ProfilesPanel(canvas, menu, menuPanel, main);
             MenuPanels(canvas, menu, menuPanel);
+            MenuDecorations(canvas);
         }
 
         /// <summary>Scene parts of the menu's other panels (credits, music, wallpapers).</summary>

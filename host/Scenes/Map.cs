@@ -87,6 +87,7 @@ namespace Host
             ((RectTransform)notice.transform).anchoredPosition = new Vector2(0, -400);
             Picture("Image", notice.transform);
             Label("Text", notice.transform);
+            MapDecorations(canvas);
         }
 
         /// <summary>"level (N)": child 0 its number, children 1-3 the medal marks; a click moves to the

@@ -70,6 +70,9 @@ namespace game
             bonus_income_resource_percent = new ResourceList();
             audioSource = gameObject.AddComponent<AudioSource>();
             Bubble = gameObject.GetComponent<CBubble>();
+            // The craft panel fills its recipe list and hides itself before its own OnEnable runs.
+            foreach (CCraftController craft in GetComponentsInChildren<CCraftController>())
+                craft.LevelControlAwake();
         }
 
         // Use this for initialization

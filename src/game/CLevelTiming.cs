@@ -134,7 +134,7 @@ namespace game
 
             yield return new WaitForSeconds(delta - 2);
 
-            snowParticle.SetBool("isWorking", true);
+            snowParticle.SetBool("isWorking", false);
             for (float i = 1; i >= 0; i -= Time.deltaTime)
             {
                 _color.a = i;

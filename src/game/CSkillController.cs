@@ -297,7 +297,7 @@ namespace game
 			{
 				bres.ChangeGenerateTime(addCount);
 			}
-			yield return new WaitForSeconds(SkillActiveTime[4]);
+			yield return new WaitForSeconds(SkillActiveTime[2]);
 			foreach(BuildingResource bres in buildingsRes)
 			{
 				bres.ChangeGenerateTime(-addCount);

@@ -103,7 +103,7 @@ namespace game
 
         public AnimatorStateInfo getCurrentStateInfo()
         {
-            return StateMashine.GetCurrentAnimatorStateInfo(0);
+            return StateMashine.GetCurrentAnimatorStateInfo(1);
         }
         public void setStateTrigger(int t)
         {

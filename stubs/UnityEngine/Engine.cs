@@ -430,7 +430,8 @@ namespace UnityEngine
             if (v == null) return true;
             if (v is Object o) { if (map.TryGetValue(o, out Object c)) result = c; return true; }
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return true;
+            // A [Serializable] struct of the game's is copied field by field (its references remapped), as Unity does.
+            if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType && (!t.IsSerializable || t.Assembly == engineAssembly)) return true;
             if (v is Delegate) return false;
             if (v is Array a) {
                 Array na = Array.CreateInstance(t.GetElementType(), a.Length);

@@ -188,6 +188,7 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public Vector2 velocity { get; set; }
         public float scrollSensitivity { get; set; } = 1f;
+        public float decelerationRate { get; set; } = 0.135f;
         public Scrollbar verticalScrollbar {
             get { return m_VerticalScrollbar; }
             set {
@@ -215,6 +216,19 @@ namespace UnityEngine.UI
             if (m_VerticalScrollbar != null) m_VerticalScrollbar.onValueChanged.RemoveListener(OnVerticalScrollbar);
         }
         void OnVerticalScrollbar(float v) { Set(1, v); }
+
+        /// <summary>Inertia: the content moves by its velocity, which slows down, and stays within its bounds.</summary>
+        protected internal override void EngineUpdate() {
+            if (content == null || velocity == Vector2.zero) return;
+            float dt = Time.unscaledDeltaTime;
+            content.anchoredPosition += velocity * dt;
+            velocity *= (float)Math.Pow(decelerationRate, dt);
+            if (velocity.magnitude < 1f) velocity = Vector2.zero;
+            for (int axis = 0; axis < 2; axis++) {
+                float p = Get(axis);
+                if (p < 0 || p > 1) Set(axis, Mathf.Clamp01(p));
+            }
+        }
 
         RectTransform View { get { return viewport != null ? viewport : transform as RectTransform; } }
         static float A(Vector3 v, int axis) { return axis == 0 ? v.x : v.y; }
@@ -303,7 +317,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    /// <summary>A click opens the list (Show): a child "Dropdown List" with a Toggle named "Item i: text" per option,
+    /// the chosen one on; turning an item on sets value and closes the list. The template's look is not kept.</summary>
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -335,6 +351,23 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> texts) { m_Options.AddRange(texts.Select(t => new OptionData(t))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+        [NonSerialized] GameObject m_List;
+        public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
+        public void Show() {
+            if (!IsActive() || !IsInteractable() || m_List != null) return;
+            m_List = new GameObject("Dropdown List", typeof(RectTransform));
+            m_List.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++) {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform));
+                item.transform.SetParent(m_List.transform, false);
+                item.AddComponent<Text>().text = m_Options[i].text;
+                Toggle toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == m_Value;
+                toggle.onValueChanged.AddListener(on => { if (on) { value = index; Hide(); } });
+            }
+        }
+        public void Hide() { if (m_List != null) Destroy(m_List); m_List = null; }
         public void RefreshShownValue() {
             if (captionText != null) captionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : "";
         }
