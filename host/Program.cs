@@ -70,27 +70,32 @@ namespace Host
             return go;
         }
 
-        static GameObject hovered;
+        static GameObject hovered, hoveredUi;
 
-        /// <summary>Moves the mouse onto the object (or the collider under it): OnMouseExit and pointer exit
-        /// for the object it leaves, OnMouseEnter, OnMouseOver and pointer enter for the one it reaches.</summary>
-        public static GameObject Hover(string path) {
-            GameObject go = Find(path);
+        /// <summary>Moves the mouse onto the object. The mouse messages (OnMouseExit for the object it leaves,
+        /// OnMouseEnter and OnMouseOver) go to the collider under it, the object's own or its parent's, unless
+        /// that collider is disabled; the pointer handlers go to the UI element itself, else to that collider.</summary>
+        public static (GameObject mouse, GameObject pointer) Hover(string path) {
+            GameObject go = Find(path), mouse = go;
             Camera cam = Camera.main;
             if (cam != null) Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
-            // The mouse lands on the collider under it: the object's own or its parent's.
             for (Transform t = go.transform; t != null; t = t.parent)
-                if (t.GetComponent<Collider2D>() != null || t.GetComponent<Collider>() != null) { go = t.gameObject; break; }
-            // A disabled collider catches no mouse.
-            if (go.GetComponents<Collider2D>().Length > 0 && go.GetComponents<Collider2D>().All(c => !c.enabled)) go = null;
+                if (t.GetComponent<Collider2D>() != null || t.GetComponent<Collider>() != null) { mouse = t.gameObject; break; }
+            if (mouse.GetComponents<Collider2D>().Length > 0 && mouse.GetComponents<Collider2D>().All(c => !c.enabled)) mouse = null;
+            GameObject pointer = go.GetComponent<Graphic>() != null ? go : mouse;
             var data = new PointerEventData(EventSystem.current);
-            if (hovered != go) {
-                if (hovered) Each(hovered, b => { Engine.Send(b, "OnMouseExit"); (b as IPointerExitHandler)?.OnPointerExit(data); });
-                hovered = go;
-                if (go) Each(go, b => { Engine.Send(b, "OnMouseEnter"); (b as IPointerEnterHandler)?.OnPointerEnter(data); });
+            if (hovered != mouse) {
+                if (hovered) Each(hovered, b => Engine.Send(b, "OnMouseExit"));
+                if (mouse) Each(mouse, b => Engine.Send(b, "OnMouseEnter"));
+                hovered = mouse;
             }
-            if (go) Each(go, b => Engine.Send(b, "OnMouseOver"));
-            return go;
+            if (hoveredUi != pointer) {
+                if (hoveredUi) Each(hoveredUi, b => (b as IPointerExitHandler)?.OnPointerExit(data));
+                if (pointer) Each(pointer, b => (b as IPointerEnterHandler)?.OnPointerEnter(data));
+                hoveredUi = pointer;
+            }
+            if (mouse) Each(mouse, b => Engine.Send(b, "OnMouseOver"));
+            return (mouse, pointer);
         }
 
         static void Each(GameObject go, Action<MonoBehaviour> send) {
@@ -108,17 +113,14 @@ namespace Host
             } else if (button != null) {
                 if (button.IsInteractable() && button.enabled) button.onClick.Invoke();
                 else Console.WriteLine("(" + path + " is not interactable)");
-            } else if (!(go = Hover(path))) {
-                Console.WriteLine("(" + path + " catches no click)");
             } else {
+                var (mouse, pointer) = Hover(path);
+                if (!mouse && !pointer) Console.WriteLine("(" + path + " catches no click)");
                 var data = new PointerEventData(EventSystem.current);
-                Each(go, b => { Engine.Send(b, "OnMouseDown"); (b as IPointerDownHandler)?.OnPointerDown(data); });
-                Each(go, b => {
-                    Engine.Send(b, "OnMouseUp");
-                    Engine.Send(b, "OnMouseUpAsButton");
-                    (b as IPointerUpHandler)?.OnPointerUp(data);
-                    (b as IPointerClickHandler)?.OnPointerClick(data);
-                });
+                if (mouse) Each(mouse, b => Engine.Send(b, "OnMouseDown"));
+                if (pointer) Each(pointer, b => (b as IPointerDownHandler)?.OnPointerDown(data));
+                if (mouse) Each(mouse, b => { Engine.Send(b, "OnMouseUp"); Engine.Send(b, "OnMouseUpAsButton"); });
+                if (pointer) Each(pointer, b => { (b as IPointerUpHandler)?.OnPointerUp(data); (b as IPointerClickHandler)?.OnPointerClick(data); });
             }
             Engine.Frame(FrameTime);
         }

@@ -56,7 +56,8 @@ namespace Host
             Add<CInGameHeroSkills>(Obj("HeroSkills", p.World));
 
             // ---------------------------------------------------------------- heroes and the altar
-            CHero warrior = Hero(p, "Warrior", E_PEOPLE_TYPE.E_HERO_WARRIOR), druid = Hero(p, "Druid", E_PEOPLE_TYPE.E_HERO_DRUID);
+            Hero(p, "Warrior", E_PEOPLE_TYPE.E_HERO_WARRIOR);
+            Hero(p, "Druid", E_PEOPLE_TYPE.E_HERO_DRUID);
             var altar = UniversalObject(p, "WarriorAltar", "obj_altar", V(-1, -1.3f),
                 ObjectStage("crown_king", Res(p.Gold, 10), null, 1, Needs("Work", E_PEOPLE_TYPE.E_HERO_WARRIOR)),
                 ObjectStage("crown_queen", Res(p.Gold, 10), null, 1, Needs("Work", E_PEOPLE_TYPE.E_HERO_DRUID)));
@@ -89,8 +90,8 @@ namespace Host
             UniversalObject(p, "Quarry", "obj_quarry", V(0, -3.3f), ObjectStage("dig", null, Res(p.Iron, 10), 1, Needs("Dig")));
 
             // ---------------------------------------------------------------- east: the dark tower, shields, gangsters
-            Tower(p, "DarkTower", V(7.5f, 0.8f), V(7, 0), V(1.2f, 1), false);
-            UniversalObject(p, "Lumber", "obj_lumber", V(7.3f, 0), ObjectStage("chop", null, Res(p.Wood, 10), 1, Needs("Chop")));
+            Tower(p, "DarkTower", V(7.5f, 0.8f), V(6.5f, 0), V(1.6f, 1), false);
+            Repeat(UniversalObject(p, "Lumber", "obj_lumber", V(7.3f, 0), ObjectStage("chop", null, Res(p.Wood, 10), 1, Needs("Chop"))), 1, 9);
             var shields = Add<WorkerShieldController>(Obj("Shields", p.World));
             var amulet = UniversalObject(p, "Amulet", "obj_amulet", V(1, 1.3f), ObjectStage("enchant", Res(p.Gold, 5), null, 1, Needs("Build")));
             amulet.config.arr_stage[0].interaction.EndInteraction.AddPersistentListener(shields, "enableShields", true);
@@ -127,7 +128,7 @@ namespace Host
             Add<SodaGangster>(soda.gameObject, s => { s.Targets = new System.Collections.Generic.List<CUniversalObject> { orchard }; s.Cooldown = 2; s.speed = 2; });
 
             // ---------------------------------------------------------------- west: the witch's curse, the citizen
-            UniversalObject(p, "Well", "obj_well", V(-2, -1.3f), ObjectStage("build", Res(p.Wood, 10), null, 1, Needs("Build")));
+            UniversalObject(p, "Well", "obj_well", V(-2, -1.3f), ObjectStage("build", Res(p.Wood, 15), null, 1, Needs("Build")));
             var curse = Add<Curse>(Obj("Curse", p.World));
             curse.transform.position = V(-2.2f, -1.5f);
             Add<Animator>(Add<SpriteRenderer>(Obj("image", curse.transform), r => r.sprite = Blank("curse")).gameObject,
@@ -294,7 +295,7 @@ namespace Host
         static EnemyBase Camp(LevelParts p, string name, Vector3 pos, CEnemy prefab, Stage stage) {
             var camp = UniversalObject(p, name, "obj_" + name.ToLower(), pos, stage);
             Path(camp.gameObject, V(0.3f, 0), V(1.3f, 0), V(2.3f, 0));
-            return Add<EnemyBase>(camp.gameObject, b => { b.enemyPrefrab = prefab; Set(b, "Timer", 3f); Set(b, "StartTimer", 3f); });
+            return Add<EnemyBase>(camp.gameObject, b => { b.enemyPrefrab = prefab; Set(b, "Timer", 3f); });
         }
 
         /// <summary>A Tower with its "bullet" and its "radar" box (centre and size in world units); anti_enemy

@@ -57,7 +57,7 @@ namespace Host
             Investigation(p, Res(crystal, 2, p.Gold, 5), map);
             Inventory(p);
 
-            // The quarry gives crystals, four times: RepeatChecker counts down on its label.
+            // The quarry gives a crystal, four times: its RepeatChecker counts down on its label.
             var quarry = UniversalObject(p, "Quarry", "obj_quarry", Up(1), ObjectStage("dig", null, Res(crystal, 1), 0.5f, Needs("Dig")));
             Repeat(quarry, 1, 4).TargetText = Label("left", quarry.transform.Find("Canvas"));
 
@@ -90,7 +90,7 @@ namespace Host
             granary.config.arr_stage[0].interaction.EndInteraction.AddPersistentListener(profit, "AddBonusIncomePercent", 50);
             granary.config.arr_stage[0].interaction.EndInteraction.AddPersistentListener(profit, "AddBonusIncomeResource", 2);
 
-            Shrine(p);
+            Shrine(p, Up(3));
 
             // The mine, when deepened, makes its shaft yield 5 more iron for 5 food.
             var mine = UniversalObject(p, "Mine", "obj_mine", Up(-3),
@@ -105,7 +105,7 @@ namespace Host
             Smithy(p, Up(-2), Down(-2));
             Altar(p, Up(-1));
             Weather(p, Down(3));
-            Bell(p, Down(-1), druid);
+            Bell(p, Down(-1));
 
             var c = p.Config;
             c.start_resorce = Res(p.Food, 30, p.Wood, 40, p.Gold, 20);
@@ -217,8 +217,8 @@ namespace Host
         // ------------------------------------------------------------------ shrine
         /// <summary>The shrine's blessings, one stage each, on a ring in the HUD: two buttons made here, the
         /// third from the prefab; "res" shows a blessing's cost and income while hovered.</summary>
-        static void Shrine(LevelParts p) {
-            var shrine = UniversalObject(p, "Shrine", "obj_shrine", new Vector3(3, 1.3f),
+        static void Shrine(LevelParts p, Vector3 at) {
+            var shrine = UniversalObject(p, "Shrine", "obj_shrine", at,
                 ObjectStage("magic_bonus", Res(p.Gold, 5), null, 0.5f, Needs("Pray")),
                 ObjectStage("magic_speed", Res(p.Food, 10), null, 0.5f, Needs("Pray")),
                 ObjectStage("magic_wood", Res(p.Food, 5), Res(p.Wood, 10), 0.5f, Needs("Pray")));
@@ -284,9 +284,10 @@ namespace Host
             var altar = UniversalObject(p, "Altar", "obj_altar", at,
                 ObjectStage("wake", null, null, -3, Needs(null, E_PEOPLE_TYPE.E_CLICK), Needs("Pray")));
             altar.config.arr_stage[0].isPapallelWorks = false;
-            // A stage of two workers reaches each at its own "offset" point, by worker index.
-            Obj("offset", altar.transform).transform.position = at + new Vector3(-0.2f, -0.2f);
-            Obj("offset1", altar.transform).transform.position = at + new Vector3(0.2f, -0.2f);
+            // A stage of two workers reaches each at its own "offset" point, by worker index: leaves off the
+            // road, since the altar itself blocks its spur.
+            Obj("offset", altar.transform).transform.position = at + new Vector3(-0.2f, -0.9f);
+            Obj("offset1", altar.transform).transform.position = at + new Vector3(0.2f, -0.9f);
             var go = Obj("clicker", altar.transform.Find("Canvas"), true);
             Picture("Circle", go.transform, "click_circle");
             Picture("Target", go.transform, "click_target");
@@ -320,13 +321,12 @@ namespace Host
         }
 
         // ------------------------------------------------------------------ weather
-        /// <summary>A tree that stays "inactive" (its need shows a seedling) until the rain cloud's TimerAction
-        /// counts 3 s and calls GrowUpTree; the cloud's bar shows the count.</summary>
+        /// <summary>A tree that stays "inactive" (a timed stage far too long to wait for) until the rain cloud's
+        /// TimerAction counts 3 s and calls GrowUpTree; the cloud's bar shows the count.</summary>
         static void Weather(LevelParts p, Vector3 treeAt) {
             var tree = UniversalObject(p, "Tree", "obj_tree", treeAt,
-                ObjectStage("inactive", null, null, 0.5f, Needs("Chop")),
+                ObjectStage("inactive", null, null, 1000, Needs(null, E_PEOPLE_TYPE.E_TIME)),
                 ObjectStage("chop", null, Res(p.Wood, 10), 0.5f, Needs("Chop")));
-            tree.config.arr_stage[0].Need.NeedShow = Blank("seedling");
             var cloud = Obj("Cloud", p.World);
             cloud.transform.position = new Vector3(3, 2.5f);
             var drops = Obj("main_image", cloud.transform).transform;
@@ -348,7 +348,7 @@ namespace Host
         /// <summary>The bell: its ringing stage starts a ChainOfInteraction that spreads four events over the
         /// ringing: the bird flies to its perch (Moover), the boat jumps to the dock (TransformMoover), the cart
         /// is thrown to its crater (Car, which rocks "BG_new"), and the druid teleports (TeleportFeatures).</summary>
-        static void Bell(LevelParts p, Vector3 at, CHero druid) {
+        static void Bell(LevelParts p, Vector3 at) {
             var bell = UniversalObject(p, "Bell", "obj_bell", at, ObjectStage("ring", null, null, 1.5f, Needs("Ring")));
             Transform Thing(string name, Vector3 pos, Transform parent = null) {
                 var go = Obj(name, parent ?? p.World);
