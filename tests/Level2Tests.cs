@@ -17,14 +17,7 @@ namespace Game.Tests
         const string Complete = "key KeypadEnter\nwait 0.1\nclick LevelController/dialog_panel/next\nwait 3.5\n";
         const string Skill = "LevelController/skills/BUTTON_SKILL_";
 
-        static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
         static int Count(string text, string part) { return text.Split(new[] { part }, StringSplitOptions.None).Length - 1; }
-
-        /// <summary>A HOME with player "Tom" of that difficulty and profile properties (MapTests' helper).</summary>
-        static string Home(DIFFICULTY_NAMES difficulty, Dictionary<string, int> properties = null) {
-            return (string)typeof(MapTests).GetMethod("Home", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { difficulty, properties ?? new Dictionary<string, int>(), new string[0] });
-        }
 
         [Fact]
         public void Skills_StoredTimeEnablesButtons_AClickSpendsItAndRunsTheSkill_TooLittleIsRefused_TheWandCounts() {
@@ -48,8 +41,8 @@ click {Skill}ADD_WORKER
 show World/Castle/workers
 wait 6.1
 show World/Castle/workers
-" + Complete, "level_2", Home(DIFFICULTY_NAMES.HARD), "CHEATS");
-            string[] shows = Shows(output);
+" + Complete, "level_2", Play.Home(DIFFICULTY_NAMES.HARD), "CHEATS");
+            string[] shows = Play.Shows(output);
             Assert.Contains("Slider sprite=skill_bar fill=0.05\n  BUTTON_SKILL_SPEED_UP sprite=skill_fast_speed (button)\n    active sprite=skill_fast_speed\n" +
                             "  BUTTON_SKILL_FREEZE sprite=skill_freeze (button)\n    active sprite=skill_freeze\n  BUTTON_SKILL_FAST_RES_GENERATE sprite=skill_fast_res_generate (button, disabled)\n", shows[1]);
             Assert.Contains($"({Skill}ADD_WORKER is not interactable)", output);
@@ -82,7 +75,7 @@ show LevelController/resources
 wait 1
 click {Skill}PLUS_RES
 show LevelController/resources", "level_2");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("count text=\"1\"", shows[1]);
             Assert.Contains("count text=\"5\"", shows[2]);                                     // one a second instead of one in 3 s
             Assert.Contains("count text=\"5\"", shows[3]);                                     // back to 3 s with the button's 4 s
@@ -105,8 +98,8 @@ show LevelController/resources
 wait 3
 show Worker(Clone)
 wait 1.3
-show Worker(Clone)", "level_2", Home(DIFFICULTY_NAMES.HARD, skills));
-            string[] shows = Shows(output);
+show Worker(Clone)", "level_2", Play.Home(DIFFICULTY_NAMES.HARD, skills));
+            string[] shows = Play.Shows(output);
             Assert.Contains("income_text(Clone) text=\"+15\"", shows[1]);
             Assert.Contains("food text=\"35\"", shows[2]);
             Assert.Contains("fast_particle", shows[3]);                                        // 3 s doubled
@@ -131,7 +124,7 @@ click World/WarriorAltar/Canvas/buttons/crown_queen
 wait 2.5
 show World/Druid
 show LevelController/resources", "level_2");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             string refused = output.Substring(0, output.IndexOf("> click World/WarriorAltar"));
             Assert.Contains("WarriorAltar \n", refused);                                        // a king is needed: the altar flashes
             Assert.DoesNotContain("addWorkerTarget", refused);
@@ -162,7 +155,7 @@ wait 1.3
 click Ghost(Clone)
 wait 3
 " + Complete, "level_2", null, "CHEATS");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             string start = output.Substring(0, output.IndexOf("> click World/Mine"));
             Assert.Equal(2, Count(start, "GOGOGO enemy"));                                     // after 3 s, one a camp
             Assert.True(start.IndexOf("GOGOGO") > start.IndexOf("> wait 1.1"));
@@ -187,7 +180,7 @@ show Skeleton(Clone)
 click World/Lumber
 wait 6
 show LevelController/resources", "level_2");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             string first = output.Substring(0, output.IndexOf("> click World/Amulet"));
             Assert.Contains("Worker road: 32; 28; 26; 22; 3; 1; 0; \nstartMoving Worker(Clone) \nWorker go home", output);
             Assert.DoesNotContain("\"chop\"", first);
@@ -209,7 +202,7 @@ show World/Bandit
 wait 4
 click World/Bandit
 wait 3", "level_2");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("(World/Gangsters/gangsterFirst catches no click)", output);       // the other post is on now
             Assert.Contains("Object \"gangsterSecond\" has fineshed stage \"catch\" №1", output);
             Assert.Contains("timebar\n    time sprite=bandit_timebar fill=0.", shows[1]);
@@ -236,7 +229,7 @@ wait 0.1
 show LevelController/bubble
 click World/Well
 show LevelController/resources", "level_2");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Title text=\"Well (cursed)\"\n  NeedRow\n    label text=\"Need\"\n    icon0 sprite=wood_res\n    count0 text=\"15+15\"", shows[1]);
             Assert.Contains("Lumber \n", output);                                               // 30 wood refused: the wood maker flashes
             Assert.Contains("Object \"WitchHut\" has fineshed stage \"dispel\" №2", output);

@@ -15,8 +15,6 @@ namespace Game.Tests
     {
         const string Begin = "wait 0.1\nclick LevelController/start_panel/Play\n";
 
-        static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
-
         static int At(string output, string text) {
             int i = output.IndexOf(text);
             Assert.True(i >= 0, "missing: " + text);
@@ -39,7 +37,7 @@ show LevelController/craft_panel/buttons_holder/craft_button_amulet
 click LevelController/craft_panel/close
 wait 1
 show LevelController", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("craft_button_lantern sprite=button (button, disabled)\n      Text text=\"Craft\"\n      image sprite=lantern\n      name text=\"Lantern\"", shows[1]);
             Assert.Contains("count0 text=\"10/10\"\n      count1 text=\"0/5\"", shows[1]);
             Assert.Contains("craft_button_amulet sprite=button (button)", shows[1]);
@@ -77,7 +75,7 @@ show LevelController/investigation_panel
 click LevelController/investigation_panel/close
 wait 2
 show LevelController/resources", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Name text=\"The old map\"", shows[1]);
             Assert.Contains("ResNameAndCount text=\"Crystals: 1/2\"\n  item0 sprite=crystal\n  item1 sprite=crystal\n  base0 sprite=gold_res\n  base0_count text=\"5/5\"", shows[1]);
             Assert.Contains("Investigate sprite=button (button, disabled)", shows[1]);
@@ -107,7 +105,7 @@ show LevelController/inventory
 click LevelController/investigation_panel/Investigate
 show LevelController/inventory
 show LevelController/objectives", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Title text=\"Magic crystal\"", shows[1]);
             Assert.Contains("inventory\n  slot1 sprite=slot\n    icon sprite=crystal\n    count text=\"2\"\n    flash\n  frame", shows[2]);
             Assert.Contains("inventory\n  slot1 sprite=slot\n    icon sprite=old_map\n    count text=\"1\"\n    flash\n  frame", shows[3]);   // the spent crystals freed it
@@ -134,7 +132,7 @@ wait 1.6
 show World/Sawmill/Pile/Canvas
 wait 1.2
 show LevelController/resources", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Title text=\"Sawmill\"\n  NeedRow\n    label text=\"Need\"\n    icon0 sprite=wood_res\n    count0 text=\"10\"\n  AfterRow\n    label text=\"After\"\n    icon0 sprite=wood_res\n    count0 text=\"3\"", shows[1]);
             Assert.Contains("(World/Sawmill/Pile catches no click)", output);                       // empty: hidden
             Assert.DoesNotContain("zzz", shows[2]);
@@ -163,7 +161,7 @@ wait 0.1
 show LevelController/bubble/IncomeRow
 wait 3
 show LevelController/resources", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("icon0 sprite=food_res\n  count0 text=\"10 /\"\n  icon1 sprite=gold_res\n  count1 text=\"3\"", shows[1]);
             Assert.Contains("food sprite=button (button)\n    Text text=\"food\"\n    icon sprite=food_res\n  gold sprite=button (button)\n    Text text=\"gold\"\n    icon sprite=gold_res", shows[2]);
             Assert.Contains("startMoving Druid", output);                                             // gold is the druid's
@@ -187,7 +185,7 @@ wait 4
 click World/Shrine
 hover LevelController/shrine_ring/option(Clone)
 show LevelController/shrine_ring", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("bonus sprite=ring_button (button)\n    icon sprite=magic_bonus\n      fx sprite=ring_fx\n  speed sprite=ring_button (button)\n    icon sprite=magic_speed", shows[1]);
             Assert.Contains("option(Clone) sprite=ring_button (button)\n    icon sprite=magic_wood", shows[1]);   // made from the prefab
             Assert.Contains("need\n    icon0 sprite=food_res\n    count0 text=\"10\"\n    count1 text=\"\"\n  incom\n    count0 text=\"Faster workers\"", shows[2]);
@@ -218,7 +216,7 @@ hover World/Mine/Shaft
 wait 0.1
 show LevelController/bubble/LeftRow
 show LevelController/resources", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("NowRow\n    label text=\"Now\"\n    icon0 sprite=iron_res\n    count0 text=\"5\"\n  AfterRow\n    label text=\"After\"\n    icon0 sprite=iron_res\n    count0 text=\"10\"", shows[1]);
             Assert.Contains("fineshed stage \"deepen\"", output);
             Assert.Contains("Title text=\"Shaft\"\n  NeedRow\n    label text=\"Need\"\n    icon0 sprite=food_res\n    count0 text=\"5\"\n  IncomeRow\n    label text=\"Income\"\n    icon0 sprite=iron_res\n    count0 text=\"10\"\n  LeftRow\n    label text=\"Left\"\n    count text=\"9\"", shows[2]);
@@ -241,7 +239,7 @@ show World/Smithy
 wait 1
 show LevelController/resources
 click World/Smithy/Canvas/staff_button", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("marker sprite=staff_marker", shows[1]);                                 // asked for
             Assert.DoesNotContain("marker sprite", shows[2]);                                        // at work
             Assert.Contains("UpdateReadyInfo shaft\nWorker road: 0; 3; 5; \n", output);              // to the yard, not home
@@ -268,7 +266,7 @@ click LevelController/Circle_minigame_panel/skip
 show LevelController/Circle_minigame_panel
 wait 3.2
 show LevelController/objectives", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("clicker_helper\n    Text text=\"Click the altar three times\"", shows[1]);
             Assert.Contains("clicker (button)\n    Circle sprite=click_circle fill=0.", shows[2]);
             Assert.Contains("addWorkerTarget Altar", output.Substring(At(output, "> wait 2")));
@@ -292,7 +290,7 @@ inspect World/Cloud/main_image
 click World/Tree
 wait 5
 show LevelController/resources", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("(World/Tree catches no click)", output);
             Assert.Contains("bar sprite=cloud_bar fill=0.0", shows[1]);
             Assert.Contains("fineshed stage \"inactive\"", output);
@@ -314,7 +312,7 @@ inspect World/Cart
 show World/Druid
 wait 3.5
 show World/Druid", "level_3");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.DoesNotContain("Bird pos=(2, 2.5, 0)", shows[1]);                                  // on its way, turning
             Assert.Contains(" rot=(0, 0, ", shows[1]);
             Assert.Contains("Bird pos=(-1, 2.5, 0)", shows[2]);

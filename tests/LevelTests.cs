@@ -14,8 +14,6 @@ namespace Game.Tests
         const string Begin = "wait 0.1\nclick LevelController/start_panel/Play\nclick LevelController/dialog_panel/next\nclick LevelController/dialog_panel/next\n";
         const string Complete = "key KeypadEnter\nwait 0.1\nclick LevelController/dialog_panel/next\nwait 3.5\n";
 
-        static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
-
         [Fact]
         public void Start_PanelHoldsTime_DialogThenMonolog_GuidePages_PuzzlePartSaved() {
             string output = Play.Run(@"
@@ -37,7 +35,7 @@ click LevelController/Guide_panel/close
 click World/PuzzlePart
 wait 0.6
 show LevelController/new_puzzle_panel", "level_1");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Episode text=\"Episode 1\"", shows[1]);
             Assert.Contains("Level_text text=\"Every road starts with a first step. (Level 1)\"", shows[1]);
             Assert.Contains("goal3 text=\"Gather 30 food\"", shows[1]);
@@ -63,7 +61,7 @@ click World/Bush
 wait 3.4
 show LevelController/incomes
 show LevelController/resources", "level_1");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("food text=\"10\"\n    icon sprite=food_res\n  wood text=\"20\"\n    icon sprite=wood_res\n  iron text=\"0\"", shows[1]);
             Assert.Contains("income_text(Clone) text=\"+10\"\n    icon sprite=food_res", shows[2]);
             Assert.Contains("food text=\"20\"", shows[3]);
@@ -87,7 +85,7 @@ wait 1
 click World/Tree
 wait 8
 show LevelController/resources", "level_1");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Title text=\"House\"\n  NeedRow\n    label text=\"Need\"\n    icon0 sprite=wood_res\n    count0 text=\"20\"\n    icon1 sprite=food_res\n    count1 text=\"10\"", shows[1]);
             Assert.Contains("hero1 sprite=icon_worker", shows[1]);
             Assert.Contains("food text=\"10\"\n    icon sprite=food_res\n  wood text=\"10\"", shows[2]);   // the tavern paid, the house not
@@ -123,7 +121,7 @@ click World/House/Canvas/upgrade_button
 click World/House/Canvas/upgrade_button
 show LevelController/resources
 show World/House", "level_1", buildType: "CHEATS");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("time_bar sprite=time_bar\n    fill sprite=time_bar_fill fill=0.", shows[1]);   // building
             Assert.DoesNotContain("upgrade_button", shows[1]);
             Assert.Contains("upgrade_button sprite=button (button, disabled)", shows[2]);
@@ -167,7 +165,7 @@ show LevelController/level_result_panel
 click LevelController/level_result_panel/continue_button
 wait 1
 show Canvas/Map/Viewport/Move/StandartLevels", "level_1", home);
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("goal2 text=\"    Build the tavern and hire a worker\"\n  goal3 text=\"    Gather 30 food\"\n    check", shows[1]);
             Assert.DoesNotContain("goal1 text=\"    Build the house and upgrade it twice\"\n    check", shows[1]);
             Assert.Equal(3, shows[2].Split(new[] { "check sprite=check" }, StringSplitOptions.None).Length - 1);
@@ -203,7 +201,7 @@ click LevelController/in_game_menu/buttons/exit
 click LevelController/simple_panel/yes_button
 wait 1
 show", "level_1");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("resume sprite=button (button)\n", shows[1]);
             Assert.Contains("title text=\"Start the level again?\"", shows[2]);
             Assert.DoesNotContain("\n  in_game_menu\n", shows[3]);
@@ -215,11 +213,11 @@ show", "level_1");
         [Fact]
         public void Cheats_OnlyWithTheCheatsBuild_AddFiftyAndComplete() {
             const string keys = Begin + "key Alpha1\nkey Alpha4\nwait 0.1\nshow LevelController/resources\n" + Complete + "show LevelController\n";
-            string[] plain = Shows(Play.Run(keys, "level_1"));
+            string[] plain = Play.Shows(Play.Run(keys, "level_1"));
             Assert.Contains("food text=\"10\"", plain[1]);
             Assert.DoesNotContain("level_result_panel", plain[2]);
             Assert.Contains("\n  tutorial text=", plain[2]);
-            string[] cheats = Shows(Play.Run(keys, "level_1", buildType: "CHEATS"));
+            string[] cheats = Play.Shows(Play.Run(keys, "level_1", buildType: "CHEATS"));
             Assert.Contains("food text=\"60\"", cheats[1]);
             Assert.Contains("gold text=\"50\"", cheats[1]);
             Assert.Contains("level_result_panel", cheats[2]);
@@ -236,7 +234,7 @@ show", "level_1");
             Assert.Contains("<item key=\"level1_medalHARD\" value=\"3\" />", fast);
             string slow = Play.Run(Begin + "wait 205\nshow LevelController/timer\n" + Complete, "level_1", home, "CHEATS");
             Assert.Contains("silver sprite=medal_silver fill=", slow);
-            Assert.DoesNotContain("gold sprite=medal_gold", Shows(slow)[1]);
+            Assert.DoesNotContain("gold sprite=medal_gold", Play.Shows(slow)[1]);
             Assert.DoesNotContain("level1_medalHARD\" value=\"2\"", slow);                             // medal 2 does not replace 3
             Assert.Contains("<item key=\"level1_medalHARD\" value=\"3\" />", slow);
         }

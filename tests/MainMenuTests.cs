@@ -12,8 +12,6 @@ namespace Game.Tests
 {
     public class MainMenuTests
     {
-        static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
-
         [Fact]
         public void Profiles_CreateSetDifficultySelectDelete_AndTheChoiceSurvivesARestart() {
             string home = Play.NewHome();
@@ -39,7 +37,7 @@ click Canvas/Menu/Profiles
 click Canvas/Profiles/Row1
 click Canvas/Profiles/Buttons/Delete_button
 quit", "MainMenuScene", home);
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Easy [ ]\n  Normal [ ]\n  Hard [x]", shows[1]);    // the mode toggles are one choice
             Assert.Equal(2, output.Split('\n').Count(l => l == "(Canvas/CreatePanel/Ok is not interactable)"));  // empty, then repeated in another case
             Assert.Contains("Easy [x]\n  Normal [ ]\n  Hard [ ]", shows[2]);    // a new profile starts on EASY
@@ -59,7 +57,7 @@ quit", "MainMenuScene", home);
                 commands.Append("click Canvas/Profiles/Buttons/Create_button\ntype Canvas/CreatePanel/NameInput " + name + "\nclick Canvas/CreatePanel/Ok\n");
             commands.Append("show Canvas/Profiles");
             string output = Play.Run(commands.ToString(), "MainMenuScene");
-            string rows = Shows(output).Last();
+            string rows = Play.Shows(output).Last();
             Assert.Contains("Name text=\"AIce_1\"", rows);                      // '!' dropped, 'l' typed as 'I'
             Assert.Contains("Row5 sprite=row_highlight\n    Name text=\"F\"", rows);
             Assert.DoesNotContain("\"G\"", rows);
@@ -157,7 +155,7 @@ quit", "MainMenuScene", home);
   Header(Clone) text=""Programming""
   Body(Clone) text=""Alex Stone""
   Space(Clone)
-  Header(Clone) text=""Art""", Shows(output).Last().Replace("\r", ""));
+  Header(Clone) text=""Art""", Play.Shows(output).Last().Replace("\r", ""));
         }
 
         [Fact]
@@ -175,7 +173,7 @@ show Canvas/Soundtrack
 click Canvas/Soundtrack/Track_1
 click Canvas/Soundtrack/map_theme
 show Canvas/Soundtrack", "MainMenuScene", home);
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Track_0 sprite=play", shows[1]);
             Assert.Contains("Track_1 sprite=stop", shows[1]);
             Assert.DoesNotContain("SaveText", shows[1]);
@@ -203,7 +201,7 @@ click Canvas/Wallpapers/BigPicture/SetWallpaper
 show Canvas/Wallpapers
 click Canvas/Wallpapers/BigPicture/Resolutions/Back
 show Canvas/Wallpapers", "MainMenuScene", home);
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("sea(320x180) sprite=sea(320x180)", shows[1]);
             Assert.Contains("(Canvas/Wallpapers/BigPicture/SetWallpaper is not interactable)", output);   // no resolution saved yet
             Assert.Contains("Picture sprite=forest(1920x1080)", shows[2]);

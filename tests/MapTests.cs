@@ -15,41 +15,12 @@ namespace Game.Tests
         const string Level = "Canvas/Map/Viewport/Move/StandartLevels/level ";
         const string Awards = "Canvas_UI/Awards_panel/Scroll View/Viewport/AwardsControl/";
 
-        /// <summary>A HOME holding player "Tom" with these raw profile properties (keys carry the
-        /// difficulty) and settings, written by the game's own saving (CProfileManager).</summary>
-        static string Home(DIFFICULTY_NAMES difficulty, Dictionary<string, int> properties, params string[] settings) {
-            string home = Play.NewHome();
-            Type t = typeof(CProfileManager);
-            const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-            FieldInfo path = t.GetField("full_path", S), instance = t.GetField("Instance", S);
-            object oldPath = path.GetValue(null), oldInstance = instance.GetValue(null), oldPrefs = CProfileManager.playerPrefs;
-            try {
-                string dir = Path.Combine(home, "DalvetraEntertainment", Application.companyName, Application.productName);
-                Directory.CreateDirectory(dir);
-                path.SetValue(null, dir);
-                var manager = new CProfileManager();
-                var profile = new CUserProfile { User_name = "Tom", Difficulty = difficulty };
-                foreach (var p in properties) profile.setProperty(p.Key, p.Value);
-                t.GetField("current_profile", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, profile);
-                instance.SetValue(null, manager);
-                CProfileManager.saveProfile();
-                CProfileManager.playerPrefs = new XmlSerializableDictionary<string, string>();
-                CProfileManager.SetString("PlayerName0", "Tom");
-                CProfileManager.SetString("last_player_name", "Tom");
-                for (int i = 0; i < settings.Length; i += 2) CProfileManager.SetString(settings[i], settings[i + 1]);
-            } finally {
-                path.SetValue(null, oldPath); instance.SetValue(null, oldInstance); CProfileManager.playerPrefs = (XmlSerializableDictionary<string, string>)oldPrefs;
-            }
-            return home;
-        }
-
         static Dictionary<string, int> Medals(string suffix, int from, int to, int medal) {
             var d = new Dictionary<string, int>();
             for (int i = from; i <= to; i++) d["level" + i + "_medal" + suffix] = medal;
             return d;
         }
 
-        static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
 
         [Fact]
         public void Map_ShowsMedalsOfTheCurrentDifficulty_LocksLevels_AndALevelLoadsThroughTheLoadingScreen() {
@@ -62,8 +33,8 @@ hover {Level}(3)
 show Canvas/bubble
 click {Level}(3)
 wait 0.2
-show Canvas", "MapScene", Home(DIFFICULTY_NAMES.NORMAL, profile));
-            string[] shows = Shows(output);
+show Canvas", "MapScene", Play.Home(DIFFICULTY_NAMES.NORMAL, profile));
+            string[] shows = Play.Shows(output);
             Assert.Contains("level (1) sprite=map_medal3 (button)\n    Text text=\"1\"\n    medal1 sprite=map_medal_mark\n    medal2 sprite=map_medal_mark\n    medal3", shows[1]);
             Assert.Contains("level (2) sprite=map_medal1 (button)\n    Text text=\"2\"\n    medal1 sprite=map_medal_mark\n  level (3)", shows[1]);
             Assert.Contains("level (3) sprite=map_playable (button)", shows[1]);          // the HARD medal does not count on NORMAL
@@ -84,8 +55,8 @@ show Canvas_UI/Menu/done_all_levels
 click Canvas_UI/Menu/Back
 wait 2
 show Canvas/Menu/Welcome
-quit", "MapScene", Home(DIFFICULTY_NAMES.EASY, profile));
-            string[] shows = Shows(output);
+quit", "MapScene", Play.Home(DIFFICULTY_NAMES.EASY, profile));
+            string[] shows = Play.Shows(output);
             Assert.Contains("level (1) sprite=map_playable (button)", shows[1]);         // its own prerequisite
             Assert.Contains("level (3) sprite=map_playable (button)", shows[1]);         // after level 2
             Assert.Contains("level (4) sprite=map_locked (button, disabled)", shows[1]);
@@ -120,8 +91,8 @@ key Mouse0
 wait 0.1
 show
 wait 2
-show", "AllCartoon", Home(DIFFICULTY_NAMES.NORMAL, new Dictionary<string, int>(), "AfterCartooneScene", "MainMenuScene"));
-            string[] shows = Shows(all);
+show", "AllCartoon", Play.Home(DIFFICULTY_NAMES.NORMAL, new Dictionary<string, int>(), "AfterCartooneScene", "MainMenuScene"));
+            string[] shows = Play.Shows(all);
             Assert.Contains("Text text=\"A storm drives the settlers from their old home.\"\n  Cartoon1\n    Slide1 sprite=cartoon1_1\n", shows[1]);
             Assert.Contains("Text text=\"They find a quiet valley by the river.\"\n  Cartoon1\n    Slide2", shows[2]);
             Assert.Contains("Text text=\"The bridge is old, but it still holds.\"\n  Cartoon2\n    Slide1", shows[3]);
@@ -140,8 +111,8 @@ key Mouse0
 wait 0.1
 key Mouse0
 wait 2
-show Canvas_UI/Menu", "MapScene", Home(DIFFICULTY_NAMES.NORMAL, Medals("NORMAL", 1, 2, 1)));
-            shows = Shows(map);
+show Canvas_UI/Menu", "MapScene", Play.Home(DIFFICULTY_NAMES.NORMAL, Medals("NORMAL", 1, 2, 1)));
+            shows = Play.Shows(map);
             Assert.Contains("Cartoon (3) is not interactable", map);
             Assert.StartsWith("Cartoon_2\nCanvas\n  Text text=\"The bridge is old, but it still holds.\"", shows[1]);
             Assert.StartsWith("MapScene", shows[2]);
@@ -156,8 +127,8 @@ show Canvas_UI/Diary
 click Canvas_UI/Diary/Levels/Row2
 click Canvas_UI/Diary/Levels/ButtonUP
 click Canvas_UI/Diary/Levels/Row1
-show Canvas_UI/Diary", "MapScene", Home(DIFFICULTY_NAMES.NORMAL, Medals("NORMAL", 1, 7, 2)));
-            string[] shows = Shows(output);
+show Canvas_UI/Diary", "MapScene", Play.Home(DIFFICULTY_NAMES.NORMAL, Medals("NORMAL", 1, 7, 2)));
+            string[] shows = Play.Shows(output);
             Assert.Contains("Row0 text=\"Level 6\" (button)\n    Row1 text=\"Level 7\" (button)\n    Row2 text=\"Level 8\" (button, disabled)", shows[1]);
             Assert.Contains("ButtonDown sprite=arrow (button, disabled)", shows[1]);
             Assert.Contains("Photo sprite=hero7\n    Name text=\"The Mine\"\n    Story text=\"Every road starts with a first step. (Level 7)\"\n    TaskTitle text=\"Task:\"\n    Task text=\"Build, gather and reach the goals of level 7.\"", shows[1]);
@@ -188,7 +159,7 @@ show Canvas_UI/Guide/ScreenImage
 click Canvas_UI/Guide/Levels/ButtonDown
 click Canvas_UI/Guide/Levels/Row2
 show Canvas_UI/Guide", "MapScene");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Row0 text=\"Druid Elm\" (button)", shows[1]);
             Assert.Contains("PersRightPanel\n    Photo sprite=npc_ghost\n    Name text=\"The Ghost\"\n    Text text=\"Haunts the ruins of the keep.\"", shows[1]);
             Assert.Contains("ButtonDown is not interactable", output);                  // no group after the last
@@ -201,11 +172,11 @@ show Canvas_UI/Guide", "MapScene");
         [Fact]
         public void Puzzle_HidesTheCoverOfCollectedParts_AndClearsTheAttentionMark() {
             var profile = new Dictionary<string, int> { ["puzzle_part4NORMAL"] = 1, ["puzzle_attentionNORMAL"] = 1 };
-            string output = Play.Run("wait 0.2\nclick Canvas_UI/Menu/Puzzle\nshow Canvas_UI/Puzzle/Parts", "MapScene", Home(DIFFICULTY_NAMES.NORMAL, profile));
+            string output = Play.Run("wait 0.2\nclick Canvas_UI/Menu/Puzzle\nshow Canvas_UI/Puzzle/Parts", "MapScene", Play.Home(DIFFICULTY_NAMES.NORMAL, profile));
             string opened = output.Substring(output.IndexOf("> click Canvas_UI/Menu/Puzzle"));
             Assert.Contains("<item key=\"puzzle_attentionNORMAL\" value=\"0\" />", opened.Substring(0, opened.IndexOf("> show")));
-            Assert.DoesNotContain("puzzle_part4 ", Shows(output)[1]);
-            Assert.Contains("puzzle_part5 sprite=puzzle_cover", Shows(output)[1]);
+            Assert.DoesNotContain("puzzle_part4 ", Play.Shows(output)[1]);
+            Assert.Contains("puzzle_part5 sprite=puzzle_cover", Play.Shows(output)[1]);
         }
 
         [Fact]
@@ -213,10 +184,10 @@ show Canvas_UI/Guide", "MapScene");
             var profile = Medals("EASY", 1, 10, 3);
             profile["ach_foodEASY"] = 600;
             profile["ach_goldEASY"] = 5000;
-            string home = Home(DIFFICULTY_NAMES.EASY, profile);
+            string home = Play.Home(DIFFICULTY_NAMES.EASY, profile);
             const string commands = "wait 1.5\nshow Canvas_UI/AchievmentPanel\nclick Canvas_UI/Menu/Awards\nshow " + Awards + "ach_food\nshow " + Awards + "ach_gold\nshow " + Awards + "ach_stars\nquit";
             string first = Play.Run(commands, "MapScene", home);
-            string[] shows = Shows(first);
+            string[] shows = Play.Shows(first);
             Assert.Contains("Image sprite=ach_stars\n  Text text=\"Stars\"", shows[1]);          // ten gold stars reach bronze
             Assert.Contains("icon sprite=ach_food\n  name text=\"Food\"\n  text text=\"Gather food.\"\n  result text=\"Collected: 600/2000\"", shows[2]);
             Assert.Contains("result text=\"\"", shows[3]);                                     // gold: nothing left to reach

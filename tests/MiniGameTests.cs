@@ -22,8 +22,6 @@ namespace Game.Tests
             return home;
         }
 
-        static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
-
         /// <summary>Clears level_4's board: Z+W, then X+Y (a pair after the shuffle), A+D and B+C, showing the board
         /// after the first two pairs.</summary>
         const string MajongSolve = @"
@@ -53,7 +51,7 @@ click Board/Layer0/A
 click Board/Layer0/B
 click Board/Layer1/X
 wait 61" + MajongSolve, "level_4");
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Equal("Board Layer0 A B C D Layer1 X Y", Names(shows[1]));   // Y+A, X+Y refused; Z+W went
             Assert.Equal("Board Layer0 A B C D Layer1", Names(shows[2]));       // the shuffle paired X and Y
             Assert.Contains("time text=\"Time: 1:05\"", shows[3]);
@@ -69,7 +67,7 @@ click Canvas/Map/Viewport/Move/StandartLevels/level (4)
 wait 3
 click Majong/start_panel/play" + MajongSolve, "level_4");
             Assert.DoesNotContain("Exception", output);
-            Assert.Contains("title text=\"Stone Hills\"\n  time text=\"Time: 0:04\"", Shows(output).Last());
+            Assert.Contains("title text=\"Stone Hills\"\n  time text=\"Time: 0:04\"", Play.Shows(output).Last());
         }
 
         static string Names(string show) {
@@ -109,7 +107,7 @@ show Shard
 click Shard/Targets/plus(Clone)
 wait 0.5
 show Shard", "level_5", NormalHome());
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Timer sprite=timer_bar fill=0.97", shows[1]);
             Assert.Contains("Timer sprite=timer_bar fill=0.99", shows[2]);        // 4 s given back
             Assert.DoesNotContain("level_result_panel", shows[3]);                // 3 - 3 + 3 + 2: a second tap scored nothing
@@ -135,7 +133,7 @@ wait 2
 show Bang/Targets
 wait 3
 show Bang/Minigame_Interface", "level_6", home);
-            string[] shows = Shows(output);
+            string[] shows = Play.Shows(output);
             Assert.Contains("silver sprite=star fill=0.50\n  gold sprite=star fill=0.00\n  Count text=\"1\"", shows[1]);
             Assert.Contains("Count text=\"0\"", shows[2]);
             Assert.Equal("Targets apple(Clone) apple(Clone) apple(Clone)", Names(shows[3]));   // 1111 at 3 free places
@@ -161,7 +159,7 @@ click Majong/Menu
 click Majong/in_game_menu/buttons/restart
 wait 3
 show Majong", "level_4");
-            string[] shows = Shows(majong);
+            string[] shows = Play.Shows(majong);
             Assert.Contains("Z", Names(shows[1]).Split(' '));                   // no tile is taken while paused
             Assert.StartsWith("level_4", shows[2]);
             Assert.Contains("start_panel", shows[2]);
@@ -176,7 +174,7 @@ click Shard/in_game_menu/buttons/restart
 click Shard/in_game_menu/simple_panel/yes_button
 wait 0.2
 show Shard", "level_5");
-            shows = Shows(shard);
+            shows = Play.Shows(shard);
             Assert.Contains("restart sprite=button (button, disabled)", shows[1]);
             Assert.Contains("title text=\"Start the level again?\"", shows[1]);
             Assert.Contains("start_panel", shows[2]);
@@ -191,7 +189,7 @@ click Bang/Minigame_Interface/in_game_menu/buttons/exit
 click Bang/Minigame_Interface/in_game_menu/simple_panel/yes_button
 wait 0.5
 show Canvas_UI/Menu/Back", "level_6");
-            shows = Shows(bang);
+            shows = Play.Shows(bang);
             Assert.Contains("fill sprite=clock_fill fill=0.10", shows[1]);
             Assert.Contains("fill sprite=clock_fill fill=0.10", shows[2]);     // the clock stands while paused
             Assert.StartsWith("MapScene", shows[3]);

@@ -1,8 +1,11 @@
 // Runs the host as ./play does, in its own process, with a command script, and returns what it printed.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using game;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +27,37 @@ namespace Game.Tests
             Directory.CreateDirectory(home);
             return home;
         }
+
+        /// <summary>A HOME holding player "Tom" with these raw profile properties (keys carry the
+        /// difficulty) and settings, written by the game's own saving (CProfileManager).</summary>
+        public static string Home(DIFFICULTY_NAMES difficulty, Dictionary<string, int> properties = null, params string[] settings) {
+            string home = Play.NewHome();
+            Type t = typeof(CProfileManager);
+            const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            FieldInfo path = t.GetField("full_path", S), instance = t.GetField("Instance", S);
+            object oldPath = path.GetValue(null), oldInstance = instance.GetValue(null), oldPrefs = CProfileManager.playerPrefs;
+            try {
+                string dir = Path.Combine(home, "DalvetraEntertainment", Application.companyName, Application.productName);
+                Directory.CreateDirectory(dir);
+                path.SetValue(null, dir);
+                var manager = new CProfileManager();
+                var profile = new CUserProfile { User_name = "Tom", Difficulty = difficulty };
+                foreach (var p in properties ?? new Dictionary<string, int>()) profile.setProperty(p.Key, p.Value);
+                t.GetField("current_profile", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, profile);
+                instance.SetValue(null, manager);
+                CProfileManager.saveProfile();
+                CProfileManager.playerPrefs = new XmlSerializableDictionary<string, string>();
+                CProfileManager.SetString("PlayerName0", "Tom");
+                CProfileManager.SetString("last_player_name", "Tom");
+                for (int i = 0; i < settings.Length; i += 2) CProfileManager.SetString(settings[i], settings[i + 1]);
+            } finally {
+                path.SetValue(null, oldPath); instance.SetValue(null, oldInstance); CProfileManager.playerPrefs = (XmlSerializableDictionary<string, string>)oldPrefs;
+            }
+            return home;
+        }
+
+        /// <summary>What a run printed, cut at each "scene " line that show prints.</summary>
+        public static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
 
         /// <summary>Starts the host at scene (null: the first scene) with HOME at home, feeds the commands.
         /// buildType sets GAME_BUILD_TYPE (e.g. "CHEATS"), which the first scene reads into GameController.</summary>

@@ -20,7 +20,7 @@ wait 0.2
 show Canvas
 wait 2
 show Canvas/Menu");
-            string[] shows = output.Split(new[] { "scene " }, System.StringSplitOptions.None);
+            string[] shows = Play.Shows(output);
             Assert.Contains("Logo sprite=studio", shows[1]);            // not skippable: a key does not skip it
             Assert.Contains("Logo sprite=publisher", shows[2]);         // the entry with a missing image is passed over
             Assert.StartsWith("LoadingScene", shows[3]);                // a key skipped the skippable one
@@ -42,7 +42,7 @@ key Escape
 click Canvas/Menu/Cartoons
 wait 1
 show");
-            string[] shows = output.Split(new[] { "scene " }, System.StringSplitOptions.None);
+            string[] shows = Play.Shows(output);
             Assert.StartsWith("LoadingScene", shows[1]);
             string last = shows[shows.Length - 1];
             Assert.StartsWith("AllCartoon", last);
@@ -68,7 +68,7 @@ click Canvas/Menu/Standart
 wait 1
 show Canvas
 quit", home: home);
-            string[] shows = output.Split(new[] { "scene " }, System.StringSplitOptions.None);
+            string[] shows = Play.Shows(output);
             Assert.Contains("CollectionClosed", shows[1]);
             Assert.DoesNotContain("CollectionClosed", shows[2]);
             Assert.Contains("Standart sprite=button (button)\n", shows[2]);
