@@ -243,22 +243,17 @@ show LevelController/resources", "level_2");
         // ------------------------------------------------------------------ rules, in-process on the level
         [Fact]
         public void Rules_WhoIsScaredOrDefenceless_AnEnemyDiesAtZeroHp() {
-            string dir = Environment.CurrentDirectory, product = Application.productName;
-            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            Application.productName = "Level2Tests" + Guid.NewGuid().ToString("N");
-            Environment.CurrentDirectory = Play.Root;
-            try {
-                typeof(CProfileManager).GetField("isInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-                Host.Program.Start("level_2");
-                foreach (string c in Begin.Trim().Split('\n')) Host.Program.Run(c);
+            Play.InProcess("Level2Tests", () => {
+                Play.Start("level_2");
+                Play.Commands(Begin.Trim().Split('\n'));
                 CWorker worker = CUnitController.Instance.getWorkers()[0];
                 var warrior = GameObject.Find("World/Warrior").GetComponent<CHero>();
                 worker.ScareMe();                                              // at home: not scared
                 Assert.False(worker.isWorkerInPanic());
                 Assert.False(worker.isDefenseless());                          // in the castle
-                Host.Program.Run("click World/Quarry");
-                Host.Program.Run("click World/Bandit");
-                Host.Program.Run("wait 0.3");
+                Play.Commands("click World/Quarry");
+                Play.Commands("click World/Bandit");
+                Play.Commands("wait 0.3");
                 Assert.True(worker.isDefenseless());                           // on the road
                 warrior.ScareMe();                                             // a hero never panics
                 Assert.False(warrior.isWorkerInPanic());
@@ -266,30 +261,23 @@ show LevelController/resources", "level_2");
                 Assert.True(worker.isWorkerInPanic());
                 Assert.Null(worker.getTarget());
                 Assert.Equal(0, GameObject.Find("World/Quarry").GetComponent<CUniversalObject>().getVMarkerState());
-                Host.Program.Run("wait 2");
+                Play.Commands("wait 2");
                 Assert.False(worker.isWorkerInPanic());                        // home again
-                Host.Program.Run("click World/Bush");
-                Host.Program.Run("wait 1");
+                Play.Commands("click World/Bush");
+                Play.Commands("wait 1");
                 Assert.False(worker.isDefenseless());                          // working
-                Host.Program.Run("wait 0.7");
+                Play.Commands("wait 0.7");
                 Assert.True(worker.isDefenseless());                           // carrying the berries home
 
-                Host.Program.Run("wait 1.5");
+                Play.Commands("wait 1.5");
                 var skeleton = GameObject.Find("Skeleton(Clone)").GetComponent<EnemySkeleton>();
                 skeleton.HitEnemy(1);
                 Assert.True(skeleton.isAlive());
                 skeleton.HitEnemy(1);
                 Assert.False(skeleton.isAlive());
-                Host.Program.Run("wait 0.1");
+                Play.Commands("wait 0.1");
                 Assert.True(GameObject.Find("Skeleton(Clone)/image_death"));
-            } finally {
-                Engine.Reset();
-                typeof(CProfileManager).GetField("isInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-                Environment.CurrentDirectory = dir;
-                string folder = Path.Combine(home, "DalvetraEntertainment", Application.companyName, Application.productName);
-                if (Directory.Exists(folder)) Directory.Delete(folder, true);
-                Application.productName = product;
-            }
+            });
         }
     }
 }

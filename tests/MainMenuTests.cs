@@ -86,17 +86,13 @@ quit", "MainMenuScene", home);
         /// (its files under the test's HOME go in a folder of its own, removed at the end).</summary>
         [Fact]
         public void Sound_MenuMusicAtTheProfileVolume_ButtonsClick_TheSoundtrackSwapsIt_CreditsScroll() {
-            string dir = Environment.CurrentDirectory, product = Application.productName;
-            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            Application.productName = "MainMenuTests" + Guid.NewGuid().ToString("N");
-            Environment.CurrentDirectory = Play.Root;
-            try {
-                Start("MainMenuScene");
-                Run("wait 0.1", "type Canvas/CreatePanel/NameInput Ann", "click Canvas/CreatePanel/Ok", "click Canvas/Profiles/Buttons/Close_button");
+            Play.InProcess("MainMenuTests", () => {
+                Play.Start("MainMenuScene");
+                Play.Commands("wait 0.1", "type Canvas/CreatePanel/NameInput Ann", "click Canvas/CreatePanel/Ok", "click Canvas/Profiles/Buttons/Close_button");
                 CProfileManager.setCommonProperty("music_volume", 80);
                 CProfileManager.saveProfile();
-                Start("MainMenuScene");
-                Run("wait 5");
+                Play.Start("MainMenuScene");
+                Play.Commands("wait 5");
                 AudioSource[] sources = GameObject.Find("SoundManager").GetComponents<AudioSource>();
                 AudioSource music = sources[0], clicks = sources[1];
                 Assert.True(music.isPlaying);
@@ -104,45 +100,27 @@ quit", "MainMenuScene", home);
                 Assert.Equal(0.8f, music.volume, 3);
                 Assert.False(clicks.isPlaying);
 
-                Run("click Canvas/Menu/Soundtrack");
+                Play.Commands("click Canvas/Menu/Soundtrack");
                 Assert.True(clicks.isPlaying);
                 Assert.False(music.isPlaying);
-                Run("click Canvas/Soundtrack/Track_1");
+                Play.Commands("click Canvas/Soundtrack/Track_1");
                 Assert.Equal("map_theme", music.clip.name);
-                Run("click Canvas/Soundtrack/Close", "wait 5");
+                Play.Commands("click Canvas/Soundtrack/Close", "wait 5");
                 Assert.Equal("main_menu", music.clip.name);
                 Assert.True(music.isPlaying);
 
-                Run("click Canvas/Menu/Credits", "wait 2");
+                Play.Commands("click Canvas/Menu/Credits", "wait 2");
                 var content = (RectTransform)GameObject.Find("Canvas/Credits/Content").transform;
                 float scrolled = content.anchoredPosition.y;
                 Assert.InRange(scrolled, 150f, 250f);
-                Run("wait 3");
+                Play.Commands("wait 3");
                 Assert.True(content.anchoredPosition.y < scrolled);          // back to the start past its height
 
-                Run("key Escape", "click Canvas/Menu/Standart", "wait 3");
+                Play.Commands("key Escape", "click Canvas/Menu/Standart", "wait 3");
                 Assert.Equal("MapScene", Engine.ActiveScene);
                 Assert.Equal("map", music.clip.name);
-            } finally {
-                Engine.Reset();
-                ForgetProfileManager();
-                Environment.CurrentDirectory = dir;
-                string folder = Path.Combine(home, "DalvetraEntertainment", Application.companyName, Application.productName);
-                foreach (string d in new[] { folder, Path.Combine(home, Application.productName + "_OST") })
-                    if (Directory.Exists(d)) Directory.Delete(d, true);
-                for (string d = Path.GetDirectoryName(folder); d != home && Directory.Exists(d) && !Directory.EnumerateFileSystemEntries(d).Any(); d = Path.GetDirectoryName(d))
-                    Directory.Delete(d);
-                Application.productName = product;
-            }
+            });
         }
-
-        /// <summary>A start as in a new process: the profile manager claims its instance again.</summary>
-        static void Start(string scene) { ForgetProfileManager(); Host.Program.Start(scene); }
-        static void ForgetProfileManager() {
-            typeof(CProfileManager).GetField("isInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        }
-
-        static void Run(params string[] commands) { foreach (string c in commands) Host.Program.Run(c); }
 
         [Fact]
         public void Credits_ShowTheAuthorsEntries_NamesUnderTheirHeaders() {

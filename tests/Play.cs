@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using game;
 using UnityEngine;
@@ -55,6 +56,38 @@ namespace Game.Tests
             }
             return home;
         }
+
+        /// <summary>Runs body with the game in this process, for state no printed output shows (audio, a worker's
+        /// flags). Mono reads HOME once, so its files go under the real HOME in a product folder of their own,
+        /// removed at the end with the OST copies and the parents left empty.</summary>
+        public static void InProcess(string name, Action body) {
+            string dir = Environment.CurrentDirectory, product = Application.productName;
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            Application.productName = name + Guid.NewGuid().ToString("N");
+            Environment.CurrentDirectory = Root;
+            try {
+                body();
+            } finally {
+                Engine.Reset();
+                ForgetProfileManager();
+                Environment.CurrentDirectory = dir;
+                string folder = Path.Combine(home, "DalvetraEntertainment", Application.companyName, Application.productName);
+                foreach (string d in new[] { folder, Path.Combine(home, Application.productName + "_OST") })
+                    if (Directory.Exists(d)) Directory.Delete(d, true);
+                for (string d = Path.GetDirectoryName(folder); d != home && Directory.Exists(d) && !Directory.EnumerateFileSystemEntries(d).Any(); d = Path.GetDirectoryName(d))
+                    Directory.Delete(d);
+                Application.productName = product;
+            }
+        }
+
+        /// <summary>In process: a start as in a new process, where the profile manager claims its instance again.</summary>
+        public static void Start(string scene) { ForgetProfileManager(); Host.Program.Start(scene); }
+        static void ForgetProfileManager() {
+            typeof(CProfileManager).GetField("isInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        }
+
+        /// <summary>In process: runs host commands, one a string.</summary>
+        public static void Commands(params string[] commands) { foreach (string c in commands) Host.Program.Run(c); }
 
         /// <summary>What a run printed, cut at each "scene " line that show prints.</summary>
         public static string[] Shows(string output) { return output.Split(new[] { "scene " }, StringSplitOptions.None); }
