@@ -79,8 +79,6 @@ namespace UnityEngine
         }
         internal static void LogException(Exception ex) { Log(ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace); }
 
-        internal static bool IsAwake(Component c) { return c.awoken; }
-
         static IEnumerable<GameObject> LiveObjects() { return roots.ToList().SelectMany(r => r.Tree(false)); }
         static IEnumerable<MonoBehaviour> LiveBehaviours() {
             return LiveObjects().SelectMany(g => g.components.ToList()).OfType<MonoBehaviour>();
@@ -267,7 +265,7 @@ namespace UnityEngine
                 if (b.started && b.enabledFlag && !b.destroyed) Send(b, "LateUpdate");
             RunCoroutines(true);
             foreach (var d in destroyQueue.ToList())
-                if (Time.time >= d.Value || Time.timeScale == 0 && d.Value <= Time.time + 0.0001f) {
+                if (Time.time >= d.Value) {
                     destroyQueue.Remove(d);
                     DestroyNow(d.Key);
                 }
@@ -373,8 +371,7 @@ namespace UnityEngine
             GameObject copy = CopyTree(source, map);
             copy.name = source.name + "(Clone)";
             foreach (var pair in map.ToList())
-                if (pair.Key is Component oc && !(oc is Transform)) CopyFields(oc, pair.Value, map);
-                else if (pair.Key is Transform ot) CopyFields(ot, pair.Value, map);
+                if (pair.Key is Component oc) CopyFields(oc, pair.Value, map);
             foreach (var pair in map.ToList())
                 if (pair.Key is Component oc2) ((Component)pair.Value).EngineCloned(oc2);
             foreach (GameObject g in copy.Tree(true)) g.isAsset = BuildingAsset;

@@ -206,7 +206,7 @@ namespace UnityEngine
             set {
                 if (enabledFlag == value) return;
                 enabledFlag = value;
-                if (go != null && go.activeInHierarchy && Engine.IsAwake(this)) Engine.Send(this, value ? "OnEnable" : "OnDisable");
+                if (go != null && go.activeInHierarchy && awoken) Engine.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
         public bool isActiveAndEnabled { get { return enabledFlag && go != null && go.activeInHierarchy; } }
