@@ -207,17 +207,19 @@ namespace Host
             return go;
         }
 
-        /// <summary>level_result_panel: CLevelResult with title, time and "medals" (3 slots, then 3 medals).</summary>
-        static void ResultPanel(Transform hud, CLevelController lc) {
-            var go = Obj("level_result_panel", hud, true);
+        /// <summary>level_result_panel (hidden; CLevelResult reads a mini-game's timer on its parent): title, time,
+        /// "medals" (3 slots, then bronze, silver, gold) and continue_button calling target.moveToScene("continue_button").</summary>
+        static CLevelResult ResultPanel(Transform parent, Object target) {
+            var go = Obj("level_result_panel", parent, true);
             var r = Add<CLevelResult>(go);
             r.title = Label("title", go.transform);
             r.time_text = Label("time", go.transform);
             var medals = Obj("medals", go.transform, true).transform;
             foreach (var n in new[] { "slot1", "slot2", "slot3" }) Picture(n, medals, "medal_slot");
             foreach (var n in new[] { "bronze", "silver", "gold" }) Picture(n, medals, "medal_" + n);
-            Button("continue_button", go.transform, lc, "moveToScene", "continue_button");
+            Button("continue_button", go.transform, target, "moveToScene", "continue_button");
             go.SetActive(false);
+            return r;
         }
 
         /// <summary>in_game_menu (InGameMenu: Esc, resume) with its buttons, and the controller's simple_panel

@@ -56,7 +56,7 @@ namespace Host
             Button("exit", buttons, mc, "moveToScene", "MapScene");
             menu.SetActive(false);
             mc.InGameMenuPanel = menu;
-            mc.LevelResultPanel = MiniLevelResult(ui, mc, "moveToScene");
+            mc.LevelResultPanel = ResultPanel(ui, mc);
             MiniStartPanel(ui, mc, "ShowInGameMenu");
         }
 
@@ -98,7 +98,7 @@ namespace Host
             Button("Menu", ui, sg, "ShowInGameMenu", true);
             var menu = MiniPauseMenu(ui, sg, "ShowInGameMenu");
             sg.InGameMenuPanel = menu.gameObject;
-            MiniLevelResult(ui, menu, "moveToScene");
+            ResultPanel(ui, menu);
             MiniStartPanel(ui, sg, "PauseTime");
         }
 
@@ -180,21 +180,6 @@ namespace Host
             var go = Obj("start_panel", ui, true);
             Label("title", go.transform, TextReplaceController.getLevelName(GameController.Current_level_number));
             Button("play", go.transform, target, method, false).onClick.AddPersistentListener(go, "SetActive", false);
-        }
-
-        /// <summary>level_result_panel (hidden; CLevelResult reads the timer on its parent): title, time, "medals"
-        /// (3 slots, then bronze, silver, gold) and continue_button calling method("continue_button") on target.</summary>
-        static CLevelResult MiniLevelResult(Transform ui, Object target, string method) {
-            var go = Obj("level_result_panel", ui, true);
-            var result = Add<CLevelResult>(go);
-            result.title = Label("title", go.transform);
-            result.time_text = Label("time", go.transform);
-            var medals = Obj("medals", go.transform, true).transform;
-            foreach (string n in new[] { "slot1", "slot2", "slot3" }) Picture(n, medals, "medal_slot");
-            foreach (string n in new[] { "bronze", "silver", "gold" }) Picture(n, medals, "medal_" + n);
-            Button("continue_button", go.transform, target, method, "continue_button");
-            go.SetActive(false);
-            return result;
         }
 
         /// <summary>in_game_menu (hidden, an InGameMenu): "buttons" resume (method(false) on target, or on the menu),
