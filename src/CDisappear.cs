@@ -20,6 +20,8 @@ public class CDisappear : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
     {
+        if(Input.GetMouseButtonUp(0))
+            Show(Camera.main.ScreenToWorldPoint(Input.mousePosition));
         if(timeToEnd > 0)
         {
             timeToEnd -= Time.deltaTime;

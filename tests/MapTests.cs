@@ -60,17 +60,18 @@ quit", "MapScene", Play.Home(DIFFICULTY_NAMES.EASY, profile));
             Assert.Contains("level (1) sprite=map_playable (button)", shows[1]);         // its own prerequisite
             Assert.Contains("level (3) sprite=map_playable (button)", shows[1]);         // after level 2
             Assert.Contains("level (4) sprite=map_locked (button, disabled)", shows[1]);
-            Assert.Contains("level (102) sprite=extra_playable (button)", shows[1]);
-            Assert.Contains("level (103) sprite=extra_locked (button, disabled)", shows[1]);
-            Assert.Contains("done_all_levels text=\"1/13\"", shows[2]);
+            Assert.Contains("done_all_levels text=\"1/6\"", shows[2]);
             Assert.Contains("Welcome text=\"Welcome, Tom!\"", shows[3]);
             Assert.Contains("<item key=\"ach_beerEASY\" value=\"1\" />", output);       // one extra level done
         }
 
         [Fact]
         public void Cartoons_AdvanceByClickOrTimer_ChainToTheNext_ThenMoveToTheSceneOfTheSetting() {
+            // From the main menu on a profile that never saw a cartoon: they return to the menu.
             string all = Play.Run(@"
 wait 0.1
+click Canvas/Menu/Cartoons
+wait 2
 show Canvas
 key Mouse0
 wait 0.1
@@ -91,7 +92,7 @@ key Mouse0
 wait 0.1
 show
 wait 2
-show", "AllCartoon", Play.Home(DIFFICULTY_NAMES.NORMAL, new Dictionary<string, int>(), "AfterCartooneScene", "MainMenuScene"));
+show", "MainMenuScene", Play.Home(DIFFICULTY_NAMES.NORMAL));
             string[] shows = Play.Shows(all);
             Assert.Contains("Text text=\"A storm drives the settlers from their old home.\"\n  Cartoon1\n    Slide1 sprite=cartoon1_1\n", shows[1]);
             Assert.Contains("Text text=\"They find a quiet valley by the river.\"\n  Cartoon1\n    Slide2", shows[2]);
@@ -180,24 +181,33 @@ show Canvas_UI/Guide", "MapScene");
         }
 
         [Fact]
-        public void Awards_ShowTheLevelReachedWithTooltip_AndNewGoldStarsAddToAchStars() {
-            var profile = Medals("EASY", 1, 10, 3);
+        public void Awards_ShowTheLevelReachedWithTooltip_NewGoldStarsAddToAchStarsOnce_ALevelShowsTheNotice() {
+            var profile = Medals("EASY", 1, 2, 3);
             profile["ach_foodEASY"] = 600;
             profile["ach_goldEASY"] = 5000;
             string home = Play.Home(DIFFICULTY_NAMES.EASY, profile);
             const string commands = "wait 1.5\nshow Canvas_UI/AchievmentPanel\nclick Canvas_UI/Menu/Awards\nshow " + Awards + "ach_food\nshow " + Awards + "ach_gold\nshow " + Awards + "ach_stars\nquit";
             string first = Play.Run(commands, "MapScene", home);
             string[] shows = Play.Shows(first);
-            Assert.Contains("Image sprite=ach_stars\n  Text text=\"Stars\"", shows[1]);          // ten gold stars reach bronze
+            Assert.Contains("Image sprite=ach_stars\n  Text text=\"Stars\"", shows[1]);          // two gold stars reach bronze
             Assert.Contains("icon sprite=ach_food\n  name text=\"Food\"\n  text text=\"Gather food.\"\n  result text=\"Collected: 600/2000\"", shows[2]);
             Assert.Contains("result text=\"\"", shows[3]);                                     // gold: nothing left to reach
-            Assert.Contains("result text=\"Collected: 10/50\"", shows[4]);
-            Assert.Contains("<item key=\"ach_starsEASY\" value=\"10\" />", first);
+            Assert.Contains("result text=\"Collected: 2/4\"", shows[4]);
+            Assert.Contains("<item key=\"ach_starsEASY\" value=\"2\" />", first);
 
             // The stars are counted once: a second visit adds nothing and shows no notice.
             string second = Play.Run(commands, "MapScene", home);
             Assert.Contains("AchievmentPanel\n  Image\n  Text text=\"\"", second);
-            Assert.DoesNotContain("value=\"20\"", second);
+            Assert.DoesNotContain("value=\"4\"", second);
+
+            // Nor does a level's end count them again; inside the level an award it reaches shows its notice.
+            profile = Medals("EASY", 1, 1, 3);
+            profile["ach_foodEASY"] = 495;
+            string level = Play.Run("wait 0.2\nclick " + Level + "(1)\nwait 3\nclick LevelController/start_panel/Play\nclick LevelController/dialog_panel/next\nclick LevelController/dialog_panel/next\n" +
+                "click World/Bush\nwait 6\nshow LevelController/AchievmentPanel\nkey KeypadEnter\nwait 0.1\nclick LevelController/dialog_panel/next\nwait 3.5", "MapScene", Play.Home(DIFFICULTY_NAMES.EASY, profile), "CHEATS");
+            Assert.Contains("AchievmentPanel\n  Image sprite=ach_food\n  Text text=\"Food\"", Play.Shows(level)[1]);
+            Assert.Contains("<item key=\"ach_starsEASY\" value=\"1\" />", level);
+            Assert.DoesNotContain("<item key=\"ach_starsEASY\" value=\"2\" />", level);
         }
 
         [Fact]

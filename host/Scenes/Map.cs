@@ -13,11 +13,11 @@ namespace Host
 {
     public static partial class Scenes
     {
-        /// <summary>Standard levels on the map (CMapScene.debug_levels_count) and the extra ones shown.</summary>
-        const int MapLevels = 13;
-        static readonly int[] ExtraMapLevels = { 101, 102, 103 };
-        /// <summary>Levels with a puzzle part: those whose bubble shows one (CMapScene.showBubble).</summary>
-        static readonly int[] MapPuzzleLevels = { 4, 5, 7, 8, 10, 11, 13 };
+        /// <summary>Standard levels on the map (CMapScene.debug_levels_count): those with a scene, level_1 to level_6;
+        /// no extra level has one (extra_levels_count 0).</summary>
+        const int MapLevels = 6;
+        /// <summary>Levels with a puzzle part: level 1's (host/Scenes/Level1.cs), then those whose bubble shows one (CMapScene.showBubble).</summary>
+        static readonly int[] MapPuzzleLevels = { 1, 4, 5, 7, 8, 10, 11, 13 };
         static readonly string[] MapNpcs = { "npc_king", "npc_queen", "npc_warrior", "npc_druid", "npc_witch", "npc_ghost" };
         /// <summary>The award keys: the progress keys of CInGameAwards, then the one-off level awards.</summary>
         static readonly string[] MapAwardKeys = {
@@ -32,7 +32,7 @@ namespace Host
             Camera();
             // The map itself: a scroll view whose content "Move" holds the level sections.
             Transform canvas = Canvas();
-            var mapScene = Add<CMapScene>(canvas.gameObject);
+            var mapScene = Add<CMapScene>(canvas.gameObject, m => { m.debug_levels_count = MapLevels; m.extra_levels_count = 0; });
             var view = Obj("Map", canvas, true);
             var viewport = Obj("Viewport", view.transform, true);
             ((RectTransform)viewport.transform).sizeDelta = new Vector2(1000, 600);
@@ -46,8 +46,7 @@ namespace Host
             var standart = Obj("StandartLevels", move.transform, true);
             Picture("pointer", standart.transform, "map_pointer");
             for (int i = 1; i <= MapLevels; i++) MapLevelButton(mapScene, standart.transform, i, new Vector2(-1200 + 180 * i, i % 2 == 0 ? 120 : -120));
-            var extra = Obj("ExtraLevels", move.transform, true);
-            foreach (int i in ExtraMapLevels) MapLevelButton(mapScene, extra.transform, i, new Vector2(-1200 + 300 * (i - 100), 320));
+            Obj("ExtraLevels", move.transform, true);   // empty, but CMapScene.Start looks the section up
             // The cartoons: their section is opened by a button; each sets the scene after it and is
             // loaded as "Cartoon_N" by moveToGame.
             var cartoons = Obj("ColectionsLevels", move.transform, true);
@@ -201,7 +200,11 @@ namespace Host
             foreach (string key in MapAwardKeys) {
                 var award = Obj(key, control.transform, true);
                 Add<Image>(award, i => i.sprite = Blank("award_frame"));
-                Add<Award>(award, a => a.Sprites = new List<Sprite> { Blank(key + "_b"), Blank(key + "_s"), Blank(key + "_g") });
+                var a = Add<Award>(award, x => x.Sprites = new List<Sprite> { Blank(key + "_b"), Blank(key + "_s"), Blank(key + "_g") });
+                Add<EventTrigger>(award, t => {
+                    t.triggers.Add(MapTrigger(EventTriggerType.PointerEnter, a, "MouseOver"));
+                    t.triggers.Add(MapTrigger(EventTriggerType.PointerExit, a, "MouseExit"));
+                });
                 Picture("icon", award.transform, key);
                 Label("name", award.transform);
                 Label("text", award.transform);

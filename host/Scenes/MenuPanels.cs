@@ -59,6 +59,7 @@ namespace Host
                 save.onClick.AddPersistentListener(music, "copyFile", save);
             }
             music.SaveText = Label("SaveText", go.transform).gameObject;
+            Button("Folder", go.transform, music, "goToFolder");
             Button("Close", go.transform, self, "Close");
             go.SetActive(false);
         }
@@ -88,6 +89,7 @@ namespace Host
             wall.setWallPapersButton = Button("SetWallpaper", big.transform, wall, "SetWallpaper");
             big.SetActive(false);
             wall.text = Label("SaveText", go.transform);
+            Button("Folder", go.transform, wall, "goToFolder");
             Button("Close", go.transform, self, "Close");
             go.SetActive(false);
         }

@@ -83,7 +83,7 @@ namespace game
         {
             // The notice panel is looked up again after each load because the old reference
             // belongs to the unloaded scene; without a panel no achievement is checked.
-            if (scene.name.Contains("Level"))
+            if (scene.name.Contains("level"))
             {
                 var achievmentPanelObject = GameObject.Find("AchievmentPanel");
                 if (!achievmentPanelObject)

@@ -67,6 +67,7 @@ namespace game
 
 		public void moveToAllCartoonScene()       // нажатие на кнопку  RIAD THE DIARY переход на сцену с комиксом
 		{
+			CProfileManager.SetString("AfterCartooneScene", "MainMenuScene");
 			CSceneManager.Instance.moveToScene("AllCartoon", false);
 		}
 	}

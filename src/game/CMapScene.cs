@@ -101,13 +101,13 @@ namespace game
             // award check below.
             int done_all_levels_count = instantiateButtons(standartLevelsHolder, debug_levels_count, 0, isCheats, isCollection, starSprites);
 
-            // Only the gain over the stored total is reported, so awards are not counted twice on
-            // later visits.
+            // Only a gain over the stored total is saved, and the award check queues none, so stars
+            // are not counted twice on later visits nor at the next level end.
             int added_gold_stars = gold_star_count - CProfileManager.getProperty("ach_stars");
             if(added_gold_stars > 0)
             {
-                CInGameAwards.Instance.addProgress("ach_stars", added_gold_stars);
                 CProfileManager.setProperty("ach_stars", gold_star_count);
+                CInGameAwards.Instance.addProgress("ach_stars", 0);
             }
             int done_colections_levels_count = instantiateButtons(extraLevelsHolder, extra_levels_count, 100, isCheats, isCollection, extraSprites);
 
@@ -138,8 +138,8 @@ namespace game
             int added_beer = sum_colection_medals - CProfileManager.getProperty("ach_beer");
             if(added_beer > 0)
             {
-                CInGameAwards.Instance.addProgress("ach_beer", added_beer);
                 CProfileManager.setProperty("ach_beer", sum_colection_medals);
+                CInGameAwards.Instance.addProgress("ach_beer", 0);
             }
 
             int[] doors_lvl = { 17, 46};
