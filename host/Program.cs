@@ -39,7 +39,7 @@ namespace Host
             for (int i = 0, n = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime)); i < n && !Engine.QuitRequested; i++) Engine.Frame(FrameTime);
         }
 
-        /// <summary>Runs one command line: wait, click, key, type, show, inspect, quit.</summary>
+        /// <summary>Runs one command line: wait, click, key, type, show, inspect, focus, quit.</summary>
         public static void Run(string line) {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) return;
@@ -59,6 +59,7 @@ namespace Host
                     break;
                 case "show": Console.Write(Show(arg)); break;
                 case "inspect": Console.Write(Show(arg, true)); break;
+                case "focus": Engine.Broadcast("OnApplicationFocus", true); Engine.Frame(FrameTime); break;
                 case "quit": Application.Quit(); break;
                 default: Console.WriteLine("! unknown command " + parts[0]); break;
             }

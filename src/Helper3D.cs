@@ -40,7 +40,7 @@ public class Helper3D : MonoBehaviour
 
 			models.Add(modelsParent.GetChild(i));
 			modelsNames.Add(models[i].name);
-			foreach (Renderer r in models[i].GetComponentsInChildren<Renderer>())
+			foreach (Renderer r in models[i].GetComponentsInChildren<Renderer>(true))
 			{
 				// Materials are shared by name across all models, so reloading a texture updates
 				// every renderer that uses that material name. Each model lists only the materials

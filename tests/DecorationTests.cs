@@ -1,5 +1,5 @@
-// The model viewer through the host; and the rules decorations rest on: Interpolation's path through its
-// points, Darknes' triangulation of its collider's outline, AutoSortedList's order.
+// The model viewer and a worker's animation events through the host; and the rules decorations rest on:
+// Interpolation's path through its points, Darknes' triangulation of its collider's outline, AutoSortedList's order.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,9 +25,28 @@ inspect 3D", "Helper3D");
             Assert.Contains("Label text=\"tower\"\n  UsingTextures\n    Text text=\"stone\n\"", output);
             string models = output.Substring(output.IndexOf("> inspect 3D"));
             Assert.DoesNotContain("house pos", models);                                          // the previous model is hidden
+            Assert.DoesNotContain("boat pos", models);                                           // the others start hidden
             Assert.Contains("tower pos=(0, 0, 0) rot=(0, 2.667, 0)", models);                   // 3 left, 1 right, 40°/s at 1/30 s
             Assert.Contains("part1 pos=(0, 0, 0) mat=house (Instance) {_MainTex=house(16x16)}", models);   // assets/textures/house.png
             Assert.Contains("mat=stone (Instance) {_MainTex=stone(4x4)}", models);              // no file: kept
+        }
+
+        [Fact]
+        public void Worker_BackHome_ItsWorkAnimationEndsThroughAnimationEnd_AndItsToolIsPutAway() {
+            string[] shows = Play.Shows(Play.Run(@"
+wait 0.1
+click LevelController/start_panel/Play
+click LevelController/dialog_panel/next
+click LevelController/dialog_panel/next
+click World/Bush
+wait 3
+inspect Worker(Clone)/image
+wait 4
+inspect Worker(Clone)/image", "level_1"));
+            Assert.Contains(",Gather@", shows[1]);
+            Assert.Contains("tool_gather", shows[1]);
+            Assert.Matches(@",InHome@[\d.]+,None@.*FinishAnimation=0", shows[2]);
+            Assert.DoesNotContain("tool_gather", shows[2]);
         }
 
         [Fact]

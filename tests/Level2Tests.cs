@@ -69,10 +69,10 @@ wait 1
 show World/Farm/Harvest/Canvas/count
 click {Skill}MORE_RES
 click World/Bush
-wait 2.6
+wait 3
 show LevelController/skills
 show LevelController/resources
-wait 1
+wait 0.6
 click {Skill}PLUS_RES
 show LevelController/resources", "level_2");
             string[] shows = Play.Shows(output);
@@ -86,24 +86,27 @@ show LevelController/resources", "level_2");
         }
 
         [Fact]
-        public void HeroSkills_ProfilePercents_RaiseFoodIncomeAndLengthenSkills() {
-            var skills = new Dictionary<string, int> { ["skill3_percentHARD"] = 50, ["skill4_percentHARD"] = 100 };
+        public void HeroSkills_ProfilePercents_SpeedUpWorkers_RaiseFoodIncomeAndLengthenSkills() {
+            var skills = new Dictionary<string, int> { ["skill2_percentHARD"] = 100, ["skill3_percentHARD"] = 50, ["skill4_percentHARD"] = 100 };
             string output = Play.Run(Begin + $@"
 click World/Bush
-wait 1.05
+wait 0.55
+show World/Bush
+wait 0.5
 click {Skill}SPEED_UP
-wait 2
+wait 1.5
 show LevelController/incomes
 show LevelController/resources
-wait 3
+wait 3.5
 show Worker(Clone)
 wait 1.3
 show Worker(Clone)", "level_2", Play.Home(DIFFICULTY_NAMES.HARD, skills));
             string[] shows = Play.Shows(output);
-            Assert.Contains("income_text(Clone) text=\"+15\"", shows[1]);
-            Assert.Contains("food text=\"35\"", shows[2]);
-            Assert.Contains("fast_particle", shows[3]);                                        // 3 s doubled
-            Assert.DoesNotContain("fast_particle", shows[4]);
+            Assert.Contains("time_bar", shows[1]);                                             // there in 0.5 s, not 1
+            Assert.Contains("income_text(Clone) text=\"+15\"", shows[2]);
+            Assert.Contains("food text=\"35\"", shows[3]);
+            Assert.Contains("fast_particle", shows[4]);                                        // 3 s doubled
+            Assert.DoesNotContain("fast_particle", shows[5]);
         }
 
         [Fact]
@@ -129,10 +132,10 @@ show LevelController/resources", "level_2");
             Assert.Contains("WarriorAltar \n", refused);                                        // a king is needed: the altar flashes
             Assert.DoesNotContain("addWorkerTarget", refused);
             Assert.Contains("crown_king sprite=button (button)\n      icon sprite=crown_king\n        ready sprite=ready_glow", shows[1]);
-            Assert.Contains("Worker road: 0; 5; 6; \nstartMoving Warrior", output);
+            Assert.Contains("Worker road: 0; 5; 38; \nstartMoving Warrior", output);
             Assert.Contains("Object \"WarriorAltar\" has fineshed stage \"crown_king\" №1", output);
             Assert.Contains("shine", shows[2]);
-            Assert.Contains("Worker road: 0; 17; 18; 19; \nstartMoving Warrior", output);      // the king goes to the camp
+            Assert.Contains("Worker road: 0; 17; 18; 41; \nstartMoving Warrior", output);      // the king goes to the camp
             Assert.Contains("tool_workpow", shows[3]);
             Assert.Contains("startMoving Druid", output);
             Assert.Contains("shine", shows[4]);
@@ -182,7 +185,7 @@ wait 6
 show LevelController/resources", "level_2");
             string[] shows = Play.Shows(output);
             string first = output.Substring(0, output.IndexOf("> click World/Amulet"));
-            Assert.Contains("Worker road: 32; 28; 26; 22; 3; 1; 0; \nstartMoving Worker(Clone) \nWorker go home", output);
+            Assert.Contains("Worker road: 43; 32; 28; 26; 22; 3; 1; 0; \nstartMoving Worker(Clone) \nWorker go home", output);
             Assert.DoesNotContain("\"chop\"", first);
             Assert.Contains("Skeleton(Clone)\n  image\n", shows[1]);
             Assert.Contains("Skeleton(Clone)\n  radar_zone\n  image_death\n    body", shows[2]);  // two hits of the tower
@@ -194,12 +197,12 @@ show LevelController/resources", "level_2");
         public void Gangsters_TheBanditIsPushedBackAndReturns_TheDoubleOneSwitchesPosts_TheSodaOneSpoilsTheOrchard() {
             string output = Play.Run(Begin + @"
 click World/Bandit
-wait 2.5
+wait 3
 click World/Gangsters/gangsterFirst
 click World/Gangsters/gangsterSecond
-wait 1.5
+wait 1
 show World/Bandit
-wait 4
+wait 5.5
 click World/Bandit
 wait 3", "level_2");
             string[] shows = Play.Shows(output);
@@ -266,10 +269,10 @@ show LevelController/resources", "level_2");
                 Play.Commands("click World/Bush");
                 Play.Commands("wait 1");
                 Assert.False(worker.isDefenseless());                          // working
-                Play.Commands("wait 0.7");
+                Play.Commands("wait 1.2");
                 Assert.True(worker.isDefenseless());                           // carrying the berries home
 
-                Play.Commands("wait 1.5");
+                Play.Commands("wait 1");
                 var skeleton = GameObject.Find("Skeleton(Clone)").GetComponent<EnemySkeleton>();
                 skeleton.HitEnemy(1);
                 Assert.True(skeleton.isAlive());

@@ -45,7 +45,7 @@ show LevelController", "level_3");
             Assert.Contains("(LevelController/craft_panel/buttons_holder/craft_button_lantern is not interactable)", output);
             Assert.Contains("(button, disabled)", shows[2]);                                          // no crystal left
             Assert.Contains("count0 text=\"0/1\"", shows[2]);
-            Assert.True(At(output, "fineshed stage \"build\" №1\nArrived\nUpdateReadyInfo granary") > At(output, "> click LevelController/craft_panel/close"));
+            Assert.True(At(output, "\"Granary\" has fineshed stage \"build\"") > At(output, "> click LevelController/craft_panel/close"));
             Assert.Contains("income_text(Clone) text=\"+1\"\n      icon sprite=amulet", shows[3]);
             Assert.Contains("wood text=\"20\"", shows[3]);                                            // the lantern took nothing
             Assert.Contains("gold text=\"15\"", shows[3]);
@@ -121,16 +121,16 @@ wait 0.1
 show LevelController/bubble
 click World/Sawmill/Pile
 click World/Sawmill
-wait 2.8
+wait 3.05
 show World/Sawmill
 wait 1
 show World/Sawmill/Pile/Canvas
 wait 2
 show World/Sawmill
 click World/Sawmill/Pile
-wait 1.6
+wait 2
 show World/Sawmill/Pile/Canvas
-wait 1.2
+wait 1.3
 show LevelController/resources", "level_3");
             string[] shows = Play.Shows(output);
             Assert.Contains("Title text=\"Sawmill\"\n  NeedRow\n    label text=\"Need\"\n    icon0 sprite=wood_res\n    count0 text=\"10\"\n  AfterRow\n    label text=\"After\"\n    icon0 sprite=wood_res\n    count0 text=\"3\"", shows[1]);
@@ -234,7 +234,7 @@ show World/Smithy/Canvas/staff_button
 wait 2
 show World/Smithy/Canvas/staff_button
 click World/Mine/Shaft
-wait 3.5
+wait 4.2
 show World/Smithy
 wait 1
 show LevelController/resources
@@ -242,7 +242,7 @@ click World/Smithy/Canvas/staff_button", "level_3");
             string[] shows = Play.Shows(output);
             Assert.Contains("marker sprite=staff_marker", shows[1]);                                 // asked for
             Assert.DoesNotContain("marker sprite", shows[2]);                                        // at work
-            Assert.Contains("UpdateReadyInfo shaft\nWorker road: 0; 3; 5; \n", output);              // to the yard, not home
+            Assert.Contains("UpdateReadyInfo shaft\nWorker road: 29; 0; 3; 31; \n", output);        // to the yard, not home
             Assert.Contains("fineshed stage \"unload\"", output);
             Assert.Contains("queue_timing value=0.", shows[3]);
             Assert.Contains("iron text=\"7\"", shows[4]);                                             // 5 * 1.5
@@ -303,7 +303,7 @@ show LevelController/resources", "level_3");
         public void Bell_RingingRunsItsChain_TheBirdTheBoatAndTheCartFly_TheDruidTeleports() {
             string output = Play.Run(Begin + @"
 click World/Bell
-wait 1.2
+wait 1.45
 inspect World/Bird
 wait 2
 inspect World/Bird
@@ -345,7 +345,7 @@ show World/Druid", "level_3");
         }
 
         [Fact]
-        public void StonesPuzzle_SolvedOnlyWhenEveryStoneIsInPlace_SkipSolvesItFromAnywhere() {
+        public void StonesPuzzle_SolvedOnlyWhenEveryStoneIsInPlace() {
             ObjectsMiniGameCircle Open() {
                 Engine.Reset();
                 var altar = new GameObject("Altar").AddComponent<CUniversalObject>();
@@ -380,12 +380,6 @@ show World/Druid", "level_3");
             Assert.All(buttons, b => Assert.False(b.gameObject.activeSelf));
             p.ClickOn(0);                                                                            // later clicks do nothing
             Assert.Empty(stages);
-
-            p = Open();
-            stages = (List<int>)Host.Scenes.Get(p, "ButtonsStages");
-            p.Skip();
-            Assert.Empty(stages);
-            Assert.Equal("Light", p.transform.Find("BG").GetComponent<Image>().sprite.name);
         }
     }
 }

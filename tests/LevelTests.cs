@@ -58,7 +58,7 @@ show LevelController/new_puzzle_panel", "level_1");
 show LevelController/resources
 wait 2
 click World/Bush
-wait 3.4
+wait 5
 show LevelController/incomes
 show LevelController/resources", "level_1");
             string[] shows = Play.Shows(output);
@@ -83,7 +83,7 @@ hover World/Tavern
 show LevelController/resources
 wait 1
 click World/Tree
-wait 8
+wait 10
 show LevelController/resources", "level_1");
             string[] shows = Play.Shows(output);
             Assert.Contains("Title text=\"House\"\n  NeedRow\n    label text=\"Need\"\n    icon0 sprite=wood_res\n    count0 text=\"20\"\n    icon1 sprite=food_res\n    count1 text=\"10\"", shows[1]);
@@ -92,7 +92,7 @@ show LevelController/resources", "level_1");
             Assert.Contains("\nTree \n", output);                                                      // alarm where wood comes from
             Assert.Contains("not_enough", shows[3]);
             Assert.Contains("wood text=\"20\"", shows[4]);                                             // the waiting tavern's price back
-            Assert.Contains("1; 5; 4; \n", output);                                                   // not through the house (3)
+            Assert.Contains("1; 5; 8; \n", output);                                                   // not through the house (3)
             Assert.DoesNotContain("3; 4; ", output);
             Assert.Contains("fineshed stage \"chop\" №2", output);                                     // stage 1 "grow" went by itself
             Assert.Contains("wood text=\"30\"", shows[5]);
@@ -112,6 +112,8 @@ key Alpha2
 wait 0.1
 click World/Tavern
 wait 4
+click World/Tavern
+show World/Castle/workers
 click World/Tavern/Canvas/upgrade_button
 show World/Castle/workers
 click World/Bush
@@ -126,13 +128,14 @@ show World/House", "level_1", buildType: "CHEATS");
             Assert.DoesNotContain("upgrade_button", shows[1]);
             Assert.Contains("upgrade_button sprite=button (button, disabled)", shows[2]);
             Assert.Contains("(World/House/Canvas/upgrade_button is not interactable)", output);
-            Assert.Contains("1 sprite=worker_home\n  2 sprite=", shows[3]);
+            Assert.DoesNotContain("2 sprite=", shows[3]);                                            // a plain click hires no one
+            Assert.Contains("1 sprite=worker_home\n  2 sprite=", shows[4]);
             string both = output.Substring(output.IndexOf("> click World/Bush"));
             both = both.Substring(0, both.IndexOf("> click World/House"));                           // both set off at once
-            Assert.Contains("1; 2; \n", both);
-            Assert.Contains("1; 5; 4; \n", both);
-            Assert.Contains("wood text=\"20\"\n    icon sprite=wood_res\n  iron text=\"0\"\n    icon sprite=iron_res\n  gold text=\"10\"", shows[4]);
-            Assert.DoesNotContain("upgrade_button", shows[5]);                                        // two upgrades, then none
+            Assert.Contains("1; 7; \n", both);                                                        // to the stand beside each
+            Assert.Contains("1; 5; 8; \n", both);
+            Assert.Contains("wood text=\"20\"\n    icon sprite=wood_res\n  iron text=\"0\"\n    icon sprite=iron_res\n  gold text=\"10\"", shows[5]);
+            Assert.DoesNotContain("upgrade_button", shows[6]);                                        // two upgrades, then none
         }
 
         [Fact]
@@ -141,17 +144,17 @@ show World/House", "level_1", buildType: "CHEATS");
             string output = Play.Run(Begin + @"
 click World/House
 click World/Bush
-wait 7
+wait 9
 click World/Tree
 click World/Bush
-wait 11
+wait 14
 click World/Tree
 click World/Bush
-wait 11
+wait 14
 show LevelController/objectives
 click World/House/Canvas/upgrade_button
 click World/Tree
-wait 8
+wait 10
 click World/House/Canvas/upgrade_button
 click World/Tavern
 wait 4
@@ -171,7 +174,7 @@ show Canvas/Map/Viewport/Move/StandartLevels", "level_1", home);
             Assert.Equal(3, shows[2].Split(new[] { "check sprite=check" }, StringSplitOptions.None).Length - 1);
             Assert.Contains("setLevelComplete\ndance", output);
             Assert.Contains("Text text=\"Well done! The village can grow now.\"", shows[3]);
-            Assert.Contains("title text=\"A New Home\"\n  time text=\"Time: 0:4", shows[4]);
+            Assert.Contains("title text=\"A New Home\"\n  time text=\"Time: 0:5", shows[4]);
             Assert.Contains("<item key=\"level1_medalEASY\" value=\"3\" />", output);
             Assert.Contains("<item key=\"ach_nonMagicHeatEASY\" value=\"1\" />", output);
             Assert.Contains("level (1) sprite=map_medal3", shows[5]);
@@ -179,9 +182,9 @@ show Canvas/Map/Viewport/Move/StandartLevels", "level_1", home);
         }
 
         [Fact]
-        public void Menu_OpensFromItsButton_AsksBeforeRestartAndExit() {
+        public void Menu_OpensWithEscape_AsksBeforeRestartAndExit_TimeRunsAfterExit() {
             string output = Play.Run(Begin + @"
-click LevelController/menu_button
+key Escape
 show LevelController/in_game_menu
 click LevelController/in_game_menu/buttons/restart
 show LevelController/simple_panel
@@ -200,7 +203,7 @@ click LevelController/menu_button
 click LevelController/in_game_menu/buttons/exit
 click LevelController/simple_panel/yes_button
 wait 1
-show", "level_1");
+inspect MapWorld/Mill/blades", "level_1");
             string[] shows = Play.Shows(output);
             Assert.Contains("resume sprite=button (button)\n", shows[1]);
             Assert.Contains("title text=\"Start the level again?\"", shows[2]);
@@ -208,6 +211,7 @@ show", "level_1");
             Assert.StartsWith("level_1", shows[4]);
             Assert.Contains("Episode text=\"Episode 1\"", shows[4]);
             Assert.StartsWith("MapScene", shows[5]);
+            Assert.Contains("blades pos=(0, 0.5, 0) rot=", shows[5]);                                 // the mill turns
         }
 
         [Fact]

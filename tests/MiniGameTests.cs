@@ -117,7 +117,7 @@ show Shard", "level_5", NormalHome());
 
         [Fact]
         public void Bang_HitsAddWrongOnesSubtract_TargetsOnlyAtFreePlaces_TimerEndShowsStarsAndKeepsTheBetter() {
-            // Pattern 1, 3, 21, 1111 (apple, bomb, pear) at 3 places every 2 s; gold at 12, silver at 2; 10 s.
+            // Pattern 1, 3, 21, 1111, 21 (apple, bomb, pear) at 3 places every 2 s; gold at 12, silver at 2; 20 s.
             string home = NormalHome();
             string output = Play.Run(@"
 wait 1.5
@@ -131,7 +131,7 @@ click Bang/Targets/apple(Clone)
 click Bang/Targets/pear(Clone)
 wait 2
 show Bang/Targets
-wait 3
+wait 13
 show Bang/Minigame_Interface", "level_6", home);
             string[] shows = Play.Shows(output);
             Assert.Contains("silver sprite=star fill=0.50\n  gold sprite=star fill=0.00\n  Count text=\"1\"", shows[1]);
@@ -140,7 +140,7 @@ show Bang/Minigame_Interface", "level_6", home);
             Assert.Contains("level_result_panel\n    title text=\"River Town\"", shows[4]);
             Assert.Contains("<item key=\"level6_medalNORMAL\" value=\"2\" />", output);        // silver
 
-            string worse = Play.Run("wait 11\nshow Bang/Minigame_Interface/Score", "level_6", home);
+            string worse = Play.Run("wait 21\nshow Bang/Minigame_Interface/Score", "level_6", home);
             Assert.Contains("Count text=\"0\"", worse);
             Assert.DoesNotContain("level6_medalNORMAL\" value=\"1\"", worse);
         }
@@ -190,8 +190,8 @@ click Bang/Minigame_Interface/in_game_menu/simple_panel/yes_button
 wait 0.5
 show Canvas_UI/Menu/Back", "level_6");
             shows = Play.Shows(bang);
-            Assert.Contains("fill sprite=clock_fill fill=0.10", shows[1]);
-            Assert.Contains("fill sprite=clock_fill fill=0.10", shows[2]);     // the clock stands while paused
+            Assert.Contains("fill sprite=clock_fill fill=0.05", shows[1]);
+            Assert.Contains("fill sprite=clock_fill fill=0.05", shows[2]);     // the clock stands while paused
             Assert.StartsWith("MapScene", shows[3]);
         }
 

@@ -132,7 +132,7 @@ namespace Host
                     t.triggers.Add(MapTrigger(EventTriggerType.PointerExit, move, "StopMove"));
                 });
             }
-            // A mark unseen until CDisappear.Show puts it somewhere (nothing in the game's code calls Show).
+            // A mark unseen until a click shows it there (CDisappear.Show).
             var mark = Picture("ClickMark", canvas, "map_click_mark");
             mark.color = new Color(1, 1, 1, 0);
             Add<CDisappear>(mark.gameObject, d => d.image = mark);
@@ -208,16 +208,16 @@ namespace Host
         }
 
         // ------------------------------------------------------------------ Helper3D
-        /// <summary>The model viewer: "3D" holds the models (all shown at load, as Helper3D collects the materials of
-        /// active renderers), the Dropdown picks one, the arrow keys turn it, "UsingTextures" lists its textures,
+        /// <summary>The model viewer: "3D" holds the models (the first shown, the others inactive: showModel
+        /// hides only the current one), the Dropdown picks one, the arrow keys turn it, "UsingTextures" lists its textures,
         /// which reload from assets/textures/ when their files change (house.png ships; the others keep theirs).</summary>
         [Scene("Helper3D")]
         static void Helper3DScene() {
             Camera();
             var models = Obj("3D").transform;
             DecoModel(models, "house", "house");
-            DecoModel(models, "tower", "stone", "house");   // its roof uses the house's material
-            DecoModel(models, "boat", "boat");
+            DecoModel(models, "tower", "stone", "house").SetActive(false);   // its roof uses the house's material
+            DecoModel(models, "boat", "boat").SetActive(false);
             Transform canvas = Canvas();
             Add<Helper3D>(canvas.gameObject);
             var dropdown = Add<Dropdown>(Obj("Dropdown", canvas, true));
@@ -225,12 +225,13 @@ namespace Host
             Label("Text", Obj("UsingTextures", canvas, true).transform);
         }
 
-        static void DecoModel(Transform parent, string name, params string[] materials) {
+        static GameObject DecoModel(Transform parent, string name, params string[] materials) {
             var go = Obj(name, parent);
             for (int i = 0; i < materials.Length; i++) {
                 var m = new Material(Shader.Find("Standard")) { name = materials[i], mainTexture = new Texture2D(4, 4) { name = materials[i] } };
                 Add<SkinnedMeshRenderer>(Obj(i == 0 ? "body" : "part" + i, go.transform), r => r.sharedMaterial = m);
             }
+            return go;
         }
 
         // ------------------------------------------------------------------ inspect

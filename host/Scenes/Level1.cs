@@ -36,8 +36,13 @@ namespace Host
             var tavern = UniversalObject(p, "Tavern", "obj_tavern", new Vector3(-0.3f, 1.2f),
                 ObjectStage("build", Res(p.Wood, 10), null, 1, Needs("Build")),
                 ObjectStage("hire", Res(p.Food, 20), null, 0));
-            Upgrade(tavern, E_UPGRADE_TYPE.E_WORKER_UPGRADE);
-            tavern.config.arr_stage[1].interaction.EndInteraction.AddPersistentListener(castle, "AddArtefactWorker");
+            // Each object's "offset": where a worker stands beside it, nearest a waypoint the object does not block.
+            Obj("offset", bush.transform).transform.position = new Vector3(0.8f, 0.4f);
+            Obj("offset", tree.transform).transform.position = new Vector3(2.6f, -0.7f);
+            Obj("offset", house.transform).transform.position = new Vector3(1.4f, 0.2f);
+            Obj("offset", tavern.transform).transform.position = new Vector3(-0.3f, 0.4f);
+            // A worker is hired only by the paid upgrade: a plain click also ends this worker-less stage.
+            Upgrade(tavern, E_UPGRADE_TYPE.E_WORKER_UPGRADE).UpgradeButton.onClick.AddPersistentListener(castle, "AddArtefactWorker");
 
             var puzzle = Obj("PuzzlePart", p.World);
             puzzle.transform.position = new Vector3(-1, -0.5f);

@@ -115,6 +115,10 @@ namespace Host
                 post.transform.SetParent(gangsters.transform, true);
                 Obj("main_image", post.transform);
             }
+            // The second post starts off, as DoubleGangster's setObjActiv(..., false) leaves it: its Start switches on only the first.
+            var second = gangsters.transform.Find("gangsterSecond");
+            second.GetComponent<Collider2D>().enabled = false;
+            foreach (var mark in second.Find("reachable_mark").GetComponentsInChildren<SpriteRenderer>()) mark.enabled = false;
             Add<SpriteRenderer>(Obj("main_image", gangsters.transform), r => r.sprite = Blank("gangster")).transform.position = V(4, -1.3f);
 
             var orchard = UniversalObject(p, "Orchard", "obj_orchard", V(5.3f, 1),
@@ -144,11 +148,29 @@ namespace Host
             Add<SpriteRenderer>(Obj("image", citizen.transform), r => r.sprite = Blank("citizen"));
             var bell = UniversalObject(p, "Bell", "obj_bell", V(-1, 1.3f), ObjectStage("ring", null, null, 0));
             bell.config.arr_stage[0].interaction.EndInteraction.AddPersistentListener(citizen, "HideInCastle");
+            // Each object's "offset": where a worker stands beside it, nearest a waypoint the object does not block.
+            Obj("offset", bush.transform).transform.position = V(0.8f, -0.4f);
+            Obj("offset", farm.transform).transform.position = V(1.7f, -0.4f);
+            Obj("offset", harvest.transform).transform.position = V(2.3f, -0.4f);
+            Obj("offset", altar.transform).transform.position = V(-0.8f, -0.4f);
+            Obj("offset", p.World.Find("GhostCamp")).transform.position = V(-0.4f, 1.8f);
+            Obj("offset", p.World.Find("Mine")).transform.position = V(0.2f, 2.4f);
+            Obj("offset", p.World.Find("SkeletonCamp")).transform.position = V(-0.4f, -1.8f);
+            Obj("offset", p.World.Find("Quarry")).transform.position = V(0.2f, -2.4f);
+            Obj("offset", p.World.Find("Lumber")).transform.position = V(6.4f, -0.2f);
+            Obj("offset", amulet.transform).transform.position = V(0.8f, 0.4f);
+            Obj("offset", gangsters.transform.Find("gangsterFirst")).transform.position = V(3.8f, -0.4f);
+            Obj("offset", second).transform.position = V(4.8f, -0.4f);
+            Obj("offset", soda.transform).transform.position = V(4.2f, 0.4f);
+            Obj("offset", orchard.transform).transform.position = V(5.2f, 0.4f);
+            Obj("offset", p.World.Find("Well")).transform.position = V(-1.8f, -0.4f);
+            Obj("offset", witch.transform).transform.position = V(-1.8f, 0.4f);
 
             // ---------------------------------------------------------------- the config: skills and goals
             var c = p.Config;
             c.start_resorce = Res(p.Food, 20, p.Wood, 20, p.Gold, 30, gem, 0);
             c.max_worker_count = 3;
+            c.next_cartoon = "Cartoon_2";   // the cartoon this level opens on the map (CMapScene.SetCartoons)
             c.objectives.Add(Goal("level2_goal_bandit", "bandit", -1, 1));
             c.objectives.Add(Goal("level2_goal_food", p.Food, 60));
             Skills(p, E_SKILL_TYPE.E_SKILL_FAST_SPEED, E_SKILL_TYPE.E_SKILL_FREEZE, E_SKILL_TYPE.E_SKILL_FAST_RES_GENERATE,

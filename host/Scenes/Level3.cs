@@ -78,11 +78,15 @@ namespace Host
             ResImages(farm.transform, 2);
             var choice = Obj("farm_choice", p.Hud, true).transform;
             foreach (var n in new[] { "food", "gold" }) Picture("icon", Button(n, choice, null, null).transform);
-            Add<ButtonInteraction>(farm.gameObject, b => {
+            var farmChoice = Add<ButtonInteraction>(farm.gameObject, b => {
                 Set(b, "Resourses", Res(p.Food, 10, p.Gold, 3));
                 Set(b, "ButtonsParent", choice);
                 Set(b, "WorkersTypes", new List<E_PEOPLE_TYPE> { E_PEOPLE_TYPE.E_WORKER, E_PEOPLE_TYPE.E_HERO_DRUID });
             });
+            // Cancel: a clickable picture, not a Button (every Button in the panel is a choice of a resource).
+            var cancel = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+            cancel.callback.AddPersistentListener(farmChoice, "Cancel");
+            Add<EventTrigger>(Picture("cancel", choice, "cancel").gameObject).triggers.Add(cancel);
 
             // The granary, once built, adds half and then 2 to every food gain.
             var granary = UniversalObject(p, "Granary", "obj_granary", Down(0), ObjectStage("build", Res(p.Wood, 10), null, 0.5f, Needs("Build")));
@@ -106,6 +110,20 @@ namespace Host
             Altar(p, Up(-1));
             Weather(p, Down(3));
             Bell(p, Down(-1));
+            // Each object's "offset": where a worker stands beside it, nearest a waypoint the object does not block.
+            Obj("offset", workshop.transform).transform.position = new Vector3(-0.2f, 0.4f);
+            Obj("offset", quarry.transform).transform.position = new Vector3(0.8f, 0.4f);
+            Obj("offset", sawmill.transform).transform.position = new Vector3(1.8f, 0.4f);
+            Obj("offset", pile.transform).transform.position = new Vector3(1.8f, -0.4f);
+            Obj("offset", farm.transform).transform.position = new Vector3(0.8f, -0.4f);
+            Obj("offset", granary.transform).transform.position = new Vector3(-0.2f, -0.4f);
+            Obj("offset", p.World.Find("Shrine")).transform.position = new Vector3(2.8f, 0.4f);
+            Obj("offset", mine.transform).transform.position = new Vector3(-2.8f, 0.4f);
+            Obj("offset", shaft.transform).transform.position = new Vector3(-2.8f, -0.4f);
+            Obj("offset", p.World.Find("Smithy")).transform.position = new Vector3(-1.8f, 0.4f);
+            Obj("offset", p.World.Find("Yard")).transform.position = new Vector3(-1.8f, -0.4f);
+            Obj("offset", p.World.Find("Tree")).transform.position = new Vector3(2.8f, -0.4f);
+            Obj("offset", p.World.Find("Bell")).transform.position = new Vector3(-1.2f, -0.4f);
 
             var c = p.Config;
             c.start_resorce = Res(p.Food, 30, p.Wood, 40, p.Gold, 20);
@@ -221,7 +239,8 @@ namespace Host
             var shrine = UniversalObject(p, "Shrine", "obj_shrine", at,
                 ObjectStage("magic_bonus", Res(p.Gold, 5), null, 0.5f, Needs("Pray")),
                 ObjectStage("magic_speed", Res(p.Food, 10), null, 0.5f, Needs("Pray")),
-                ObjectStage("magic_wood", Res(p.Food, 5), Res(p.Wood, 10), 0.5f, Needs("Pray")));
+                ObjectStage("magic_wood", Res(p.Food, 5), Res(p.Wood, 10), 0.5f, Needs("Pray")),
+                ObjectStage("magic_done", null, null, 0));     // a blessing ends in the next stage: the third chosen first must not end the shrine
             ResImages(shrine.transform, 3);
             var ring = Obj("shrine_ring", p.Hud, true).transform;
             var res = Obj("res", ring, true).transform;
@@ -284,6 +303,7 @@ namespace Host
             var altar = UniversalObject(p, "Altar", "obj_altar", at,
                 ObjectStage("wake", null, null, -3, Needs(null, E_PEOPLE_TYPE.E_CLICK), Needs("Pray")));
             altar.config.arr_stage[0].isPapallelWorks = false;
+            altar.GetComponent<Collider2D>().enabled = false;      // the Clicker drives it: the altar itself takes no clicks
             // A stage of two workers reaches each at its own "offset" point, by worker index: leaves off the
             // road, since the altar itself blocks its spur.
             Obj("offset", altar.transform).transform.position = at + new Vector3(-0.2f, -0.9f);

@@ -27,11 +27,12 @@ namespace Host
     public static partial class Scenes
     {
         // ------------------------------------------------------------------ level skeleton
-        /// <summary>Camera, the level controller (Canvas, CBubble, CDialog, InGameDialog, CLevelCheats) with
+        /// <summary>Cameras (main, "BG Camera"), the level controller (Canvas, CBubble, CDialog, InGameDialog, CLevelCheats) with
         /// its HUD and panels, CLevelConfig and CLevelTiming. The level adds the castle, graph and objects
         /// under parts.World, then fills parts.Config.</summary>
         public static LevelParts LevelBase(string dialogKey) {
             Camera();
+            Add<Camera>(Obj("BG Camera"));
             Add<EventSystem>(Obj("EventSystem"));
             var p = new LevelParts { Food = Blank("food_res"), Wood = Blank("wood_res"), Iron = Blank("iron_res"), Gold = Blank("gold_res") };
             Sprite[] baseRes = { p.Food, p.Wood, p.Iron, p.Gold };
@@ -275,7 +276,7 @@ namespace Host
                 Hidden(Add<SpriteRenderer>(Obj("tool_" + anim.ToLower(), image.transform), r => r.sprite = Blank("tool_" + anim.ToLower())).gameObject);
             Add<Animator>(image, a => a.runtimeAnimatorController = WorkerAnimator(workAnimations));
             Add<ToolsActivator>(image);
-            Add<AnimationHelper>(image, h => h.AudioClips = new AudioClip[0]);
+            Add<AnimationHelper>(image, h => h.AudioClips = System.Array.ConvertAll(workAnimations, a => Clip("work_" + a.ToLower())));
             var worker = Add<T>(go, w => { w.hero_type = type; Set(w, "walk_speed", 0.5f); });
             Engine.BuildingAsset = false;
             return worker;
@@ -283,7 +284,8 @@ namespace Host
 
         /// <summary>The worker's controller. Layer 1 holds the states CWorker and CUnitController read
         /// (InHome, RunTo, Work, GoBack, GoBackWithBag, IdleFree) and the triggers CWorker sets; layer 2 the
-        /// work animations SetWorkAnimation plays, each showing its tool (ToolsActivator.ActivateTools).</summary>
+        /// work animations SetWorkAnimation plays, each showing its tool (ToolsActivator.ActivateTools) and
+        /// sounding it (AnimationHelper.StartSound), until the worker is home again.</summary>
         public static AnimatorController WorkerAnimator(params string[] workAnimations) {
             var T = (System.Func<string, AnimatorCondition>)AnimatorCondition.Trigger;
             var c = new AnimatorController { name = "worker" };
@@ -293,7 +295,10 @@ namespace Host
             foreach (var t in new[] { "GoToWork", "ResetTask", "FinishWork", "Arived", "ArivedHome", "Win", "SadWin", "EnemyHit", "EnemyMagick", "Kill", "EnemyFree", "Fight", "FinishAnimation" })
                 c.AddParameter(t, AnimatorControllerParameterType.Trigger);
             c.AddState(0, "Idle", 1, true);
-            foreach (var s in new[] { "InHome", "RunTo", "Work", "GoBack", "GoBackWithBag", "Frozen", "Win", "SadWin" }) c.AddState(1, s, 0.5f, true);
+            // Back home, the end of InHome's clip tells the work layer to put the tool away.
+            c.AddState(1, "InHome", 0.5f, false).AddEvent(1, "InHome", 1, "ActivateTrigger", "PutAway");
+            foreach (var s in new[] { "RunTo", "Work", "GoBack", "GoBackWithBag", "Frozen", "SadWin" }) c.AddState(1, s, 0.5f, true);
+            c.AddState(1, "Win", 2, true).AddEvent(1, "Win", 0.25f, "RotationTo", 0f).AddEvent(1, "Win", 0.75f, "RotationTo", 180f);   // sways left and right
             c.AddState(1, "IdleFree", 0.3f, false);
             c.AddTransition(1, "InHome", "InHome", T("Arived"))          // the Arived of CWorker.Start
              .AddTransition(1, "InHome", "InHome", T("ArivedHome"))
@@ -308,13 +313,17 @@ namespace Host
              .AddExitTransition(1, "IdleFree", "GoBack", 1)
              .AddTransition(1, "GoBack", "InHome", T("ArivedHome"))
              .AddTransition(1, "GoBackWithBag", "InHome", T("ArivedHome"))
+             .AddTransition(1, "GoBackWithBag", "Work", T("Arived"))      // a carrier sent on with its bag (YankeeBuilding)
              .AddTransition(1, null, "Frozen", T("EnemyMagick"))
              .AddTransition(1, "Frozen", "GoBack", T("FinishWork"))
              .AddTransition(1, null, "Win", T("Win"))
              .AddTransition(1, null, "SadWin", T("SadWin"));
             c.AddState(2, "None", 1, true);
             for (int i = 0; i < workAnimations.Length; i++)
-                c.AddState(2, workAnimations[i], 1, true).AddEvent(2, workAnimations[i], 0, "ActivateTools", i + 1);
+                c.AddState(2, workAnimations[i], 1, true).AddEvent(2, workAnimations[i], 0, "ActivateTools", i + 1).AddEvent(2, workAnimations[i], 0.5f, "StartSound", i);
+            // The work animation's end: AnimationEnd (its goHome does nothing at home) readies the tools, which are put away, and finishes it.
+            c.AddState(2, "PutAway", 0.02f, false).AddEvent(2, "PutAway", 1, "AnimationEnd").AddEvent(2, "PutAway", 1, "ActivateTools", 0)
+             .AddTransition(2, null, "PutAway", T("PutAway")).AddTransition(2, "PutAway", "None", T("FinishAnimation"));
             return c;
         }
 
@@ -395,10 +404,14 @@ namespace Host
             return r;
         }
 
-        /// <summary>CObjectBuildLikeUpgrade with its "upgrade_button" on the object's Canvas.</summary>
+        /// <summary>CObjectBuildLikeUpgrade with its "upgrade_button" on the object's Canvas; hovering it shows the bubble.</summary>
         public static CObjectBuildLikeUpgrade Upgrade(CUniversalObject obj, E_UPGRADE_TYPE type) {
             var up = Add<CObjectBuildLikeUpgrade>(obj.gameObject, u => u.upgradeType = type);
             up.UpgradeButton = Button("upgrade_button", obj.transform.Find("Canvas"), up, "Uprgade");
+            Add<EventTrigger>(up.UpgradeButton.gameObject, t => {
+                t.triggers.Add(MapTrigger(EventTriggerType.PointerEnter, up, "mouseEnterUpgradeButton"));
+                t.triggers.Add(MapTrigger(EventTriggerType.PointerExit, up, "mouseExitButton"));
+            });
             return up;
         }
 

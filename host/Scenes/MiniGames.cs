@@ -119,7 +119,8 @@ namespace Host
             Engine.BuildingAsset = false;
 
             var bang = Obj("Bang");
-            var bg = Add<BangGameController>(bang, g => { g.Pattern = new List<int> { 1, 3, 21, 1111 }; g.TargetPrefab = prefabs; });
+            // An entry every 2 s (PatternTime) over the clock's 20 s: up to 16 good targets, so gold (12) can be earned, silver from 2.
+            var bg = Add<BangGameController>(bang, g => { g.Pattern = new List<int> { 1, 3, 21, 1111, 21 }; g.TargetPrefab = prefabs; });
             var positions = Obj("Positions", bang.transform).transform;
             for (int i = 0; i < 3; i++) {
                 var p = Obj("p" + i, positions);
@@ -138,7 +139,7 @@ namespace Host
             var face = Obj("main_image", clock.transform, true).transform;
             foreach (string part in new[] { "dial", "hand" }) Add<SpriteRenderer>(Obj(part, face, true), r => r.sprite = Blank("clock_" + part));
             Add<TimerAction>(clock, t => {
-                t.CountTime = 10;
+                t.CountTime = 20;
                 t.IsPauseAfterCount = true;
                 t.AfterStart = new TimerAction.UnityEventF();
                 t.InCount = new TimerAction.UnityEventF();
@@ -183,8 +184,7 @@ namespace Host
         }
 
         /// <summary>in_game_menu (hidden, an InGameMenu): "buttons" resume (method(false) on target, or on the menu),
-        /// restart and exit, which ask in its "simple_panel" first; the yes_button also closes the menu, so time
-        /// runs again in the scene it moves to.</summary>
+        /// restart and exit, which ask in its "simple_panel" first.</summary>
         static game.InGameMenu MiniPauseMenu(Transform ui, Object target, string method) {
             var go = Obj("in_game_menu", ui, true);
             var menu = Add<game.InGameMenu>(go);
@@ -194,7 +194,7 @@ namespace Host
             Button("exit", buttons, menu, "showSimplePanel", "MapScene");
             var simple = Obj("simple_panel", go.transform, true);
             Label("title", simple.transform);
-            Button("yes_button", simple.transform, menu, "showInGameMenu", false);
+            Button("yes_button", simple.transform, null, null);
             var no = Button("no_button", simple.transform, menu, "SetButtonsInteractible", true);
             no.onClick.AddPersistentListener(simple, "SetActive", false);
             simple.SetActive(false);

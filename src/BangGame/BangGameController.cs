@@ -35,6 +35,8 @@ namespace BangGame{
 
         // Update is called once per frame
         void Update() {
+            if(Input.GetKeyDown(KeyCode.Escape))
+                GetComponentInChildren<InGameMenu>(true).showInGameMenu(true);
             PatternTimeLeft -= Time.deltaTime;
             if(PatternTimeLeft > 0)
                 return;

@@ -197,6 +197,12 @@ namespace Majong
             Pause = b;
         }
 
+        void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.Escape))
+                ShowInGameMenu(true);
+        }
+
         public AudioClip ChipClick;
         AudioSource audioSorce;
 

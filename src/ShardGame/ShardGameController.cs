@@ -59,6 +59,8 @@ namespace ShardGame{
 
         // Update is called once per frame
         void Update() {
+            if(Input.GetKeyDown(KeyCode.Escape))
+                ShowInGameMenu(true);
             PatternTimeLeft -= Time.deltaTime;
             if(PatternTimeLeft > 0)
                 return;

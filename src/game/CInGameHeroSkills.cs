@@ -84,6 +84,7 @@ namespace game
 
         void workerFastSpeed(int skill_percent)
         {
+            CUnitController.Instance.speedUp(CUnitController.Instance.default_speed * skill_percent / allPercent, true);
         }
 
         void moreResources(int skill_percent, Sprite type)

@@ -298,6 +298,12 @@ namespace game
                 | isCircleGamePanelActive;
         }
 
+        void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.Escape))
+                showInGameMenu(true);
+        }
+
         public void showInGameMenu(bool b)
         {
             // Blocked while another panel is open, which also stops it from closing its own open

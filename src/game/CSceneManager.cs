@@ -34,6 +34,7 @@ namespace game
         public void moveToScene(string scene_name, bool useLoadingScreen = true)
         {
             next_scene = scene_name;
+            Time.timeScale = 1;
             SceneManager.LoadScene(useLoadingScreen ? "LoadingScene" : scene_name);
         }
 
