@@ -131,7 +131,7 @@ quit", "MainMenuScene", home);
   Body text=""Thank you for playing!""
   Space(Clone)
   Header(Clone) text=""Programming""
-  Body(Clone) text=""Alex Stone""
+  Body(Clone) text=""The Programming Team""
   Space(Clone)
   Header(Clone) text=""Art""", Play.Shows(output).Last().Replace("\r", ""));
         }

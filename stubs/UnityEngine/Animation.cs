@@ -128,7 +128,6 @@ namespace UnityEngine
             if (l.defaultState == null) l.defaultState = s;
             return this;
         }
-        public AnimatorController SetDefaultState(int layer, string name) { layers[layer].defaultState = Find(layer, name); return this; }
 
         /// <summary>A transition taken as soon as all conditions hold; from null is any state (which goes to
         /// the current state again only when fired by a trigger).</summary>
@@ -219,7 +218,6 @@ namespace UnityEngine
 
         public AnimatorControllerParameter[] parameters { get { Ensure(); return bound == null ? new AnimatorControllerParameter[0] : bound.parameters.ToArray(); } }
         public int layerCount { get { return Ensure() ? runs.Length : 0; } }
-        public string GetLayerName(int layerIndex) { return Ensure() ? bound.layers[layerIndex].name : null; }
 
         float Get(int id) { Ensure(); return values.TryGetValue(id, out float v) ? v : 0f; }
         void Set(int id, float v) { Ensure(); values[id] = v; }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         /// <summary>True while the clip plays (not paused) or a one-shot sound has not ended.</summary>
         public bool isPlaying { get { return playing && !paused || oneShotLeft > 0f; } }

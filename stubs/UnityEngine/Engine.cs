@@ -218,7 +218,6 @@ namespace UnityEngine
             if (w is WaitForSecondsRealtime) return Time.unscaledTime >= co.ResumeAt;
             if (w is Coroutine other) return other.Done;
             if (w is AsyncOperation op) return op.isDone;
-            if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
             return true;
         }
 
@@ -228,14 +227,14 @@ namespace UnityEngine
         }
 
         // ---------------------------------------------------------------- Invoke
-        internal class InvokeCall { public MonoBehaviour Target; public string Method; public float At; public float Repeat; }
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat) {
-            invokes.Add(new InvokeCall { Target = target, Method = method, At = Time.time + time, Repeat = repeat });
+        internal class InvokeCall { public MonoBehaviour Target; public string Method; public float At; }
+        internal static void AddInvoke(MonoBehaviour target, string method, float time) {
+            invokes.Add(new InvokeCall { Target = target, Method = method, At = Time.time + time });
         }
         static void RunInvokes() {
             foreach (InvokeCall call in invokes.ToList()) {
                 if (!invokes.Contains(call) || Time.time < call.At) continue;
-                if (call.Repeat < 0) invokes.Remove(call); else call.At += Math.Max(call.Repeat, 0.0001f);
+                invokes.Remove(call);
                 if (call.Target) Send(call.Target, call.Method);
             }
         }
@@ -455,13 +454,6 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public class CustomYieldInstruction : IEnumerator
-    {
-        public virtual bool keepWaiting { get { return false; } }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
@@ -476,7 +468,6 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
     {
         internal string sceneName;

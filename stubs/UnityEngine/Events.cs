@@ -90,7 +90,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName, PersistentListenerMode mode, object argument = null) {
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, mode = mode, argument = argument });
         }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
 
         protected void AddCall(Delegate call) { if (call != null) Runtime.Add(call); }
         protected void RemoveCall(Delegate call) { Runtime.RemoveAll(d => d.Equals(call)); }

@@ -98,7 +98,6 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) =>
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
         // Unsigned angle in degrees; 0 when either vector is (nearly) zero.
         public static float Angle(Vector3 from, Vector3 to)
@@ -369,12 +368,6 @@ namespace UnityEngine
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
 
-        public bool Intersects(Bounds o)
-        {
-            Vector3 a0 = min, a1 = max, b0 = o.min, b1 = o.max;
-            return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
-        }
-
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3Min(min, p), Vector3Max(max, p));
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 
@@ -419,8 +412,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
         public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
-        public static bool Approximately(float a, float b) =>
-            System.Math.Abs(b - a) < System.Math.Max(1e-6f * System.Math.Max(System.Math.Abs(a), System.Math.Abs(b)), Epsilon * 8);
 
         public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
         public static float Sin(float f) => (float)System.Math.Sin(f);
@@ -428,7 +419,6 @@ namespace UnityEngine
         public static float Tan(float f) => (float)System.Math.Tan(f);
         public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
         public static float Floor(float f) => (float)System.Math.Floor(f);
-        public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         // Halves round to even, as in Unity.
         public static int RoundToInt(float f) => (int)System.Math.Round(f);
 
@@ -439,8 +429,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         // Uniform in [0, 1], both ends included.
         public static float value => rng.Next(0x1000001) / (float)0x1000000;

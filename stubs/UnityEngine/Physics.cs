@@ -69,12 +69,6 @@ namespace UnityEngine
         internal override void LocalBox(out Vector2 center, out Vector2 size) { center = Vector2.zero; size = this.size; }
     }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-        internal override void LocalBox(out Vector2 center, out Vector2 size) { center = Vector2.zero; size = new Vector2(2 * radius, 2 * radius); }
-    }
-
     public class PolygonCollider2D : Collider2D
     {
         Vector2[] pointList = { new Vector2(-0.5f, -0.5f), new Vector2(-0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, -0.5f) };

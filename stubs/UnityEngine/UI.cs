@@ -20,7 +20,6 @@ namespace UnityEngine
         float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 }
@@ -32,7 +31,6 @@ namespace UnityEngine.UI
         Color m_Color = Color.white;
         Material m_Material;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         static Material s_Default;
         public static Material defaultGraphicMaterial {
@@ -270,14 +268,11 @@ namespace UnityEngine.UI
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         string m_Text = "";
-        [NonSerialized] bool m_Focused;
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
         public int characterLimit { get; set; }
         public OnValidateInput onValidateInput { get; set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public bool isFocused { get { return m_Focused; } }
 
         /// <summary>Cut to characterLimit; a change shows in textComponent (placeholder enabled while empty) and invokes onValueChanged.</summary>
         public string text {
@@ -291,10 +286,8 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void ActivateInputField() { m_Focused = true; }
-        public void DeactivateInputField() { m_Focused = false; }
+        public void ActivateInputField() { }
         protected override void OnEnable() { UpdateLabel(); }
-        protected override void OnDisable() { m_Focused = false; }
         void UpdateLabel() {
             if (textComponent != null) textComponent.text = m_Text;
             if (placeholder != null) placeholder.enabled = m_Text.Length == 0;
@@ -305,7 +298,6 @@ namespace UnityEngine.UI
         /// or the text is at characterLimit (an exception in the validator is logged and ends the typing). Returns false (typing nothing) if the field is not active and interactable.</summary>
         public bool TypeText(string s) {
             if (!IsActive() || !IsInteractable()) return false;
-            m_Focused = true;
             foreach (char typed in s) {
                 char c = typed;
                 try { if (onValidateInput != null) c = onValidateInput(m_Text, m_Text.Length, typed); }
@@ -350,7 +342,6 @@ namespace UnityEngine.UI
         }
         public void AddOptions(List<string> texts) { m_Options.AddRange(texts.Select(t => new OptionData(t))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
         [NonSerialized] GameObject m_List;
         public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
         public void Show() {
