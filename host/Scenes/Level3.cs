@@ -84,9 +84,7 @@ namespace Host
                 Set(b, "WorkersTypes", new List<E_PEOPLE_TYPE> { E_PEOPLE_TYPE.E_WORKER, E_PEOPLE_TYPE.E_HERO_DRUID });
             });
             // Cancel: a clickable picture, not a Button (every Button in the panel is a choice of a resource).
-            var cancel = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
-            cancel.callback.AddPersistentListener(farmChoice, "Cancel");
-            Add<EventTrigger>(Picture("cancel", choice, "cancel").gameObject).triggers.Add(cancel);
+            Add<EventTrigger>(Picture("cancel", choice, "cancel").gameObject).triggers.Add(MapTrigger(EventTriggerType.PointerClick, farmChoice, "Cancel"));
 
             // The granary, once built, adds half and then 2 to every food gain.
             var granary = UniversalObject(p, "Granary", "obj_granary", Down(0), ObjectStage("build", Res(p.Wood, 10), null, 0.5f, Needs("Build")));
@@ -222,11 +220,8 @@ namespace Host
                 Picture("icon", slot.transform);
                 Label("count", slot.transform);
                 Add<ParticleSystem>(Obj("flash", slot.transform));
-                var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-                enter.callback.AddPersistentListener(inventory, "ShowBubble", i);
-                var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-                exit.callback.AddPersistentListener(bubble, "hideBubble");
-                Add<EventTrigger>(slot).triggers.AddRange(new[] { enter, exit });
+                Add<EventTrigger>(slot).triggers.AddRange(new[] { MapTrigger(EventTriggerType.PointerEnter, inventory, "ShowBubble", i),
+                                                                  MapTrigger(EventTriggerType.PointerExit, bubble, "hideBubble") });
             }
             Picture("frame", panel, "inventory_frame");
             Label("title", panel, "Inventory");
@@ -314,11 +309,8 @@ namespace Host
             Picture("hand", Picture("Mouse", go.transform, "click_mouse").transform, "click_hand");
             var clicker = Add<Clicker>(go);
             Add<Button>(go).onClick.AddPersistentListener(clicker, "Click");
-            var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-            enter.callback.AddPersistentListener(clicker, "MouseAnim", true);
-            var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-            exit.callback.AddPersistentListener(clicker, "MouseAnim", false);
-            Add<EventTrigger>(go).triggers.AddRange(new[] { enter, exit });
+            Add<EventTrigger>(go).triggers.AddRange(new[] { MapTrigger(EventTriggerType.PointerEnter, clicker, "MouseAnim", true),
+                                                            MapTrigger(EventTriggerType.PointerExit, clicker, "MouseAnim", false) });
             var helper = Obj("clicker_helper", altar.transform.Find("HitImage"), true);
             Label("Text", helper.transform);
             Add<ClickerHelper>(helper);
