@@ -73,6 +73,9 @@ public class CAwardLevelsHolder : MonoBehaviour
             return getLevelsByShortName(key)[0];
 
         int cut_sim_ind = key.LastIndexOf('_');
+        // without '_' there is no letter to cut
+        if (cut_sim_ind < 0)
+            return -1;
         char ind = key[cut_sim_ind + 1];
         key = key.Remove(cut_sim_ind, key.Length - cut_sim_ind);
         // if after cut dont have value

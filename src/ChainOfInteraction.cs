@@ -71,13 +71,18 @@ public class ChainOfInteraction : MonoBehaviour {
 	
 	IEnumerator startChain (){
 		do {
+		bool hasWaited = false;
 		for (int current=0; current < Interactions.Length; current++) {
 			// A zero time fires the event in the same frame, with no wait.
 			if (Times [current] > float.Epsilon) {
+				hasWaited = true;
 				yield return new WaitForSeconds (Times [current]);
 			}
 			Interactions [current].Invoke ();
 		}
+		// A pass that never waited gives the frame back, so a loop of zero times does not hang.
+		if (!hasWaited)
+			yield return null;
 		} while (IsLoop);
 	}
 }

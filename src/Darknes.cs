@@ -171,13 +171,12 @@ public class Darknes : MonoBehaviour {
         Vector3 s = t2 - t1;
         Vector3 r = t3 - t1;
         Vector3 Q = p - t1;
-        // Solves p - t1 = u*r + t*s. Points on an edge count as inside. An s.x of zero makes t
-        // infinite or NaN, and the test then returns false.
+        // Solves p - t1 = u*r + t*s. Points on an edge count as inside.
         float u = (Q.x*s.y-s.x*Q.y)/(r.x*s.y-s.x*r.y);
         bool cond2 = u >= 0 && u <= 1;
         if (cond2)
         {
-            float t = (Q.x - u*r.x) / s.x;
+            float t = (Q.x*r.y-r.x*Q.y)/(s.x*r.y-r.x*s.y);
             bool cond3 = t >= 0 && u + t <= 1;
             if (cond3)
                 return true; 

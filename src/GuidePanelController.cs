@@ -9,7 +9,7 @@ using game;
 public class GuidePanelController : MonoBehaviour {
 
     public Transform Strings;
-    int ColectionLevelCount;
+    int ColectionLevelCount = 15;
     public AudioClip BookClip;
 
     UnityEngine.AudioSource audioSource;
@@ -107,6 +107,8 @@ public class GuidePanelController : MonoBehaviour {
             return;
         // Hides the pointer while the group shows other levels; setCurentIndex places it again.
         PointerTransform.anchoredPosition = new Vector2(float.MaxValue, 0);
+        // The highlight stays on the selected level, lit only while its group is shown.
+        Texts[curtentIndex % TextsLength].color = curtentIndex / TextsLength == v ? Color.cyan : Color.black;
         groupIndex = v;
         renameAllTexts();
     }

@@ -98,8 +98,10 @@ public class Helper3D : MonoBehaviour
 		//выведим названия текстур
 
 		string texturesNamesList = string.Empty;
+		// A material without a main texture has no name to list.
 		foreach (Material m in modelsMaterials[curentModel])
-			texturesNamesList += m.mainTexture.name + '\n';
+			if (m.mainTexture)
+				texturesNamesList += m.mainTexture.name + '\n';
 
 		UsingTextures.text = texturesNamesList;
 
@@ -113,7 +115,8 @@ public class Helper3D : MonoBehaviour
 
 		foreach (Material m in modelsMaterials[curentModel])
 		{
-			Texture tmpTex = LoadNewTexture(m.mainTexture.name, lastChecks[curentModel]);
+			// The file is named after the texture, so a material without one has nothing to reload.
+			Texture tmpTex = m.mainTexture ? LoadNewTexture(m.mainTexture.name, lastChecks[curentModel]) : null;
 			if (tmpTex)
 				m.mainTexture = tmpTex;
 		}

@@ -104,7 +104,7 @@ public class Interpolation : MonoBehaviour
             // This weight is not doubled, unlike the inner dots, so the closing handles are twice
             // as long relative to the chord.
             float TrippleWeight = oldLength + curentLength;
-            Vector3 direction = dots[2] - dots[dots.Length - 2];
+            Vector3 direction = dots[1] - dots[dots.Length - 2];
 
             AllDots[AllDots.Length - 2] = dots[0] - oldLength / TrippleWeight * direction;
             AllDots[1] = dots[0] + curentLength / TrippleWeight * direction;

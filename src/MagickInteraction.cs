@@ -49,6 +49,14 @@ public class MagickInteraction : MonoBehaviour
             return;
         }
 
+        // Buttons, listeners and effects are set up on the first enable; a later one only closes the
+        // menu.
+        if (Buttons.Count > 0)
+        {
+            Cancel();
+            return;
+        }
+
         // The CUniversalObject may be on this object or its parent; a parent without one throws
         // here.
         self = gameObject.GetComponent<CUniversalObject>();

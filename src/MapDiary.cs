@@ -40,7 +40,7 @@ public class MapDiary : MonoBehaviour
 
         int max = StandartLevelCount;
 
-        // maxIndex becomes the number of levels with a medal before the first gap, or max when all
+        // maxIndex becomes the first level without a medal, the one to play next, or max when all
         // have medals.
         maxIndex = max;
         for (int i = 1; i <= max; i++)
@@ -50,7 +50,7 @@ public class MapDiary : MonoBehaviour
             if ( medalVal > 0 )
                  continue;
 
-            maxIndex = i - 1;
+            maxIndex = i;
             break;
         }
 

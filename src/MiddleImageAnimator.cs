@@ -48,7 +48,7 @@ public class MiddleImageAnimator : MonoBehaviour
         leftDirection.y += 0.8f;
 
         Vector3 rightDirection = transform.parent.Find("Button|").position;
-        rightDirection.z = leftChild.position.z;
+        rightDirection.z = rightChild.position.z;
         rightDirection.y += 0.8f;
 
         int rotation = Shader.PropertyToID("_R");
@@ -56,9 +56,9 @@ public class MiddleImageAnimator : MonoBehaviour
 
         Material mat = GetComponent<SpriteRenderer>().material;
 
-        // This is the quaternion's z component, not an angle, yet it is subtracted from degrees
-        // below.
-        float startR = transform.rotation.z;
+        // The start angle in degrees, mapped to (-180, 180] as rZ is below.
+        float startR = transform.rotation.eulerAngles.z;
+        startR = startR > 180 ? startR - 360 : startR;
 
         while (true)
         {

@@ -65,8 +65,9 @@ public class NpcPanel : MonoBehaviour {
 		if(move<0){
 			return;
 		}
-		// Only full groups count: 10 images with 4 rows give groups 0 and 1.
-		if(move>=NpcImages.Count/Texts.Length){
+		// Only full groups count: 10 images with 4 rows give groups 0 and 1. Group 0 is always
+		// shown, even with fewer images than rows.
+		if(move > 0 && move>=NpcImages.Count/Texts.Length){
 			return;
 		}
     ButtoUp.interactable = move > 0;
@@ -90,7 +91,7 @@ public class NpcPanel : MonoBehaviour {
 		int i = 0;
 
 		for(; i < Texts.Length; i++){
-			Texts[i].text = game.TextReplaceController.getTextByKey(NpcImages[index].name + nameKey);
+			Texts[i].text = index < NpcImages.Count ? game.TextReplaceController.getTextByKey(NpcImages[index].name + nameKey) : string.Empty;
 
 			Texts[i].GetComponent<Button>().interactable = index < NpcImages.Count;
 			index++;

@@ -45,6 +45,9 @@ public class StageChanger : MonoBehaviour
 
     internal void AddBubbleInfo(BubbleInfo bubbleInfo)
     {
+        if (AddResource == null || AddResource.Length <= 0)
+            return;
+
         Sprite sprite = null;
         // The last key of the entry decides which resource the bubble shows.
         foreach (var p in AddResource[curentResourcesIndex])

@@ -14,6 +14,7 @@ namespace Game.Tests
         public void Helper3D_TheDropdownPicksAModel_ArrowsTurnIt_ItsTexturesComeFromTheFiles() {
             string output = Play.Run(@"
 wait 0.1
+show Canvas/UsingTextures
 click Canvas/Dropdown
 click Canvas/Dropdown/Dropdown List/Item 1: tower
 key LeftArrow
@@ -22,6 +23,7 @@ key LeftArrow
 key RightArrow
 show Canvas
 inspect 3D", "Helper3D");
+            Assert.Contains("UsingTextures\n  Text text=\"house\n\"", output);                  // the windows' material has no texture
             Assert.Contains("Label text=\"tower\"\n  UsingTextures\n    Text text=\"stone\n\"", output);
             string models = output.Substring(output.IndexOf("> inspect 3D"));
             Assert.DoesNotContain("house pos", models);                                          // the previous model is hidden
@@ -75,32 +77,40 @@ inspect Worker(Clone)/image", "level_1"));
 
         [Fact]
         public void Darknes_CutsAClockwiseConcaveOutlineIntoCounterClockwiseTrianglesCoveringIt() {
-            Engine.Reset();
-            var go = new GameObject("fog");
-            go.SetActive(false);
-            var renderer = go.AddComponent<SpriteRenderer>();
-            renderer.sprite = Sprite.Create(new Texture2D(512, 288), new Rect(0, 0, 512, 288), new Vector2(0.5f, 0.5f));
-            var outline = go.AddComponent<PolygonCollider2D>();
-            // A U, clockwise, of area 4 x 2 - 2 x 1 = 6.
-            outline.points = new[] { new Vector2(-2, -1), new Vector2(-2, 1), new Vector2(-1, 1), new Vector2(-1, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(2, 1), new Vector2(2, -1) };
-            var fog = go.AddComponent<Darknes>();
-            fog.spriteRenderer = renderer;
-            fog.polygonCollider = outline;
-            go.SetActive(true);
-            Engine.Frame(1 / 30f);
+            var outlines = new[] {
+                // A U, clockwise, of area 4 x 2 - 2 x 1 = 6.
+                (new[] { new Vector2(-2, -1), new Vector2(-2, 1), new Vector2(-1, 1), new Vector2(-1, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(2, 1), new Vector2(2, -1) }, 6f),
+                // A square with a notch from its right side, counter-clockwise, of area 4 - 1.5: the notch's inner
+                // point lies in the triangle at the first point, whose edge from the last point is vertical.
+                (new[] { new Vector2(0, -1), new Vector2(2, -1), new Vector2(0.5f, -0.2f), new Vector2(2, 1), new Vector2(0, 1) }, 2.5f),
+            };
+            foreach (var (points, expected) in outlines) {
+                Engine.Reset();
+                var go = new GameObject("fog");
+                go.SetActive(false);
+                var renderer = go.AddComponent<SpriteRenderer>();
+                renderer.sprite = Sprite.Create(new Texture2D(512, 288), new Rect(0, 0, 512, 288), new Vector2(0.5f, 0.5f));
+                var outline = go.AddComponent<PolygonCollider2D>();
+                outline.points = points;
+                var fog = go.AddComponent<Darknes>();
+                fog.spriteRenderer = renderer;
+                fog.polygonCollider = outline;
+                go.SetActive(true);
+                Engine.Frame(1 / 30f);
 
-            Sprite cut = renderer.sprite;
-            Vector2[] v = cut.vertices;
-            ushort[] t = cut.triangles;
-            Assert.Equal(6 * 3, t.Length);
-            float total = 0;
-            for (int i = 0; i < t.Length; i += 3) {
-                Vector2 a = v[t[i + 1]] - v[t[i]], b = v[t[i + 2]] - v[t[i]];
-                float area = (a.x * b.y - a.y * b.x) / 2;
-                Assert.True(area > 0);
-                total += area;
+                Sprite cut = renderer.sprite;
+                Vector2[] v = cut.vertices;
+                ushort[] t = cut.triangles;
+                Assert.Equal((points.Length - 2) * 3, t.Length);
+                float total = 0;
+                for (int i = 0; i < t.Length; i += 3) {
+                    Vector2 a = v[t[i + 1]] - v[t[i]], b = v[t[i + 2]] - v[t[i]];
+                    float area = (a.x * b.y - a.y * b.x) / 2;
+                    Assert.True(area > 0);
+                    total += area;
+                }
+                Assert.Equal(expected, total, 3);
             }
-            Assert.Equal(6f, total, 3);
         }
 
         [Fact]

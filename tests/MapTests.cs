@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using game;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -125,22 +126,23 @@ show Canvas_UI/Menu", "MapScene", Play.Home(DIFFICULTY_NAMES.NORMAL, Medals("NOR
 wait 0.2
 click Canvas_UI/Menu/Diary
 show Canvas_UI/Diary
-click Canvas_UI/Diary/Levels/Row2
+click Canvas_UI/Diary/Levels/Row3
 click Canvas_UI/Diary/Levels/ButtonUP
 click Canvas_UI/Diary/Levels/Row1
 show Canvas_UI/Diary", "MapScene", Play.Home(DIFFICULTY_NAMES.NORMAL, Medals("NORMAL", 1, 7, 2)));
             string[] shows = Play.Shows(output);
-            Assert.Contains("Row0 text=\"Level 6\" (button)\n    Row1 text=\"Level 7\" (button)\n    Row2 text=\"Level 8\" (button, disabled)", shows[1]);
+            Assert.Contains("Row0 text=\"Level 6\" (button)\n    Row1 text=\"Level 7\" (button)\n    Row2 text=\"Level 8\" (button)\n    Row3 text=\"Level 9\" (button, disabled)", shows[1]);
             Assert.Contains("ButtonDown sprite=arrow (button, disabled)", shows[1]);
-            Assert.Contains("Photo sprite=hero7\n    Name text=\"The Mine\"\n    Story text=\"Every road starts with a first step. (Level 7)\"\n    TaskTitle text=\"Task:\"\n    Task text=\"Build, gather and reach the goals of level 7.\"", shows[1]);
-            Assert.Contains("Row2 is not interactable", output);
+            // The page of the level to play next.
+            Assert.Contains("Photo sprite=hero8\n    Name text=\"Gold Valley\"\n    Story text=\"Every road starts with a first step. (Level 8)\"\n    TaskTitle text=\"Task:\"\n    Task text=\"Build, gather and reach the goals of level 8.\"", shows[1]);
+            Assert.Contains("Row3 is not interactable", output);
             Assert.Contains("Row4 text=\"Level 5\" (button)", shows[2]);
             Assert.Contains("Photo sprite=hero2\n    Name text=\"The Old Bridge\"", shows[2]);
 
-            // Without any medal no page is reachable.
+            // Without any medal the first level's page is offered, and only it.
             string fresh = Play.Run("wait 0.2\nclick Canvas_UI/Menu/Diary\nshow Canvas_UI/Diary", "MapScene");
-            Assert.Contains("Row0 text=\"Level 1\" (button, disabled)", fresh);
-            Assert.Contains("Photo\n    Name text=\"\"", fresh);
+            Assert.Contains("Row0 text=\"Level 1\" (button)\n    Row1 text=\"Level 2\" (button, disabled)", fresh);
+            Assert.Contains("Photo sprite=hero1\n    Name text=\"A New Home\"", fresh);
         }
 
         [Fact]
@@ -159,7 +161,17 @@ click Canvas_UI/Menu/Guide
 show Canvas_UI/Guide/ScreenImage
 click Canvas_UI/Guide/Levels/ButtonDown
 click Canvas_UI/Guide/Levels/Row2
-show Canvas_UI/Guide", "MapScene");
+show Canvas_UI/Guide
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/ButtonDown
+click Canvas_UI/Guide/Levels/Row1
+show Canvas_UI/Guide/CurentLevel", "MapScene");
             string[] shows = Play.Shows(output);
             Assert.Contains("Row0 text=\"Druid Elm\" (button)", shows[1]);
             Assert.Contains("PersRightPanel\n    Photo sprite=npc_ghost\n    Name text=\"The Ghost\"\n    Text text=\"Haunts the ruins of the keep.\"", shows[1]);
@@ -168,6 +180,20 @@ show Canvas_UI/Guide", "MapScene");
             Assert.Contains("ScreenImage sprite=1", shows[3]);
             Assert.Contains("CurentLevel text=\"Level 8\"\n  ScreenImage sprite=8\n  Levels\n    Row0 text=\"Level 6\"", shows[4]);
             Assert.Contains("task_body text=\"Complete every goal of level 8.\"\n      strategy_body text=\"Send workers to food first, then to wood.\"", shows[4]);
+            Assert.Contains("CurentLevel text=\"Level B2\"", shows[5]);                        // the collection levels follow the 45
+        }
+
+        [Fact]
+        public void CharacterBook_WithFewerCharactersThanRows_ShowsThemAndLeavesTheOtherRowsOff() {
+            Play.InProcess("MapTests", () => {
+                Play.Start("MapScene");
+                var book = GameObject.Find("Canvas_UI").transform.Find("Characters").GetComponent<NpcPanel>();
+                book.NpcImages.RemoveRange(2, book.NpcImages.Count - 2);
+                Play.Commands("wait 0.2", "click Canvas_UI/Menu/Characters", "wait 0.1");
+                Assert.Equal("Queen Mira", GameObject.Find("Canvas_UI/Characters/Levels/Row1").GetComponent<Text>().text);
+                Assert.Equal("", GameObject.Find("Canvas_UI/Characters/Levels/Row2").GetComponent<Text>().text);
+                Assert.False(GameObject.Find("Canvas_UI/Characters/Levels/Row2").GetComponent<Button>().interactable);
+            });
         }
 
         [Fact]
@@ -221,6 +247,7 @@ show Canvas_UI/Guide", "MapScene");
                 Assert.Equal(500, holder.getLevelByName("ach_food"));
                 Assert.Equal(-1, holder.getLevelByName("ach_food_x"));
                 Assert.Equal(-1, holder.getLevelByName("ach_unknown_b"));
+                Assert.Equal(-1, holder.getLevelByName("unknown"));                                // no '_' to cut at
                 Assert.Equal(new[] { 1 }, holder.getLevelsByShortName("ach_tree"));
                 Assert.Empty(holder.getLevelsByShortName("ach_unknown"));
             } finally {

@@ -215,7 +215,8 @@ namespace Host
         static void Helper3DScene() {
             Camera();
             var models = Obj("3D").transform;
-            DecoModel(models, "house", "house");
+            var house = DecoModel(models, "house", "house", "glass");
+            house.transform.Find("part1").GetComponent<Renderer>().sharedMaterial.mainTexture = null;   // its windows are plain: no texture
             DecoModel(models, "tower", "stone", "house").SetActive(false);   // its roof uses the house's material
             DecoModel(models, "boat", "boat").SetActive(false);
             Transform canvas = Canvas();
