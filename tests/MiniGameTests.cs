@@ -146,6 +146,27 @@ show Bang/Minigame_Interface", "level_6", home);
         }
 
         [Fact]
+        public void Bang_AZeroDigitSpawnsNothing_ATargetTappedLateFreesItsPlaceOnce() {
+            var log = new List<string>();
+            Caught(() => {
+                Play.Start("level_6");
+                var bang = GameObject.Find("Bang").GetComponent<BangGame.BangGameController>();
+                bang.Pattern = new List<int> { 102 };                       // pear, nothing, apple
+                Play.Commands("wait 0.5");
+                Assert.Equal("pear(Clone) apple(Clone)", Children("Bang/Targets"));
+
+                Play.Start("level_6");
+                bang = GameObject.Find("Bang").GetComponent<BangGame.BangGameController>();
+                bang.Pattern = new List<int> { 1 };
+                bang.PatternTime = 1;
+                bang.Positions.RemoveRange(1, 2);                           // one place; an apple rises 1 s, holds 2, sinks 1
+                Play.Commands("wait 2.5", "click Bang/Targets/apple(Clone)", "wait 3");
+                Assert.Equal("apple(Clone)", Children("Bang/Targets"));     // the next apple, alone at the place
+            }, log);
+            Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        }
+
+        [Fact]
         public void PauseMenus_StopTheGame_RestartReloads_ExitGoesToTheMap() {
             string majong = Play.Run(@"
 click Majong/start_panel/play
@@ -220,6 +241,42 @@ show Canvas_UI/Menu/Back", "level_6");
             Assert.False(tile.IsActive);
             above.SetCompleted();
             Assert.True(tile.IsActive);
+            tile.SetCompleted();                       // no tile has it as a neighbour
+            Assert.True(tile.IsCompleted);
+        }
+
+        /// <summary>Runs body with the game in this process, its log caught in log.</summary>
+        static void Caught(Action body, List<string> log) {
+            Action<string> old = Engine.Log;
+            Engine.Log = log.Add;
+            try { Play.InProcess("MiniGameTests", body); } finally { Engine.Log = old; }
+        }
+
+        static string Children(string path) {
+            return string.Join(" ", GameObject.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+        }
+
+        [Fact]
+        public void Majong_TheOnlyOpenTileGoes_ASpareBelowTakesItsTypeAndPairsWithItsMate() {
+            // T1 S5 U1 over a spare slot, B5 and two more: once T+U go, S is the only open tile.
+            string[] board = Host.Scenes.MajongLayers;
+            var log = new List<string>();
+            Host.Scenes.MajongLayers = new[] { ". B5 . .", "T1 S5 U1 ." };
+            try {
+                Caught(() => {
+                    Play.Start("level_4");
+                    Play.Commands("click Majong/start_panel/play", "click Board/Layer1/T", "click Board/Layer1/U", "wait 2");
+                    Assert.Equal("empty B", Children("Board/Layer0"));          // S gone, the spare in play
+                    Assert.Equal("", Children("Board/Layer1"));
+                    Assert.Equal(Color.white, GameObject.Find("Board/Layer0/B").GetComponent<SpriteRenderer>().color);   // layer 0 is now the current one
+                    Assert.Equal("chip_5", GameObject.Find("Board/Layer0/empty").GetComponent<SpriteRenderer>().sprite.name);
+                    Play.Commands("click Board/Layer0/empty", "click Board/Layer0/B", "wait 2");
+                    Assert.True(GameObject.Find("Majong").GetComponent<MajongController>().LevelCompleted);
+                }, log);
+            } finally {
+                Host.Scenes.MajongLayers = board;
+            }
+            Assert.DoesNotContain(log, l => l.Contains("Exception") || l.Contains("couldn't"));
         }
 
         /// <summary>An inactive game object with the controller T (set up) and its timer U with their HUD.</summary>

@@ -17,9 +17,10 @@ namespace Host
     {
         // ------------------------------------------------------------------ level_4: Majong
         /// <summary>Majong's board, bottom layer first, in rows of MajongWidth slots: a letter names a tile and the
-        /// digit after it is its type (sprite "chip_&lt;digit&gt;"); "." is an empty slot (an inactive tile).
-        /// X and Y lie on A and D, B and C have a tile on both sides, and only Z and W match at first.</summary>
-        static readonly string[] MajongLayers = { "A2 B4 C4 D1", "X1 . . Y2  Z3 . . W3" };
+        /// digit after it is its type (sprite "chip_&lt;digit&gt;"); "." is an empty slot (an inactive tile of type 0,
+        /// which in the bottom layer a shuffle may bring into play). X and Y lie on A and D, B and C have a tile on
+        /// both sides, and only Z and W match at first. A test may lay out another board.</summary>
+        public static string[] MajongLayers = { "A2 B4 C4 D1", "X1 . . Y2  Z3 . . W3" };
         const int MajongWidth = 4;
 
         [Scene("level_4")]
@@ -36,10 +37,10 @@ namespace Host
                     var tile = Obj(slot == "." ? "empty" : slot.Substring(0, 1), layer.transform);
                     tile.transform.position = new Vector3(i % MajongWidth - 1.5f, 0.5f - i / MajongWidth, -l);
                     var chip = Add<MajongChip>(tile);
-                    if (slot == ".") { tile.SetActive(false); continue; }
-                    chip.ChipImage = Add<SpriteRenderer>(tile, r => r.sprite = Blank("chip_" + slot.Substring(1)));
+                    chip.ChipImage = Add<SpriteRenderer>(tile, r => r.sprite = Blank("chip_" + (slot == "." ? "0" : slot.Substring(1))));
                     Add<BoxCollider2D>(tile, c => c.size = new Vector2(0.9f, 0.9f));
                     chip.SelectionImage = Add<SpriteRenderer>(Obj("selection", tile.transform), r => { r.sprite = Blank("chip_selection"); r.color = new Color(1, 1, 1, 0); });
+                    tile.SetActive(slot != ".");
                 }
                 layers.Add(layer);
             }

@@ -50,8 +50,8 @@ namespace BangGame{
                 free_indexes.Add(i);
             }
             // Each pattern entry is read digit by digit from the lowest: digit d spawns
-            // TargetPrefab[d - 1], so 312 spawns prefab 1, then 0, then 2. A zero digit indexes -1
-            // and stops nothing, and digits beyond the free positions are dropped.
+            // TargetPrefab[d - 1], so 312 spawns prefab 1, then 0, then 2. A zero digit spawns
+            // nothing, and digits beyond the free positions are dropped.
             int value = Pattern[patternIndex];
             ++patternIndex;
             if(patternIndex >= Pattern.Count) {
@@ -59,6 +59,7 @@ namespace BangGame{
             }
             float timer = 0;
             while((value > 0) && (free_indexes.Count > 0)) {
+                if(value % 10 == 0) { value /= 10; continue; }
                 var target = Instantiate(TargetPrefab[value % 10 - 1]);
                 value /= 10;
                 int place_index = getFreeIndex(free_indexes);

@@ -34,7 +34,9 @@ namespace BangGame{
             // Hold time shrinks as Speed grows: Speed 1 holds 2 seconds.
             yield return new WaitForSeconds(2 / Speed);
             yield return Move(startPosition, Speed);
-            controller.FreePlace(PlaceIndex);
+            // A tapped target (its collider off) has freed its place already.
+            if(GetComponent<Collider2D>().enabled)
+                controller.FreePlace(PlaceIndex);
             Destroy(gameObject);
         }
 
@@ -58,13 +60,12 @@ namespace BangGame{
 
         protected virtual IEnumerator Move(Vector3 to, float speed) {
             var start = transform.position;
-            // Speed is divided by the travel distance in place, so each Move call changes it again
-            // for later calls and for the hold time.
-            Speed /= (start - to).magnitude;
+            // The speed is divided by the travel distance, so it is in units per second.
+            speed /= (start - to).magnitude;
             for(float t = 0; t < 1;) {
                 transform.position = Vector3.Lerp(start, to, t);
                 yield return null;
-                t += Time.deltaTime * Speed;
+                t += Time.deltaTime * speed;
             }
         }
     }

@@ -110,7 +110,7 @@ namespace Majong{
         }
         public void SetCompleted() {
             // Neighbours are told first so they can become active before this tile leaves play.
-            notifications(this);
+            notifications?.Invoke(this);
             StartCoroutine(completeAnim());
             GetComponent<Collider2D>().enabled = false;
             this.isCompleted = true;

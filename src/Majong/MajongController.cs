@@ -253,22 +253,28 @@ namespace Majong
             if (activeChips.Count == 1)
             {
                 activeChips[0].SetCompleted();
-                var addChips = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>());
+                var addChips = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>(true));
                 // This relies on such a spare chip existing in layer 0; Find returns null
                 // otherwise.
                 var addChip = addChips.Find(c => !c.gameObject.activeSelf && !c.IsCompleted);
-                addChip.ChangeTypeS(activeChips[0].GetTypeS());
+                // The spare has not started yet: its Start takes the type from this sprite.
+                addChip.GetComponent<SpriteRenderer>().sprite = activeChips[0].GetTypeS();
                 addChip.gameObject.SetActive(true);
+                addChip.Controller = this;
                 allChips.Remove(activeChips[0]);
                 allChips.Add(addChip);
+                layersSize[activeChips[0].Layer]--;
+                layersSize[addChip.Layer]++;
+                chips.Remove(activeChips[0]);
 
                 activeChips.Clear();
                 blockedChips.Clear();
 
                 allChips.ForEach(c => c.UpdateLayerColor(currentLayer, Layers.Count));
 
-                // The open and blocked lists are rebuilt from the original snapshot, since
-                // completing the chip and adding one can change which chips are open.
+                // The open and blocked lists are rebuilt from the snapshot less the completed chip,
+                // since completing it can change which chips are open; the spare keeps the moved
+                // type, having none to swap before its Start.
                 foreach (var c in chips)
                 {
                     if (c.IsActive)
@@ -321,10 +327,8 @@ namespace Majong
             // Open chips left over (zero or one) are shuffled with the blocked chips.
             blockedChips.AddRange(activeChips);
 
-            // Removing two chips per pass ends the loop only on an even count; with an odd count,
-            // the last pass leaves one chip and Random.Range(1, 1) returns 1, which is out of
-            // range.
-            while (blockedChips.Count > 0) {
+            // Removing two chips per pass; with an odd count the last chip is left as it is.
+            while (blockedChips.Count > 1) {
 
                 int indexOne = 0;
                 int indexTo =  Random.Range(1, blockedChips.Count);

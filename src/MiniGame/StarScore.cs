@@ -54,8 +54,8 @@ namespace MiniGame
                 curentScore = 0;
             }
 
-            // With NeedToSilver at 0 this divides by zero, giving a full or NaN fill.
-            SilverStar.fillAmount = (float)curentScore / (float)NeedToSilver;
+            // With NeedToSilver at 0 silver is earned from the start, so its star is full.
+            SilverStar.fillAmount = NeedToSilver > 0 ? (float)curentScore / (float)NeedToSilver : 1f;
             // Gold fills over the 10 points after silver. Example: NeedToGold 30, score 25 gives
             // silver full, gold 0.5.
             GoldStar.fillAmount = ((float)curentScore - NeedToSilver) / deltaSilverGold;

@@ -80,6 +80,7 @@ namespace ShardGame{
             }
             float timer = 0;
             while((value > 0) && (free_indexes.Count > 0)) {
+				if(value % 10 == 0) { value /= 10; continue; }
 				var target = Instantiate(TargetPrefab[value % 10 - 1]);
                 value /= 10;
                 int place_index = getFreeIndex(free_indexes);
