@@ -123,6 +123,38 @@ quit", "MainMenuScene", home);
         }
 
         [Fact]
+        public void Sound_ATimedLoopIsNotCutByTheTimerOfAnEarlierOneOnItsSource() {
+            Play.InProcess("MainMenuTests", () => {
+                Play.Start("MainMenuScene");
+                var go = new GameObject("Bell");
+                AudioSource source = go.AddComponent<AudioSource>();
+                var sender = go.AddComponent<CIncomeText>();
+                AudioClip ring = AudioClip.Create("ring", 44100, 1, 44100, false);    // 1 s
+                CSoundManager.StartSound(sender, source, ring, 3f);                // loops, stopped after 3 s
+                Play.Commands("wait 1");
+                CSoundManager.StartSound(sender, source, ring, 10f);
+                Play.Commands("wait 3");
+                Assert.True(source.isPlaying);
+                Play.Commands("wait 7");
+                Assert.False(source.isPlaying);
+            });
+        }
+
+        [Fact]
+        public void Cursor_TheSystemCursorStopsTheClickCursor() {
+            Play.InProcess("MainMenuTests", () => {
+                Play.Start("MainMenuScene");
+                Play.Commands("wait 0.1");
+                GameController.setCursor(CURSOR_TYPE.CLICK_CURSOR);
+                Play.Commands("wait 0.1");
+                Assert.Equal("click_up_cursor", Cursor.current.name);
+                GameController.setSystemCursor(true);
+                Play.Commands("wait 0.1");
+                Assert.Null(Cursor.current);
+            });
+        }
+
+        [Fact]
         public void Credits_ShowTheAuthorsEntries_NamesUnderTheirHeaders() {
             string output = Play.Run("wait 0.1\ntype Canvas/CreatePanel/NameInput Ann\nclick Canvas/CreatePanel/Ok\nclick Canvas/Profiles/Buttons/Close_button\n" +
                                      "click Canvas/Menu/Credits\nshow Canvas/Credits/Content", "MainMenuScene");

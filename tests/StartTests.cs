@@ -90,5 +90,17 @@ quit", home: home);
             Assert.Contains("MessagePanel", refused);
             Assert.False(File.Exists(file));
         }
+
+        [Fact]
+        public void Profile_AFileEndingInASingleCharacterNewlineIsRead() {
+            string home = Play.NewHome();
+            Play.Run("wait 5\nkey Space\nwait 2\ntype Canvas/CreatePanel/NameInput Ann\nclick Canvas/CreatePanel/Ok\nquit", home: home);
+            string file = Directory.GetFiles(home, "Ann.xml", SearchOption.AllDirectories).Single();
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\r\n", "\n"));
+            string read = Play.Run("wait 0.1\nshow Canvas/Menu/Welcome", "MainMenuScene", home);
+            Assert.DoesNotContain("Hash does not match", read);
+            Assert.Contains("Welcome text=\"Welcome, Ann!\"", read);
+            Assert.True(File.Exists(file));                                     // not removed as damaged
+        }
     }
 }

@@ -211,7 +211,8 @@ namespace game
 
     public bool isBubbleVisible()
     {
-      return bubble.activeSelf;
+      // Only showBubble brings it forward to Z -25; hidden (-100) and pending (100) are not.
+      return bubble.activeSelf && Mathf.Abs(bubbleRectTransform.position.z + 25) < 1;
     }
 
     /// <summary>

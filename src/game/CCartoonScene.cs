@@ -107,6 +107,12 @@ namespace game
 
         public void nextScene()
         {
+            // No slide left (none at all, or the last one ended while the scene is still here).
+            if (current_string >= strings.Count)
+            {
+                showNextScene();
+                return;
+            }
             // отключает предыдущую музыку
             bool isSoft = true;
             // Slides without an isSoftMusic entry default to soft music.

@@ -47,7 +47,8 @@ namespace game
         public void MainStart(Sprite[] _persSprites, Sprite[] _itemSprites, string _strings_key, bool _isLeftActiv)
         {
             // добавляем AudioSource
-            audioSource = this.gameObject.AddComponent<AudioSource>();
+            if (!audioSource)
+                audioSource = this.gameObject.AddComponent<AudioSource>();
 
             persSprites = _persSprites;
             if (persSprites == null)
@@ -154,7 +155,7 @@ namespace game
 
             //показываем игрока
             Text tContainer = isLeftActiv ? TextRight : TextLeft;
-            tContainer.text = text_color;
+            tContainer.text = TextCuter(text_color);
 
             // показываем следующие персонажи
             if (current_string <= persSprites.Length)

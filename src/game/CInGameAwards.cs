@@ -19,6 +19,7 @@ namespace game
 
         private float showTime = 3f;
         private float lastStartTime;
+        private float levelLoadTime;
 
         public List<string> award_medal_image;
 
@@ -83,6 +84,7 @@ namespace game
         {
             // The notice panel is looked up again after each load because the old reference
             // belongs to the unloaded scene; without a panel no achievement is checked.
+            levelLoadTime = Time.unscaledTime;
             if (scene.name.Contains("level"))
             {
                 var achievmentPanelObject = GameObject.Find("AchievmentPanel");
@@ -212,14 +214,16 @@ namespace game
             // Queues notices one after another: each waits until the previous one's showTime has
             // run out, measured in unscaled time so pause does not stall it.
             float waitTime = lastStartTime + showTime - Time.unscaledTime;
-            if (Time.timeSinceLevelLoad < 2f)
+            if (Time.timeSinceLevelLoad < 2f && lastStartTime < levelLoadTime)
             {
-                // Within the first 2 s after a load the delay gets shorter by the time still left;
-                // at 0.5 s it drops by 1.5 s.
+                // Within the first 2 s after a load a wait left from before the load gets shorter
+                // by the time still left; at 0.5 s it drops by 1.5 s. A notice queued in this
+                // scene keeps its whole wait.
                 waitTime += Time.timeSinceLevelLoad - 2f;
             }
             StartCoroutine(movePanel(achiev, waitTime, panel));
-            lastStartTime = Time.unscaledTime;
+            // The next notice is queued after this one's delayed start.
+            lastStartTime = Time.unscaledTime + Mathf.Max(waitTime, 0f);
         }
 
         IEnumerator movePanel(Achievment achiev, float waitTime, RectTransform panel)
@@ -237,9 +241,8 @@ namespace game
             Vector2 minVector = new Vector2(0, panel.anchoredPosition.y);
             Vector2 maxVector = minVector + new Vector2(0, panel.sizeDelta.y);
 
-            // Steps by the fixed unscaled delta but yields once per rendered frame, so how long
-            // the slide takes depends on the frame rate.
-            for (float t = 0f; t < timePart; t += Time.fixedUnscaledDeltaTime)
+            // Steps by each frame's unscaled delta, so the slide takes timePart at any frame rate.
+            for (float t = 0f; t < timePart; t += Time.unscaledDeltaTime)
             {
                 panel.anchoredPosition = Vector2.Lerp(minVector, maxVector, t / timePart);
                 yield return null;
@@ -249,7 +252,7 @@ namespace game
             yield return new WaitForSecondsRealtime(timePart);
 
             // Starts one step in, because maxVector was already set and held.
-            for (float t = Time.fixedUnscaledDeltaTime; t < timePart; t += Time.fixedUnscaledDeltaTime)
+            for (float t = Time.unscaledDeltaTime; t < timePart; t += Time.unscaledDeltaTime)
             {
                 panel.anchoredPosition = Vector2.Lerp(maxVector, minVector, t / timePart);
                 yield return null;

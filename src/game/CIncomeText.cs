@@ -16,15 +16,15 @@ namespace game
             if (isQueue)
             {
                 // A queued popup waits until LastTime, so starts are spaced at least 0.5 seconds
-                // apart.
+                // apart. A waiting one has already reserved the slot after its own.
                 float waitTime = LastTime - Time.time;
                 if (waitTime > 0)
                 {
                     LastTime += 0.5f;
                     yield return new WaitForSeconds(waitTime);
                 }
-
-                LastTime = Time.time + 0.5f;
+                else
+                    LastTime = Time.time + 0.5f;
             }
 
             // сохраняем тразформ

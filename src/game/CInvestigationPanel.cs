@@ -292,8 +292,11 @@ namespace game{
 
 				if(autoOpen <= 0){
 					autoOpen++;
-					gameObject.SetActive(true);
-					OnEnable();
+					// Activating runs OnEnable itself; an already active panel is refreshed by hand.
+					if (gameObject.activeSelf)
+						OnEnable();
+					else
+						gameObject.SetActive(true);
 				}
 
 			} else {

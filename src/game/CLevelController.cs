@@ -134,8 +134,8 @@ namespace game
             Sprite sprite = ResourceList.BaseResources[res_arr[temp]];
             // Gives one of 20, 25, 30, 35, 40 or 45.
             int count = UnityEngine.Random.Range(0, 6) * 5 + 20;
-            // This path does not refresh the resource texts or fire OnResourceCountChange.
             resource.AddResource(sprite, count);
+            updateResourceStrings();
 
             CIncomeText incomeText = Instantiate(IncomeTextPrefrab);
             incomeText.transform.SetParent(incomParent);
@@ -306,9 +306,9 @@ namespace game
 
         public void showInGameMenu(bool b)
         {
-            // Blocked while another panel is open, which also stops it from closing its own open
-            // menu.
-            if (isUIPanelVisible())
+            // Opening is blocked while another panel is open; closing is not, as the open menu
+            // itself counts as one.
+            if (b && isUIPanelVisible())
                 return;
 
             in_game_menu_panel.SetActive(b);
@@ -351,9 +351,9 @@ namespace game
                 waitTime = 5f;
             }
 
-            // Needs a child named "fireworks", since fireworks is only set in Start when that
-            // child exists.
-            fireworks.gameObject.SetActive(true);
+            // fireworks is only set in Start when a child of that name exists.
+            if (fireworks)
+                fireworks.gameObject.SetActive(true);
             is_level_complete = true;
 
             CTutorialControl tutorial = FindObjectOfType<CTutorialControl>();

@@ -45,7 +45,8 @@ namespace game
                 return string.Empty;
             
             index = content.IndexOf('"', index) + 1;
-            if (index < 0)
+            // 0 means no quote was found.
+            if (index <= 0)
                 return string.Empty;
 
             int length = content.IndexOf('"', index) - index;

@@ -117,7 +117,7 @@ namespace game
             
             GameObject all_colections_done = GameObject.Find("done_colections_levels");
             if(all_colections_done)
-                all_colections_done.GetComponent<Text>().text = done_colections_levels_count + "/" + collections_levels_count;
+                all_colections_done.GetComponent<Text>().text = done_colections_levels_count + "/" + extra_levels_count;
 
             int haveOpenLastLevel = CProfileManager.getProperty("level" + debug_levels_count + "_medal");
             // The collection hint shows only when the last standard level has a medal and

@@ -20,13 +20,11 @@ namespace game
 		private static bool isInstance = false;
 		void Awake()
 		{ 
-			// This runs before the singleton check, so every Awake, including a duplicate's,
-			// replaces the static settings with the file contents. Removals made with DeleteKey
-			// and not yet saved are lost here.
-			InstansePlayerPrefs();
-
 			if(!isInstance)
 			{
+				// Only the first instance reads the settings file; a duplicate's Awake leaves the
+				// static settings, and removals made with DeleteKey and not yet saved, as they are.
+				InstansePlayerPrefs();
 				isInstance = true;
 				DontDestroyOnLoad(this.gameObject);
 				Instance = this;
@@ -237,10 +235,10 @@ namespace game
 			string data_hash;
 			using (MD5 md5Hash = MD5.Create())
 			{
-				// Drops the two-character line ending that WriteLine adds in saveProfile, so the
-				// hash covers the same Base64 text that was hashed on save. Fewer than two
-				// characters after the hash throws here.
-				data_hash = GetMd5Hash(md5Hash, eText.Substring(0, eText.Length-2));
+				// Drops the line ending that WriteLine adds in saveProfile ("\r\n", or "\n" in a
+				// file written where that is the newline), so the hash covers the same Base64
+				// text that was hashed on save.
+				data_hash = GetMd5Hash(md5Hash, eText.TrimEnd('\r', '\n'));
 			}
 			if (!file_hash.Equals(data_hash))
 				return READ_PROFILE_RESULT.HASH_DOES_NOT_MATCH;
@@ -267,7 +265,7 @@ namespace game
 			string data_hash;
 			using (MD5 md5Hash = MD5.Create())
 			{
-				data_hash = GetMd5Hash(md5Hash, eText.Substring(0, eText.Length-2));
+				data_hash = GetMd5Hash(md5Hash, eText.TrimEnd('\r', '\n'));
 			}
 			if (!file_hash.Equals(data_hash))
 			{

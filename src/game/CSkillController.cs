@@ -100,8 +100,8 @@ namespace game
 
 				float sizeX = RTB0.sizeDelta.x;
                 
-				float x0 = RTB0.anchoredPosition.x - RTB1.anchoredPosition.x;
-				float x1 = RTB1.anchoredPosition.x - RTB2.anchoredPosition.x;
+				float x0 = RTB1.anchoredPosition.x - RTB0.anchoredPosition.x;
+				float x1 = RTB2.anchoredPosition.x - RTB1.anchoredPosition.x;
 				
 				// A gap wider than 1.5 button widths on one side leaves room there, so only the
 				// crowded pair is spread; otherwise all three are pushed apart in an order that

@@ -12,6 +12,8 @@ namespace game
 		public static float soundVolume = 1f;
 		public static float musicVolume = 1f;
 		private static CSoundManager Instance;
+		/// <summary>The pending stop of a timed looping sound, per source (StartSound).</summary>
+		static Dictionary<AudioSource, Coroutine> stopTimers = new Dictionary<AudioSource, Coroutine>();
 		
 		[SerializeField]
 		AudioClip main_menu = null;
@@ -246,8 +248,8 @@ namespace game
 		
 		static void setOrContinueAudioClip(AudioSource audioSorce, AudioClip newClip, float volume)
 		{
-			// A clip that is already playing is left untouched so music carries on across scenes;
-			// otherwise it restarts with a four-second fade-in.
+			// A clip that is already playing carries on across scenes, and a fade-in that the load
+			// stopped goes on from its volume; otherwise it restarts with a four-second fade-in.
 			if (audioSorce.clip != newClip || ! audioSorce.isPlaying)
 			{
 				audioSorce.Stop ();
@@ -259,6 +261,8 @@ namespace game
 					Instance.StartCoroutine(CommonIncludes.universalTimeLerp(0f, volume, 4f, delegate(float v) {audioSorce.volume = v;}));
 				}
 			}
+			else if (audioSorce.volume < volume)
+				Instance.StartCoroutine(CommonIncludes.universalTimeLerp(audioSorce.volume, volume, 4f, delegate(float v) {audioSorce.volume = v;}));
 		}
 		
 		
@@ -373,8 +377,10 @@ namespace game
 				return;
 			}
 			
-			if (sender)
-				sender.StopCoroutine("stopSoundAfter");
+			// The pending stop of an earlier timed sound on this source would cut the new one.
+			Coroutine stopTimer;
+			if (sender && stopTimers.TryGetValue(audioSorce, out stopTimer) && stopTimer != null)
+				sender.StopCoroutine(stopTimer);
 			
 			audioSorce.Stop();
 			audioSorce.clip = clip;
@@ -397,7 +403,7 @@ namespace game
 			}
 			
 			if (sender)
-				sender.StartCoroutine(stopSoundAfter(CH * clip.length, audioSorce));
+				stopTimers[audioSorce] = sender.StartCoroutine(stopSoundAfter(CH * clip.length, audioSorce));
 		}
 		
 		internal static void StartButtonSound(AudioClip clip)

@@ -84,10 +84,11 @@ namespace game
         public void hideBigImage()
         {
             changeState(false);
-            // Releases the texture loaded by showBigImage before dropping the sprite reference.
+            // Releases the texture and the sprite made by showBigImage before dropping the reference.
             if (BigPicture.sprite)
             {
                 Destroy(BigPicture.sprite.texture);
+                Destroy(BigPicture.sprite);
             }
             BigPicture.sprite = null;
         }

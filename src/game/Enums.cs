@@ -118,7 +118,9 @@ namespace game {
             if (!Instance) return;
             Instance.is_system_cursor = b;
             if (b) {
-                // A null texture restores the operating system cursor.
+                // Stops the click animation, which would set its cursor again every frame. A null
+                // texture restores the operating system cursor.
+                Instance.StopAllCoroutines();
                 Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
             } else {
                 setCursor(CURSOR_TYPE.GAME_CURSOR);
