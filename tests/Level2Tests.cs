@@ -1,6 +1,7 @@
 // Jobs of the second play level ("level_2") through the host: skills, hero skills, heroes, enemies,
 // towers and shields, gangsters, the curse and the citizen; and the rules they rest on (when a worker
-// is scared or defenceless, an enemy's death at zero HP), run in-process on the same level.
+// is scared or defenceless, an enemy's death at zero HP, the curse, a tower's fire loop, the camps),
+// run in-process on the same level.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -278,8 +279,48 @@ show LevelController/resources", "level_2");
                 Assert.True(skeleton.isAlive());
                 skeleton.HitEnemy(1);
                 Assert.False(skeleton.isAlive());
+                var awards = (Dictionary<string, int>)Host.Scenes.Get(CInGameAwards.Instance, "level_awards");
+                int kills = awards["ach_ghost"];
+                skeleton.HitEnemy(1);                                          // a hit on the dead one kills no more
+                Assert.Equal(kills, awards["ach_ghost"]);
                 Play.Commands("wait 0.1");
                 Assert.True(GameObject.Find("Skeleton(Clone)/image_death"));
+            });
+        }
+
+        [Fact]
+        public void Rules_TheCurseOutlastsStageZero_ATowerSwitchedOffAndOnShootsOnce_ALateCampKeepsTheOthers() {
+            Play.InProcess("Level2Tests", () => {
+                Play.Start("level_2");
+                Play.Commands(Begin.Trim().Split('\n'));
+                var curse = UnityEngine.Object.FindObjectOfType<Curse>();
+                var well = GameObject.Find("World/Well").GetComponent<CUniversalObject>();
+                well.config.current_stage = 0;
+                curse.SetEnable(true);                                         // cursed while the well waits at stage 0
+                Play.Commands("wait 0.1");
+                Assert.False(curse.GetComponentInChildren<SpriteRenderer>(true).enabled);
+                well.config.current_stage = 1;
+                Play.Commands("wait 0.1");
+                Assert.True(curse.gameObject.activeSelf);                      // shown again
+                Assert.True(curse.GetComponentInChildren<SpriteRenderer>(true).enabled);
+                var lone = new GameObject("LoneCurse");
+                Assert.Empty(CWaypoins.Instance.getNearPoint(lone.transform.position).objects);
+                lone.AddComponent<Curse>().SetEnable(true);                   // nothing there to curse
+                Assert.False(lone.activeSelf);
+
+                var tower = GameObject.Find("World/Tower").GetComponent<Tower>();
+                tower.enable(false);
+                tower.enable(true);                                            // while its loop waits for a target
+                var skeleton = GameObject.Find("Skeleton(Clone)").GetComponent<EnemySkeleton>();
+                var hp = typeof(CEnemy).GetField("current_HP", BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; i < 300 && (float)hp.GetValue(skeleton) == skeleton.max_HP; i++) Play.Commands("wait 0.05");
+                Play.Commands("wait 0.6");
+                Assert.Equal(1f, (float)hp.GetValue(skeleton));               // one shot, the next 1.5 s on
+
+                var late = new GameObject("LateCamp");
+                late.AddComponent<Graf>();
+                late.AddComponent<EnemyBase>();                                // a camp made during the level
+                Assert.Contains(skeleton, EnemyBase.GetEnemiesInZone(new Bounds(Vector3.zero, new Vector3(50, 50, 50))));
             });
         }
     }

@@ -1,6 +1,6 @@
 // Jobs of the third play level ("level_3") through the host: crafting, the investigation, the inventory and
 // the special objects; and the rules they rest on: a craft refused without its resources, the stones
-// puzzle solved only with every stone in place.
+// puzzle solved only with every stone in place, each time it opens.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -323,7 +323,43 @@ show World/Druid", "level_3");
             Assert.Contains("Druid\n  image", shows[6]);                                              // back after 3.5 s
         }
 
+        [Fact]
+        public void Shrine_HiddenAndShownAgain_ItsRingIsNotSetUpTwice() {
+            Play.InProcess("Level3Tests", () => {
+                Play.Start("level_3");
+                Play.Commands(Begin.Trim().Split('\n'));
+                var logged = new List<string>();
+                Action<string> log = Engine.Log;
+                Engine.Log = s => { logged.Add(s); log(s); };
+                try {
+                    GameObject shrine = GameObject.Find("World/Shrine");
+                    shrine.SetActive(false);
+                    shrine.SetActive(true);
+                    Play.Commands("wait 0.1", "click World/Shrine", "click LevelController/shrine_ring/bonus", "wait 0.1");
+                } finally {
+                    Engine.Log = log;
+                }
+                Assert.Contains(logged, s => s.StartsWith("addWorkerTarget Shrine"));
+                Assert.DoesNotContain(logged, s => s.Contains("Exception"));               // a ready effect per blessing, not one per enable
+            });
+        }
+
         // ------------------------------------------------------------------ rules, in-process
+        [Fact]
+        public void Chain_ALoopOfZeroTimesFiresOnceAFrame() {
+            Engine.Reset();
+            int fired = 0;
+            var chain = new GameObject("bell").AddComponent<ChainOfInteraction>();
+            chain.IsLoop = true;
+            chain.Interactions = new[] { new UnityEngine.Events.UnityEvent() };
+            chain.Times = new[] { 0f };
+            chain.Interactions[0].AddListener(() => { if (++fired == 100) chain.IsLoop = false; });   // ends a loop that never yields
+            chain.StartInteraction();
+            Assert.Equal(1, fired);
+            Engine.Frame(1 / 30f);
+            Assert.Equal(2, fired);
+        }
+
         [Fact]
         public void Craft_RefusedWithoutItsResources_OrForAnUnknownRecipe() {
             Engine.Reset();
@@ -366,20 +402,30 @@ show World/Druid", "level_3");
             var p = Open();
             var stages = (List<int>)Host.Scenes.Get(p, "ButtonsStages");
             var buttons = p.GetComponentsInChildren<Button>();
+            void Solve() {
+                Assert.Equal(3, stages.Count);
+                Assert.NotEqual(0, stages[0]);                                                       // never opens solved
+                Assert.All(buttons, b => Assert.Equal("stone", b.image.sprite.name));
+                foreach (int stone in new[] { 1, 2, 0 })
+                    while (stages.Count > 0 && stages[stone] != 0) {
+                        bool last = stone == 0 && stages[0] == 3;
+                        Assert.True(buttons[stone].gameObject.activeSelf);
+                        p.ClickOn(stone);
+                        if (!last) Assert.Equal(stages[stone] == 0 ? "stone_set" : "stone", buttons[stone].image.sprite.name);
+                    }
+                Assert.Empty(stages);                                                                // solved: the stones go
+                Assert.All(buttons, b => Assert.False(b.gameObject.activeSelf));
+            }
             Assert.Equal(3, buttons.Length);
-            Assert.NotEqual(0, stages[0]);                                                           // never opens solved
-            Assert.All(buttons, b => Assert.Equal("stone", b.image.sprite.name));
-            foreach (int stone in new[] { 1, 2, 0 })
-                while (stages.Count > 0 && stages[stone] != 0) {
-                    bool last = stone == 0 && stages[0] == 3;
-                    Assert.True(buttons[stone].gameObject.activeSelf);
-                    p.ClickOn(stone);
-                    if (!last) Assert.Equal(stages[stone] == 0 ? "stone_set" : "stone", buttons[stone].image.sprite.name);
-                }
-            Assert.Empty(stages);                                                                    // solved: the stones go
-            Assert.All(buttons, b => Assert.False(b.gameObject.activeSelf));
+            Solve();
             p.ClickOn(0);                                                                            // later clicks do nothing
             Assert.Empty(stages);
+            for (int i = 0; i < 40 && p.gameObject.activeSelf; i++) Engine.Frame(0.1f);             // the fade, then it closes
+            Assert.False(p.gameObject.activeSelf);
+            p.Open((CUniversalObject)Host.Scenes.Get(p, "activateObj"));                               // a second puzzle
+            Assert.All(buttons, b => Assert.True(b.gameObject.activeSelf));
+            Assert.Equal(1f, p.transform.Find("BG").GetComponent<Image>().color.a);
+            Solve();
         }
     }
 }

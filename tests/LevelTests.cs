@@ -1,5 +1,6 @@
 // Jobs of the first play level ("level_1") through the host, and the rules they rest on: payment and
-// refusal, paths round a dangerous point, stage moves by name, medals by difficulty, the best medal kept.
+// refusal, paths round a dangerous point, stage moves by name, medals by difficulty, the best medal kept,
+// objects made during the level, a walker held at a dangerous point.
 using System;
 using System.Collections.Generic;
 using game;
@@ -139,6 +140,27 @@ show World/House", "level_1", buildType: "CHEATS");
         }
 
         [Fact]
+        public void Castle_ItsHireButtonAsksTheScenesPrice_PaysForAWorker_AndGoesAtTheMaximum() {
+            string output = Play.Run(Begin + @"
+show World/Castle
+hover World/Castle/ControllerCanvas/upgrade_button
+wait 0.1
+show LevelController/bubble
+click World/Bush
+wait 5
+click World/Castle/ControllerCanvas/upgrade_button
+wait 0.1
+show World/Castle
+show LevelController/resources", "level_1");
+            string[] shows = Play.Shows(output);
+            Assert.Contains("ControllerCanvas\n    upgrade_button sprite=button (button, disabled)", shows[1]);   // 10 food of 20
+            Assert.Contains("NeedRow\n    label text=\"Need\"\n    icon0 sprite=food_res\n    count0 text=\"20\"", shows[2]);
+            Assert.Contains("1 sprite=worker_home\n    2 sprite=worker_home\n  ControllerCanvas\n", shows[3]);
+            Assert.DoesNotContain("upgrade_button", shows[3]);                                      // two of two workers
+            Assert.Contains("food text=\"0\"", shows[4]);
+        }
+
+        [Fact]
         public void Objectives_AllMet_CompleteTheLevel_ResultSavesTheMedal_ContinueOpensTheNextLevel() {
             string home = Play.NewHome();
             string output = Play.Run(Begin + @"
@@ -245,6 +267,34 @@ inspect MapWorld/Mill/blades", "level_1");
 
         // ------------------------------------------------------------------ rules, in-process
         [Fact]
+        public void Objects_MadeDuringTheLevel_AnInstantFirstStageEndsSafely_WorkBesideTheCastleFreesItsWorker() {
+            Play.InProcess("LevelTests", () => {
+                Play.Start("level_1");
+                Play.Commands(Begin.Trim().Split('\n'));
+                var parts = new Host.LevelParts { World = GameObject.Find("World").transform };
+                Sprite food = ResourceList.BaseResources[0];
+                Stage Sprout() { return Host.Scenes.ObjectStage("sprout", null, null, 0, Host.Scenes.Needs(null, E_PEOPLE_TYPE.E_TIME)); }
+                var bush = Host.Scenes.UniversalObject(parts, "Sprout", "obj_bush", new Vector3(3, 1), Sprout(),
+                    Host.Scenes.ObjectStage("gather", null, Host.Scenes.Res(food, 10), 1, Host.Scenes.Needs("Gather")));
+                bush.LevelStart();                                                      // as an enemy's object starts
+                Assert.Equal(2, bush.config.current_stage);
+                var seed = Host.Scenes.UniversalObject(parts, "Seed", "obj_bush", new Vector3(3, -1), Sprout());
+                seed.LevelStart();
+                Assert.False(seed.isDanger);                                            // all done at once: safe
+
+                // A well by the castle, reached at the castle's own point: its worker works at home.
+                var well = Host.Scenes.UniversalObject(parts, "Well", "obj_well", new Vector3(-0.5f, -0.3f),
+                    Host.Scenes.ObjectStage("draw", null, Host.Scenes.Res(food, 10), 0.5f, Host.Scenes.Needs("Gather")));
+                well.isStaticPosition = false;
+                well.LevelStart();
+                CWorker worker = CUnitController.Instance.getWorkers()[0];
+                Play.Commands("click World/Well", "wait 1.5");
+                Assert.Equal("20", GameObject.Find("LevelController/resources/food").GetComponent<UnityEngine.UI.Text>().text);
+                Assert.True(worker.isFreeState());                                      // the bag handed in, not carried on
+            });
+        }
+
+        [Fact]
         public void Stages_MoveByName_NextKeepsTheStage_AnUnknownNameKeepsIt() {
             var config = new CObjectConfig { arr_stage = new[] { new Stage { StageName = "build" }, new Stage { StageName = "upgrade" }, new Stage { StageName = "ruin" } } };
             config.setStageByName("ruin");
@@ -259,20 +309,25 @@ inspect MapWorld/Mill/blades", "level_1");
             Assert.Null(config.getCurrentStage());
         }
 
-        [Fact]
-        public void Paths_GoRoundADangerousPoint_AndThroughItWhenItIsTheOnlyWay() {
+        static CWaypoins Graph() {
             Engine.Reset();
             var go = new GameObject("Waypoints");
             go.SetActive(false);
-            // 0 - 1 - 2 straight; 0 - 3 - 4 - 2 the long way; 5 hangs off 1 only.
+            // 0 - 1 - 2 straight; 0 - 3 - 4 - 2 the long way; 5 hangs off 1 only; 6 is linked to none.
             var graf = go.AddComponent<Graf>();
-            graf.points = new List<Vector3> { new Vector3(0, 0), new Vector3(1, 0), new Vector3(2, 0), new Vector3(0, -1), new Vector3(1, -2), new Vector3(1, 1) };
-            graf.pointProperties = new List<string> { "", "", "", "", "", "" };
+            graf.points = new List<Vector3> { new Vector3(0, 0), new Vector3(1, 0), new Vector3(2, 0), new Vector3(0, -1), new Vector3(1, -2), new Vector3(1, 1), new Vector3(5, 5) };
+            graf.pointProperties = new List<string> { "", "", "", "", "", "", "" };
             int[] e = { 0, 1, 1, 2, 0, 3, 3, 4, 4, 2, 1, 5 };
             for (int i = 0; i < e.Length; i += 2) graf.edges.Add(new Edge { start = e[i], end = e[i + 1] });
             var waypoints = go.AddComponent<CWaypoins>();
             waypoints.stepPrefab = new GameObject("step");
             go.SetActive(true);
+            return waypoints;
+        }
+
+        [Fact]
+        public void Paths_GoRoundADangerousPoint_AndThroughItWhenItIsTheOnlyWay() {
+            CWaypoins waypoints = Graph();
             List<Point> p = waypoints.points;
             Assert.Equal(new[] { p[0], p[1], p[2] }, waypoints.getPath(p[0], p[2]));
 
@@ -285,6 +340,37 @@ inspect MapWorld/Mill/blades", "level_1");
             Assert.Same(p[1], waypoints.isRoadDanger(p[0], p[5]));
             waypoints.MarkAllReachablePointFrom(p[0]);
             Assert.Equal(-1, p[5].search_type);                                            // not past the danger
+        }
+
+        [Fact]
+        public void Walking_APausedUnitWaitsOutItsDangerousProblem_AWayToNowhereLeavesTheWalkOn() {
+            List<Point> p = Graph().points;
+            var rock = new GameObject("Rock").AddComponent<CUniversalObject>();
+            rock.transform.position = p[1].position;
+            rock.gameObject.AddComponent<BoxCollider2D>().size = Vector2.one;
+            ((List<Point>)Host.Scenes.Get(rock, "placePoses")).Add(p[1]);
+            var danger = typeof(CUniversalObject).GetProperty("isDanger");
+            danger.SetValue(rock, true);
+            p[1].AddObject(rock);
+            var walker = new GameObject("Walker").AddComponent<People>();
+            new GameObject("image").transform.SetParent(walker.transform);
+            walker.speed = 1;
+            Engine.Frame(0.1f);
+            walker.moveFromTo(p[0], p[5]);                                                 // through the rock: the only way
+            for (int i = 0; i < 7; i++) Engine.Frame(0.1f);
+            walker.pauseMove(true);                                                        // held in the rock's zone
+            for (int i = 0; i < 3; i++) Engine.Frame(0.1f);
+            Assert.False(walker.isMoving);
+            danger.SetValue(rock, false);
+            Engine.Frame(0.1f);
+            Assert.True(walker.isMoving);                                                  // solved: on again
+            walker.moveTo(p[6]);                                                           // no way there
+            for (int i = 0; i < 6; i++) Engine.Frame(0.1f);
+            Assert.True(walker.isMoving);
+            for (int i = 0; i < 25; i++) Engine.Frame(0.1f);
+            Assert.Equal((Vector2)p[5].position, (Vector2)walker.transform.position);      // and the walk's end reached
+            walker.moveMaxTo(p[6]);                                                        // nothing to walk: there at once
+            Assert.True(walker.isArrived);
         }
     }
 }

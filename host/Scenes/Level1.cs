@@ -1,7 +1,7 @@
 // The host's first play level, "level_1" (built in code in place of the scene file): the castle with
-// one worker (a second one can be hired), a berry bush and a tree to gather from, a house built for
-// wood and food and upgraded for gold, and a tavern that hires a worker. Distances and work times are
-// short so a run takes little simulated time.
+// one worker (a second one can be hired at its own button), a berry bush and a tree to gather from, a
+// house built for wood and food and upgraded for gold, and a tavern that hires a worker. Distances and
+// work times are short so a run takes little simulated time.
 using game;
 using UnityEngine;
 
@@ -18,6 +18,7 @@ namespace Host
                 new Vector3(3, 0), new Vector3(2, -1), new Vector3(0, 1),
             }, new[] { 0, 1, 1, 2, 1, 3, 3, 4, 1, 5, 5, 4, 1, 6 });
             CUnitController castle = Castle(p, Vector3.zero, 1f, "Gather", "Chop", "Build");
+            HireButton(castle, Res(p.Food, 20));
 
             var bush = UniversalObject(p, "Bush", "obj_bush", new Vector3(1, 1.3f),
                 ObjectStage("gather", null, Res(p.Food, 10), 1, Needs("Gather")));

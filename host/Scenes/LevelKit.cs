@@ -258,6 +258,21 @@ namespace Host
             });
         }
 
+        /// <summary>The castle's own hire button "ControllerCanvas/upgrade_button": a click calls AddWorker, hovering
+        /// it shows the price; one price a purchase, the last repeating.</summary>
+        public static Button HireButton(CUnitController castle, params ResourceList[] prices) {
+            var canvas = Obj("ControllerCanvas", castle.transform, true);
+            Add<Canvas>(canvas);
+            var button = Button("upgrade_button", canvas.transform, null, null);
+            button.onClick.AddPersistentListener(castle, "AddWorker", PersistentListenerMode.Void);
+            Add<EventTrigger>(button.gameObject, t => {
+                t.triggers.Add(MapTrigger(EventTriggerType.PointerEnter, castle, "mouseEnterUpgradeButton"));
+                t.triggers.Add(MapTrigger(EventTriggerType.PointerExit, castle, "mouseExitButton"));
+            });
+            Set(castle, "upgrade_price", new List<ResourceList>(prices));
+            return button;
+        }
+
         public static CWorker WorkerPrefab(string name, E_PEOPLE_TYPE type, params string[] workAnimations) {
             return WorkerPrefab<CWorker>(name, type, workAnimations);
         }

@@ -201,8 +201,9 @@ namespace game
     }
     public void HitEnemy(float damage = 1.0f)
     {
-      // Hits while the die animation plays are ignored, so the kill counts only once.
-      if( StateMashine.GetCurrentAnimatorStateInfo(0).fullPathHash == stateDie )
+      // Hits once HP is down, or while the die animation plays, are ignored, so the kill counts
+      // only once.
+      if( !isAlive() || StateMashine.GetCurrentAnimatorStateInfo(0).fullPathHash == stateDie )
       {
         return;
       }

@@ -36,7 +36,7 @@ namespace game
 			if (_name[0] == '%')
 			{
 				int probability = int.Parse(_name.Substring(1, 2));
-				if (UnityEngine.Random.Range(0, 100) > probability)
+				if (UnityEngine.Random.Range(0, 100) >= probability)
 				{
 					current_stage += 1;
 					return;

@@ -25,7 +25,7 @@ namespace game {
         [SerializeField] private int inGameMaxWorkers = 4;
 
         private List<WorkerTarget> worker_targets;
-        private List<ResourceList> upgrade_price;
+        [SerializeField] private List<ResourceList> upgrade_price;
         private int upgrade_stage = 0;
 
         public float default_speed = 0.04f;
@@ -81,7 +81,8 @@ namespace game {
         }
         
         public void LevelStart() {
-            upgrade_price = new List<ResourceList>();
+            // The worker prices come from the scene, one per purchase; the last one repeats.
+            if (upgrade_price == null) upgrade_price = new List<ResourceList>();
 
             Vector3 _pos = transform.position;
             Transform waypoint = transform.Find("waypoint");
@@ -109,7 +110,7 @@ namespace game {
 
             var canvas = transform.Find("ControllerCanvas");
             if (canvas) {
-                upgrade_button = transform.Find("upgrade_button").GetComponent<Button>();
+                upgrade_button = canvas.Find("upgrade_button").GetComponent<Button>();
                 // The purchase UI is shown only when the level allows more workers than the
                 // starting count.
                 canvas.gameObject.SetActive(max_worker_count > start_worker_count);

@@ -152,11 +152,6 @@ namespace game {
 				v_index++;
 			}
 
-			// Timed and click-only first stages start right away and may advance the stage before
-			// the danger flag and waypoints are set below.
-			startIfTimingWork();
-			startIfOnlyClickWork();
-
             CLevelController.Instance.OnResourceCountChange.AddListener(SetReachableMarkBright);
 			// Every object starts dangerous; it turns safe only when a stage ends with NextStage
 			// <= 0.
@@ -196,6 +191,11 @@ namespace game {
                 Point block_point = CWaypoins.Instance.getNearPoint(blockTransform.position);
                 block_point.AddObject(this);
             }
+
+			// Timed and click-only first stages start right away, once the danger flag and
+			// waypoints are set, since they may advance the stage at once.
+			startIfTimingWork();
+			startIfOnlyClickWork();
 
             // The default interaction waits one frame, so other objects can finish their own
             // LevelStart first.

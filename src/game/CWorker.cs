@@ -96,9 +96,8 @@ namespace game
 
         public bool isWorkerInSave()
         {
-            // Compares fullPathHash with a short-name hash, so this matches only if the two happen
-            // to be equal.
-            return StateMashine.GetCurrentAnimatorStateInfo(0).fullPathHash == stateInHome;
+            // InHome is a state of the movement layer, named by its short-name hash.
+            return StateMashine.GetCurrentAnimatorStateInfo(1).shortNameHash == stateInHome;
         }
 
         public AnimatorStateInfo getCurrentStateInfo()
@@ -289,7 +288,8 @@ namespace game
 
         /// <summary>
         /// Ignores calls for other targets and calls while the object is inactive. The bag float is
-        /// set after goHome, so the carry pose starts with the walk.
+        /// set before goHome, so the carry pose starts with the walk and a worker already at home
+        /// hands the bag in at once.
         /// </summary>
         public void StopWorking(CUniversalObject obj)
         {
@@ -310,11 +310,11 @@ namespace game
             bool gotResources = GetResoursesFromTarget();
 
             target = null;
-            goHome();
             if (gotResources)
             {
                 StateMashine.SetFloat(floatBag, 1f);
             }
+            goHome();
             setStateTrigger(trigerFinishWork);
         }
 

@@ -40,9 +40,11 @@ namespace game
                 return;
 
             // target is resolved lazily. Init leaves it null and hides this object when the
-            // nearest point holds no objects.
+            // nearest point holds no objects; then there is nothing to curse.
             if (!target)
                 Init();
+            if (!target)
+                return;
             foreach (Stage stage in target.config.arr_stage)
             {
                 if (isEnable)
@@ -78,9 +80,10 @@ namespace game
         {
             if (!target)
                 return;
-            // Shown only once the target has passed stage 0. While inactive, Update stops running,
-            // so it cannot reactivate itself.
-            gameObject.SetActive(target.config.current_stage > 0);
+            // Shown only while the target is past stage 0. Its renderers are switched rather than
+            // the object, so Update keeps running and shows it again once the stage advances.
+            foreach (Renderer renderer in GetComponentsInChildren<Renderer>())
+                renderer.enabled = target.config.current_stage > 0;
         }
 
         private void AddSelfBubbleInfo(BubbleInfo bubbleInfo)

@@ -22,8 +22,8 @@ namespace game
         [SerializeField] private CUniversalObject RespawnObject;
 
         /// <summary>
-        /// Shared by every camp; it is cleared in each Awake, so only camps whose Start runs after
-        /// the last Awake are listed.
+        /// Shared by every camp; each Awake drops the camps destroyed with an earlier scene, and
+        /// each Start adds its own camp.
         /// </summary>
         static List<EnemyBase> enemiesBases = new List<EnemyBase>(3);
         public EnemyBase()
@@ -66,7 +66,7 @@ namespace game
 
         private void Awake()
         {
-            enemiesBases.Clear();
+            enemiesBases.RemoveAll(b => !b);
         }
         void Start()
         {
@@ -104,15 +104,16 @@ namespace game
                     createNewEnemy(false);
                 }
             }
-            StartCoroutine(moveNextEnemy());
+            StopCoroutine("moveNextEnemy");
+            StartCoroutine("moveNextEnemy");
 
         }
 
         public void disableBase()
         {
             Enable = false;
-            // The coroutine was started from an IEnumerator, so stopping it by name has no effect;
-            // the loop ends through the Enable check instead.
+            // The loop was started by name, so stopping it by name ends it here; enableBase starts
+            // a fresh one.
             StopCoroutine("moveNextEnemy");
         }
 

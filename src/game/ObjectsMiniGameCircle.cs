@@ -63,7 +63,16 @@ namespace game
                 transform.localScale = scale;
             }
 
+            // A finished puzzle hid its buttons and faded its images: as in Awake every child is
+            // shown again, opaque, and the light clear.
+            for (int i = 0; i < transform.childCount; i++)
+                transform.GetChild(i).gameObject.SetActive(true);
+            foreach (Image image in GetComponentsInChildren<Image>())
+                image.color = Color.white;
+            transform.Find("Light").GetComponent<Image>().color = new Color(1, 1, 1, 0);
+
             // Takes the first three Button children in order. Lines below need at least two.
+            Buttons.Clear();
             for (int i = 0; i < transform.childCount; i++)
             {
                 var b = transform.GetChild(i).GetComponent<Button>();
@@ -75,10 +84,16 @@ namespace game
                 }
             }
 
-            firstImage = Buttons[0].image.sprite;
-            secondImage = Buttons[1].image.sprite;
+            // Read at the first Open only: afterwards the stones show whichever sprite their step
+            // gave.
+            if (!secondImage)
+            {
+                firstImage = Buttons[0].image.sprite;
+                secondImage = Buttons[1].image.sprite;
+            }
 
             var animation = transform.Find("Animation");
+            finalStone.Clear();
             for (int i = 0; i < animation.childCount; i++)
                 finalStone.Add(animation.GetChild(i).GetComponent<RectTransform>());
 

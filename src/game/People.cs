@@ -192,7 +192,7 @@ namespace game
                     do
                     {
                         if (currentProblemObject &&
-                            currentProblemObject.placePos.isDanger) //check problem solve
+                            !currentProblemObject.placePos.isDanger) //check problem solve
                             problemIsSolved();
                         yield return null;
                     } while (isForceStop || !isMoving);
@@ -208,6 +208,7 @@ namespace game
             isMoving = true;
             isArrived = false;
             peopleTarget = null;
+            isRandomMove = false;
             startShift = 0;
 
             print("startMoving " + name + " ");
@@ -316,13 +317,14 @@ namespace game
 
         public void moveFromTo(Point from, Point to)
         {//Внешний вызов на передвижение
-            road.Clear();
-
             // Replaces any running move; an empty path leaves the current move running.
-            road = CWaypoins.Instance.getPath(from, to);
+            var path = CWaypoins.Instance.getPath(from, to);
 
-            if (road.Count == 0)
+            if (path.Count == 0)
                 return;
+
+            road.Clear();
+            road = path;
 
             if (lastMove != null)
                 StopCoroutine(lastMove);
@@ -331,25 +333,28 @@ namespace game
 
         public void moveTo(Point to)
         {//Внешний вызов на передвижение
-            road.Clear();
+            List<Point> path;
 
             // Plans from the next point when it is safe, else the last one, else from the current
-            // position.
+            // position; an empty path leaves the current move running.
             if (nextRoadPoint != null && !nextRoadPoint.isDanger)
             {
-                road = CWaypoins.Instance.getPath(nextRoadPoint, to);
+                path = CWaypoins.Instance.getPath(nextRoadPoint, to);
             }
             else if (!lastRoadPoint.isDanger)
             {
-                road = CWaypoins.Instance.getPath(lastRoadPoint, to);
+                path = CWaypoins.Instance.getPath(lastRoadPoint, to);
             }
             else
             {
-                road = CWaypoins.Instance.getPath(transform.position, to);
+                path = CWaypoins.Instance.getPath(transform.position, to);
             }
 
-            if (road.Count == 0)
+            if (path.Count == 0)
                 return;
+
+            road.Clear();
+            road = path;
 
             string str = "Worker road: ";
             for (int i = 0; i < road.Count; i++)
@@ -384,7 +389,7 @@ namespace game
             // cut at index 0 is not made.
             int index = CWaypoins.Instance.isRoadDangerIndex(road);
 
-            if (index < 0 && road[road.Count - 1].isDanger)
+            if (index < 0 && road.Count > 0 && road[road.Count - 1].isDanger)
                 index = road.Count - 1;
 
             if (index > 0)
@@ -506,7 +511,8 @@ namespace game
             if (lastMove != null)
                 StopCoroutine(lastMove);
             lastMove = StartCoroutine(move());
-            // Set after StartCoroutine; the coroutine checks the flag only on a later frame.
+            // Set after StartCoroutine because startMoving clears the flag on the coroutine's first
+            // step; the coroutine checks it only on a later frame.
             isRandomMove = true;
         }
 

@@ -26,6 +26,7 @@ namespace game
 
         private search_delegate searchTarget;
         private float wait_radar_cooldown = 0.5f;
+        private Coroutine fire_loop;
 
         public float fire_cooldown = 1;
         public float damage = 1;
@@ -44,7 +45,7 @@ namespace game
                 searchTarget = searchWorkerTarget;
 
             if (tower_enabled)
-                StartCoroutine(fire());
+                fire_loop = StartCoroutine(fire());
         }
 
         public void enable(bool b)
@@ -53,9 +54,13 @@ namespace game
                 return;
             tower_enabled = b;
             if (tower_enabled)
-                StartCoroutine(fire());
-            else
-                StopCoroutine(fire());
+                fire_loop = StartCoroutine(fire());
+            else if (fire_loop != null)
+            {
+                // A shot cut off in flight takes its bullet with it.
+                StopCoroutine(fire_loop);
+                bullet.GetComponent<SpriteRenderer>().enabled = false;
+            }
         }
 
         /// <summary>
@@ -64,7 +69,8 @@ namespace game
         /// </summary>
         IEnumerator fire()
         {
-            // Setting tower_enabled to false ends the loop after the current shot or wait.
+            // enable(false) stops the loop at once; the flag also ends it after the current shot
+            // or wait.
             while (tower_enabled)
             {
                 People target = searchTarget();
