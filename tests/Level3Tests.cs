@@ -325,23 +325,17 @@ show World/Druid", "level_3");
 
         [Fact]
         public void Shrine_HiddenAndShownAgain_ItsRingIsNotSetUpTwice() {
-            Play.InProcess("Level3Tests", () => {
+            var logged = new List<string>();
+            Play.InProcess("Level3Tests", logged, () => {
                 Play.Start("level_3");
                 Play.Commands(Begin.Trim().Split('\n'));
-                var logged = new List<string>();
-                Action<string> log = Engine.Log;
-                Engine.Log = s => { logged.Add(s); log(s); };
-                try {
-                    GameObject shrine = GameObject.Find("World/Shrine");
-                    shrine.SetActive(false);
-                    shrine.SetActive(true);
-                    Play.Commands("wait 0.1", "click World/Shrine", "click LevelController/shrine_ring/bonus", "wait 0.1");
-                } finally {
-                    Engine.Log = log;
-                }
-                Assert.Contains(logged, s => s.StartsWith("addWorkerTarget Shrine"));
-                Assert.DoesNotContain(logged, s => s.Contains("Exception"));               // a ready effect per blessing, not one per enable
+                GameObject shrine = GameObject.Find("World/Shrine");
+                shrine.SetActive(false);
+                shrine.SetActive(true);
+                Play.Commands("wait 0.1", "click World/Shrine", "click LevelController/shrine_ring/bonus", "wait 0.1");
             });
+            Assert.Contains(logged, s => s.StartsWith("addWorkerTarget Shrine"));
+            Assert.DoesNotContain(logged, s => s.Contains("Exception"));               // a ready effect per blessing, not one per enable
         }
 
         // ------------------------------------------------------------------ rules, in-process

@@ -111,21 +111,15 @@ namespace Game.Tests
 
         [Fact]
         public void Cartoon_WithoutSlides_MovesOnWithoutError() {
-            Play.InProcess("LevelControllerTests", () => {
-                var log = new List<string>();
-                System.Action<string> print = Engine.Log;
-                Engine.Log = log.Add;
-                try {
-                    Play.Start("Cartoon_2");
-                    CProfileManager.SetString("AfterCartooneScene", "MapScene");
-                    GameObject.Find("Canvas/Cartoon2").GetComponent<CCartoonScene>().strings.Clear();
-                    Play.Commands("wait 0.1", "key Mouse0", "wait 3");
-                } finally {
-                    Engine.Log = print;
-                }
-                Assert.DoesNotContain(log, l => l.Contains("Exception"));
+            var log = new List<string>();
+            Play.InProcess("LevelControllerTests", log, () => {
+                Play.Start("Cartoon_2");
+                CProfileManager.SetString("AfterCartooneScene", "MapScene");
+                GameObject.Find("Canvas/Cartoon2").GetComponent<CCartoonScene>().strings.Clear();
+                Play.Commands("wait 0.1", "key Mouse0", "wait 3");
                 Assert.Equal("MapScene", Engine.ActiveScene);
             });
+            Assert.DoesNotContain(log, l => l.Contains("Exception"));
         }
     }
 }

@@ -148,7 +148,7 @@ show Bang/Minigame_Interface", "level_6", home);
         [Fact]
         public void Bang_AZeroDigitSpawnsNothing_ATargetTappedLateFreesItsPlaceOnce() {
             var log = new List<string>();
-            Caught(() => {
+            Play.InProcess("MiniGameTests", log, () => {
                 Play.Start("level_6");
                 var bang = GameObject.Find("Bang").GetComponent<BangGame.BangGameController>();
                 bang.Pattern = new List<int> { 102 };                       // pear, nothing, apple
@@ -162,7 +162,7 @@ show Bang/Minigame_Interface", "level_6", home);
                 bang.Positions.RemoveRange(1, 2);                           // one place; an apple rises 1 s, holds 2, sinks 1
                 Play.Commands("wait 2.5", "click Bang/Targets/apple(Clone)", "wait 3");
                 Assert.Equal("apple(Clone)", Children("Bang/Targets"));     // the next apple, alone at the place
-            }, log);
+            });
             Assert.DoesNotContain(log, l => l.Contains("Exception"));
         }
 
@@ -245,13 +245,6 @@ show Canvas_UI/Menu/Back", "level_6");
             Assert.True(tile.IsCompleted);
         }
 
-        /// <summary>Runs body with the game in this process, its log caught in log.</summary>
-        static void Caught(Action body, List<string> log) {
-            Action<string> old = Engine.Log;
-            Engine.Log = log.Add;
-            try { Play.InProcess("MiniGameTests", body); } finally { Engine.Log = old; }
-        }
-
         static string Children(string path) {
             return string.Join(" ", GameObject.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
         }
@@ -263,7 +256,7 @@ show Canvas_UI/Menu/Back", "level_6");
             var log = new List<string>();
             Host.Scenes.MajongLayers = new[] { ". B5 . .", "T1 S5 U1 ." };
             try {
-                Caught(() => {
+                Play.InProcess("MiniGameTests", log, () => {
                     Play.Start("level_4");
                     Play.Commands("click Majong/start_panel/play", "click Board/Layer1/T", "click Board/Layer1/U", "wait 2");
                     Assert.Equal("empty B", Children("Board/Layer0"));          // S gone, the spare in play
@@ -272,7 +265,7 @@ show Canvas_UI/Menu/Back", "level_6");
                     Assert.Equal("chip_5", GameObject.Find("Board/Layer0/empty").GetComponent<SpriteRenderer>().sprite.name);
                     Play.Commands("click Board/Layer0/empty", "click Board/Layer0/B", "wait 2");
                     Assert.True(GameObject.Find("Majong").GetComponent<MajongController>().LevelCompleted);
-                }, log);
+                });
             } finally {
                 Host.Scenes.MajongLayers = board;
             }

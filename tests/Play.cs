@@ -80,6 +80,13 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>InProcess, with what the game logs meanwhile gathered into log instead of printed.</summary>
+        public static void InProcess(string name, List<string> log, Action body) {
+            Action<string> print = Engine.Log;
+            Engine.Log = log.Add;
+            try { InProcess(name, body); } finally { Engine.Log = print; }
+        }
+
         /// <summary>In process: a start as in a new process, where the profile manager claims its instance again.</summary>
         public static void Start(string scene) { ForgetProfileManager(); Host.Program.Start(scene); }
         static void ForgetProfileManager() {
