@@ -96,9 +96,9 @@ wait 0.5
 click Shard/Targets/time(Clone)
 wait 1
 show Shard/Panel
-wait 1
+wait 1.4
 click Shard/Targets/all(Clone)
-wait 2.5
+wait 2.1
 click Shard/Targets/plus(Clone)
 wait 0.5
 click Shard/Targets/plus(Clone)
