@@ -13,7 +13,7 @@ namespace Game.Tests
 {
     public class LevelControllerTests
     {
-        static readonly string[] Begin = { "wait 0.1", "click LevelController/start_panel/Play", "click LevelController/dialog_panel/next", "click LevelController/dialog_panel/next" };
+        static readonly string[] Begin = LevelTests.Begin.Trim().Split('\n');
 
         [Fact]
         public void Menu_ClosesWithFalse_TheBubbleHidesFromTheQuery_TheEndNeedsNoFireworks() {

@@ -12,7 +12,7 @@ namespace Game.Tests
 {
     public class LevelTests
     {
-        const string Begin = "wait 0.1\nclick LevelController/start_panel/Play\nclick LevelController/dialog_panel/next\nclick LevelController/dialog_panel/next\n";
+        internal const string Begin = "wait 0.1\nclick LevelController/start_panel/Play\nclick LevelController/dialog_panel/next\nclick LevelController/dialog_panel/next\n";
         const string Complete = "key KeypadEnter\nwait 0.1\nclick LevelController/dialog_panel/next\nwait 3.5\n";
 
         [Fact]
