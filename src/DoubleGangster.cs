@@ -67,7 +67,6 @@ public class DoubleGangster : MonoBehaviour {
     }
 
     bool isFinish() {
-        bool isEnd = ((firstObj.getVMarkerState() + secondObj.getVMarkerState()) > 0);
-        return isEnd;
+        return (firstObj.getVMarkerState() + secondObj.getVMarkerState()) > 0;
     }
 }
