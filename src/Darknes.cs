@@ -80,25 +80,25 @@ public class Darknes : MonoBehaviour {
         {
             if (IsConvex(vertexList, n))
             {
-                bool triangleHasPoints = true;
-                var start = vertexList.First;
-                while (start != null)
+                bool isEar = true;
+                var other = vertexList.First;
+                while (other != null)
                 {
                     var prev = CyclePrevious(vertexList, n);
                     var next = CycleNext(vertexList, n);
-                    if (start != prev && start != n && start != next)
+                    if (other != prev && other != n && other != next)
                     {
-                        if (IsPointInTriangle(start.Value, prev.Value, n.Value, next.Value))
+                        if (IsPointInTriangle(other.Value, prev.Value, n.Value, next.Value))
                         {
-                            triangleHasPoints = false;
+                            isEar = false;
                             break;
                         }
                     }
-                    start = start.Next;
+                    other = other.Next;
                 }
 
                 // No other vertex lies inside the triangle, so n is an ear and can be cut off.
-                if (triangleHasPoints)
+                if (isEar)
                 {
                     // Add vertex index to the index array
                     indices[indices_index] = (ushort) CyclePrevious(vertexList, n).Value.z;
@@ -118,9 +118,9 @@ public class Darknes : MonoBehaviour {
         }
 
         // Add the remaining triangle to the index list
-        foreach (Vector3 z in vertexList)
+        foreach (Vector3 vertex in vertexList)
         {
-            indices[indices_index] = (ushort) z.z;
+            indices[indices_index] = (ushort) vertex.z;
             indices_index++;
         }
 
