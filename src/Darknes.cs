@@ -173,12 +173,10 @@ public class Darknes : MonoBehaviour {
         Vector3 Q = p - t1;
         // Solves p - t1 = u*r + t*s. Points on an edge count as inside.
         float u = (Q.x*s.y-s.x*Q.y)/(r.x*s.y-s.x*r.y);
-        bool cond2 = u >= 0 && u <= 1;
-        if (cond2)
+        if (u >= 0 && u <= 1)
         {
             float t = (Q.x*r.y-r.x*Q.y)/(s.x*r.y-r.x*s.y);
-            bool cond3 = t >= 0 && u + t <= 1;
-            if (cond3)
+            if (t >= 0 && u + t <= 1)
                 return true; 
         }
         return false;
