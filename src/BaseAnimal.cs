@@ -58,11 +58,11 @@ public class BaseAnimal : MonoBehaviour {
                 // Rate in lerp units per second: with speed 1/3 and a distance of 2, t gains 1/6
                 // per second and the walk takes 6 seconds. A zero distance divides to infinity and
                 // ends the walk after one frame.
-                float time = speed / ((startPos - point).magnitude);
+                float rate = speed / ((startPos - point).magnitude);
                 while (t <  1.0f) {
                     transform.localPosition = Vector3.Lerp(startPos, point, t);
                     yield return null;
-                    t += Time.deltaTime * time;
+                    t += Time.deltaTime * rate;
                 }
             }
             // Snaps to the target because t usually overshoots 1 on the last frame.
