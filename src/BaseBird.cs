@@ -15,28 +15,28 @@ public class BaseBird : BaseAnimal {
     }
 
     protected override Vector3 getRandomPoint(Rect rectangle) {
-        // Despite the name this is a distance along the whole perimeter, 62.4 here, walked
-        // clockwise from the top-left corner.
-        float half_peremetr = Random.Range(0, (rectangle.width + rectangle.height)*2);
+        // A distance along the whole perimeter, 62.4 here, laid along the top, right, bottom and
+        // left sides in turn, each measured from its left or lower end.
+        float distance = Random.Range(0, (rectangle.width + rectangle.height)*2);
         //TOP
-        if (half_peremetr < rectangle.width) {
-            return new Vector3(rectangle.xMin + half_peremetr, rectangle.yMax);
+        if (distance < rectangle.width) {
+            return new Vector3(rectangle.xMin + distance, rectangle.yMax);
         } else {
-            half_peremetr -= rectangle.width;
+            distance -= rectangle.width;
         }
         //RIGHT
-        if (half_peremetr < rectangle.height) {
-            return new Vector3(rectangle.xMax, rectangle.yMin + half_peremetr);
+        if (distance < rectangle.height) {
+            return new Vector3(rectangle.xMax, rectangle.yMin + distance);
         } else {
-            half_peremetr -= rectangle.height;
+            distance -= rectangle.height;
         }
         //BOTTOM
-        if (half_peremetr < rectangle.width) {
-            return new Vector3(rectangle.xMin + half_peremetr, rectangle.yMin);
+        if (distance < rectangle.width) {
+            return new Vector3(rectangle.xMin + distance, rectangle.yMin);
         } else {
-            half_peremetr -= rectangle.width;
+            distance -= rectangle.width;
         }
         // What remains lies on the left side, measured upward from the bottom-left corner.
-        return new Vector3(rectangle.xMin, rectangle.yMin + half_peremetr);
+        return new Vector3(rectangle.xMin, rectangle.yMin + distance);
     }
 }
