@@ -8,7 +8,7 @@ public class CAwardLevelsHolder : MonoBehaviour
     public static CAwardLevelsHolder Instance = null;
 
     private string insrustionName = "AwardLevels";
-    private static Dictionary<string, int[]> textDictionary = new Dictionary<string, int[]>();
+    private static Dictionary<string, int[]> levelsDictionary = new Dictionary<string, int[]>();
 
     /// <summary>
     /// Only one instance survives scene loads. A duplicate destroys itself before touching the
@@ -55,10 +55,10 @@ public class CAwardLevelsHolder : MonoBehaviour
                 nums[i] = int.Parse(lvls[i]);
 
             // With duplicate keys the first one read wins.
-            if (textDictionary.ContainsKey(key))
+            if (levelsDictionary.ContainsKey(key))
                 Debug.Log("Double Key:" + key);
             else
-                textDictionary.Add(key, nums);
+                levelsDictionary.Add(key, nums);
         }
     }
 
@@ -69,7 +69,7 @@ public class CAwardLevelsHolder : MonoBehaviour
     /// </summary>
     public int getLevelByName(string key)
     {
-        if (textDictionary.ContainsKey(key))
+        if (levelsDictionary.ContainsKey(key))
             return getLevelsByShortName(key)[0];
 
         int cut_sim_ind = key.LastIndexOf('_');
@@ -79,7 +79,7 @@ public class CAwardLevelsHolder : MonoBehaviour
         char ind = key[cut_sim_ind + 1];
         key = key.Remove(cut_sim_ind, key.Length - cut_sim_ind);
         // if after cut dont have value
-        if (!textDictionary.ContainsKey(key))
+        if (!levelsDictionary.ContainsKey(key))
             return -1;
 
         int[] lvls = getLevelsByShortName(key);
@@ -100,11 +100,11 @@ public class CAwardLevelsHolder : MonoBehaviour
 
     public int[] getLevelsByShortName(string key)
     {
-        if (!textDictionary.ContainsKey(key))
+        if (!levelsDictionary.ContainsKey(key))
             return new int[0];
 
         int[] ret;
-        textDictionary.TryGetValue(key, out ret);
+        levelsDictionary.TryGetValue(key, out ret);
         return ret;
     }
 }
