@@ -51,8 +51,8 @@ public class CBird_3D : MonoBehaviour {
 
 		_transform.position = interpolation.CurentPosition;
 
-		Vector3 acc = interpolation.CurentSpeed;
-		Quaternion q = Quaternion.FromToRotation (Vector3.left, new Vector3 (acc.x, 0, acc.y * sqrt2));
+		Vector3 velocity = interpolation.CurentSpeed;
+		Quaternion q = Quaternion.FromToRotation (Vector3.left, new Vector3 (velocity.x, 0, velocity.y * sqrt2));
 		Quaternion q1 = Quaternion.FromToRotation (Vector3.down, interpolation.CurentAcceliration + Vector3.down);
 		_transform.localRotation = q;
 	}
