@@ -26,9 +26,9 @@ public class CreditsPanel : MonoBehaviour
         // that fail isFullName become headers preceded by a spacer.
         for (int i = 2; i < authors.Length; i++)
         {
-            bool isName = !isFullName(authors[i]);
-            var prefab = isName ? HeaderText : BodyText;
-            if (isName)
+            bool isHeader = !isFullName(authors[i]);
+            var prefab = isHeader ? HeaderText : BodyText;
+            if (isHeader)
             {
                 Instantiate(space, textParent);
             }
