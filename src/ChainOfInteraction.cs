@@ -19,12 +19,12 @@ public class ChainOfInteraction : MonoBehaviour {
 		}
 		// Missing times are padded with a weight of 1.
 		if (Times.Length < Interactions.Length) {
-			var GlobalTime = new float[Interactions.Length];
-			Times.CopyTo (GlobalTime, 0);
+			var paddedTimes = new float[Interactions.Length];
+			Times.CopyTo (paddedTimes, 0);
 			for (int currnet = Times.Length; currnet < Interactions.Length; currnet++) {
-				GlobalTime [currnet] = 1;
+				paddedTimes [currnet] = 1;
 			}
-			Times = GlobalTime;
+			Times = paddedTimes;
 		}
 		var allTime = 0f;
 		for (int currnet = 0; currnet < Interactions.Length; currnet++) {
