@@ -104,19 +104,19 @@ public class ButtonInteraction : MonoBehaviour
 
     private void setWorkerToState(E_PEOPLE_TYPE type)
     {
-        var inside = self.config.getCurrentStage().Workers;
+        var workers = self.config.getCurrentStage().Workers;
         // Only the first worker slot is changed; the element is written back in case it is a value
         // type.
-        var res = inside[0];
-        res.workerType = type;
-        inside[0] = res;
+        var worker = workers[0];
+        worker.workerType = type;
+        workers[0] = worker;
     }
 
     private void setSpriteToIncom(KeyValuePair<Sprite, int> keyValue)
     {
-        var inside = self.config.getCurrentStage().Incom.Resources;
-        inside.Clear();
-        inside.AddResource(keyValue.Key, keyValue.Value);
+        var resources = self.config.getCurrentStage().Incom.Resources;
+        resources.Clear();
+        resources.AddResource(keyValue.Key, keyValue.Value);
     }
 
     void AddSelfBubbleInfo(BubbleInfo bubbleInfo)
