@@ -102,23 +102,23 @@ public class GuidePanelController : MonoBehaviour {
         GuideStrings.text = TextReplaceController.getTextThroughParametr<string>("ToGuideString", name);
     }
 
-    void setGroupIndex(int v) {
-        if (v == groupIndex)
+    void setGroupIndex(int newGroupIndex) {
+        if (newGroupIndex == groupIndex)
             return;
         // Hides the pointer while the group shows other levels; setCurentIndex places it again.
         PointerTransform.anchoredPosition = new Vector2(float.MaxValue, 0);
         // The highlight stays on the selected level, lit only while its group is shown.
-        Texts[curtentIndex % TextsLength].color = curtentIndex / TextsLength == v ? Color.cyan : Color.black;
-        groupIndex = v;
+        Texts[curtentIndex % TextsLength].color = curtentIndex / TextsLength == newGroupIndex ? Color.cyan : Color.black;
+        groupIndex = newGroupIndex;
         renameAllTexts();
     }
 
     void renameAllTexts() {
-        int curentIndex = groupIndex * TextsLength;
+        int levelIndex = groupIndex * TextsLength;
         for (int i = 0; i < TextsLength; i++) {
             // Collection levels get a "B" before their number, so index 45 reads as Level B1.
-            Texts[i].text = Level + ((curentIndex / StandartLevelCount)>0 ? "B" : string.Empty) + (curentIndex % StandartLevelCount + 1).ToString();
-            curentIndex++;
+            Texts[i].text = Level + ((levelIndex / StandartLevelCount)>0 ? "B" : string.Empty) + (levelIndex % StandartLevelCount + 1).ToString();
+            levelIndex++;
         }
     }
 
