@@ -116,9 +116,9 @@ public class Helper3D : MonoBehaviour
 		foreach (Material m in modelsMaterials[curentModel])
 		{
 			// The file is named after the texture, so a material without one has nothing to reload.
-			Texture tmpTex = m.mainTexture ? LoadNewTexture(m.mainTexture.name, lastChecks[curentModel]) : null;
-			if (tmpTex)
-				m.mainTexture = tmpTex;
+			Texture newTexture = m.mainTexture ? LoadNewTexture(m.mainTexture.name, lastChecks[curentModel]) : null;
+			if (newTexture)
+				m.mainTexture = newTexture;
 		}
 
 		// Stamped after loading, so only files written later than this reload on the next check.
@@ -138,12 +138,12 @@ public class Helper3D : MonoBehaviour
 		if (System.IO.File.GetLastWriteTime(targetFile) < lastCheck)
 			return null;
 
-		byte[] info = System.IO.File.ReadAllBytes(targetFile);
+		byte[] fileBytes = System.IO.File.ReadAllBytes(targetFile);
 
 		Texture2D myTexture = new Texture2D(4, 4, TextureFormat.DXT1, isMinimazed);
 		myTexture.name = fileName;
 
-		if (myTexture.LoadImage(info))
+		if (myTexture.LoadImage(fileBytes))
 			return myTexture;
 
 		return null;
