@@ -116,14 +116,14 @@ public class Interpolation : MonoBehaviour
         yield return null;
 
         float over = 0.005f;
-        // Set walks the start of each segment in AllDots, in steps of 3.
-        for (int i = 0, Set = 0; i < dots.Length - 1; i++, Set += 3)
+        // segmentStart walks the start of each segment in AllDots, in steps of 3.
+        for (int i = 0, segmentStart = 0; i < dots.Length - 1; i++, segmentStart += 3)
         {
             // over carries the parameter left unused at the end of the previous segment, rescaled
             // by this segment's speed.
             float t = over * speeds[i];
 
-            Vector3[] coef = CalculateCoefficientsForLerp(AllDots[Set], AllDots[Set + 1], AllDots[Set + 2], AllDots[Set + 3]);
+            Vector3[] coef = CalculateCoefficientsForLerp(AllDots[segmentStart], AllDots[segmentStart + 1], AllDots[segmentStart + 2], AllDots[segmentStart + 3]);
 
             while (t < 1)
             {
@@ -132,16 +132,16 @@ public class Interpolation : MonoBehaviour
                     CurentSpeed = CubeLerpFirstDerivative(coef, t);
                     CurentAcceliration = CubeLerpSecondDerivative(coef, t);
 
-                    float CurentSpeedRecp = CurentSpeed.magnitude;
+                    float CurentSpeedMagnitude = CurentSpeed.magnitude;
 
                     // allow o prefer moving with const speed, 
                     // not dependent on value of the first derivative
-                    if (CurentSpeedRecp != 0)
+                    if (CurentSpeedMagnitude != 0)
                     {
                         // Dividing by the derivative's magnitude turns the parameter step into
                         // roughly speeds[i] world units per second, whatever the local curve
                         // parametrisation.
-                        t += (Time.deltaTime * speeds[i]) / CurentSpeedRecp;
+                        t += (Time.deltaTime * speeds[i]) / CurentSpeedMagnitude;
                     }
                     else
                     { // and deal with insurmountable positions
@@ -166,7 +166,7 @@ public class Interpolation : MonoBehaviour
             }
 
             // Snaps to the exact segment end so rounding in t never leaves a gap between segments.
-            CurentPosition = AllDots[Set + 3];
+            CurentPosition = AllDots[segmentStart + 3];
 
             over = (1 - t) / speeds[i];
         }
