@@ -21,10 +21,9 @@ public class BGWaterAnimator : MonoBehaviour
         }
 
         textureNameID = Shader.PropertyToID("_MainTex");
-        var myRederer = gameObject.GetComponent<Renderer>();
         // Reading .material gives this renderer its own material instance, so other objects that
         // share the material are not animated.
-        material = myRederer.material;
+        material = gameObject.GetComponent<Renderer>().material;
         
 	}
 
