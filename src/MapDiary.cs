@@ -30,10 +30,10 @@ public class MapDiary : MonoBehaviour
     {
         audioSource = gameObject.AddComponent<AudioSource>();
 
-        Transform t = transform.Find("Levels");
-        Texts = t.GetComponentsInChildren<Text>();
-        ButtoUp = t.Find("ButtonUP").GetComponent<Button>();
-        ButtonDown = t.Find("ButtonDown").GetComponent<Button>();
+        Transform levels = transform.Find("Levels");
+        Texts = levels.GetComponentsInChildren<Text>();
+        ButtoUp = levels.Find("ButtonUP").GetComponent<Button>();
+        ButtonDown = levels.Find("ButtonDown").GetComponent<Button>();
         TextsLength = Texts.Length;
 
         Level = TextReplaceController.getTextWithParameter( Level, string.Empty );
@@ -73,14 +73,14 @@ public class MapDiary : MonoBehaviour
         openPageByIndex( i + groupIndex * TextsLength + 1 );
     }
 
-    private void setGroupIndex(int v)
+    private void setGroupIndex(int index)
     {
-        if ( v == groupIndex )
+        if ( index == groupIndex )
         {
             return;
         }
 
-        groupIndex = v;
+        groupIndex = index;
         renameAllTexts();
     }
 
@@ -114,10 +114,10 @@ public class MapDiary : MonoBehaviour
 
     private void openPage( int number )
     {
-        Text[] text = transform.Find("TailsRightPanel").GetComponentsInChildren<Text>(true);
-        text[0].text = TextReplaceController.getLevelName( number );
-        text[1].text = TextReplaceController.getTextThroughParametr( "ToLevelString", number );
-        text[3].text = TextReplaceController.getTextThroughParametr( "ToLevelTask", number );
+        Text[] texts = transform.Find("TailsRightPanel").GetComponentsInChildren<Text>(true);
+        texts[0].text = TextReplaceController.getLevelName( number );
+        texts[1].text = TextReplaceController.getTextThroughParametr( "ToLevelString", number );
+        texts[3].text = TextReplaceController.getTextThroughParametr( "ToLevelTask", number );
 
         transform.Find("TailsRightPanel").GetComponentInChildren<Image>(true).sprite = CLevelsConfig.Instance.getDiaryPage( number ).Photo;
     }
