@@ -61,25 +61,25 @@ public class NpcPanel : MonoBehaviour {
 
 	}
 	public void moveGroup(int to){
-		int move = groupIndex + to;
-		if(move<0){
+		int newIndex = groupIndex + to;
+		if(newIndex<0){
 			return;
 		}
 		// Only full groups count: 10 images with 4 rows give groups 0 and 1. Group 0 is always
 		// shown, even with fewer images than rows.
-		if(move > 0 && move>=NpcImages.Count/Texts.Length){
+		if(newIndex > 0 && newIndex>=NpcImages.Count/Texts.Length){
 			return;
 		}
-    ButtoUp.interactable = move > 0;
-    ButtonDown.interactable = move + 1 < NpcImages.Count / Texts.Length;
-    setGroupIndex(move);
+    ButtoUp.interactable = newIndex > 0;
+    ButtonDown.interactable = newIndex + 1 < NpcImages.Count / Texts.Length;
+    setGroupIndex(newIndex);
 		
 	}
-	private void setGroupIndex(int v){
-		if (v == groupIndex){
+	private void setGroupIndex(int index){
+		if (index == groupIndex){
 			return;
 		}
-		groupIndex = v;
+		groupIndex = index;
 		renameAllTexts ();
 
 
