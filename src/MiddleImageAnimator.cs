@@ -51,8 +51,8 @@ public class MiddleImageAnimator : MonoBehaviour
         rightDirection.z = rightChild.position.z;
         rightDirection.y += 0.8f;
 
-        int rotation = Shader.PropertyToID("_R");
-        int color = Shader.PropertyToID("_TintColor");
+        int rotationId = Shader.PropertyToID("_R");
+        int colorId = Shader.PropertyToID("_TintColor");
 
         Material mat = GetComponent<SpriteRenderer>().material;
 
@@ -71,7 +71,7 @@ public class MiddleImageAnimator : MonoBehaviour
                 time *= 2;
                 time--;
                 time = Mathf.Abs(time);
-                mat.SetColor(color, new Color(1, 1, 1, Mathf.Lerp(0.4f, 1, time)));
+                mat.SetColor(colorId, new Color(1, 1, 1, Mathf.Lerp(0.4f, 1, time)));
             }
 
             // lerp for z rotation
@@ -98,7 +98,7 @@ public class MiddleImageAnimator : MonoBehaviour
 
                 float FirstCorrection = Mathf.Deg2Rad * (rZ - startR);
 
-                float deltaS = mat.GetFloat(rotation) - (secondImageStates[secondState] - FirstCorrection);
+                float deltaS = mat.GetFloat(rotationId) - (secondImageStates[secondState] - FirstCorrection);
 
                 if (deltaS != 0)
                 {
@@ -107,18 +107,18 @@ public class MiddleImageAnimator : MonoBehaviour
                     float dP = RotationSpeed * Time.deltaTime * 2;
                     if (dP < Mathf.Abs(deltaS))
                     {
-                        mat.SetFloat(rotation, mat.GetFloat(rotation) - dP * Mathf.Sign(deltaS));
+                        mat.SetFloat(rotationId, mat.GetFloat(rotationId) - dP * Mathf.Sign(deltaS));
                     }
                     else
                     {
-                        mat.SetFloat(rotation, secondImageStates[secondState] - FirstCorrection);
+                        mat.SetFloat(rotationId, secondImageStates[secondState] - FirstCorrection);
                     }
                 }
             }
 
             // Circular drift of radius 0.1 around the start position.
-            Vector3 po = new Vector3(Mathf.Sin(Time.time * RotationSpeed), Mathf.Cos(Time.time * RotationSpeed)) / 10;
-            transform.position = po + centrPosition;
+            Vector3 drift = new Vector3(Mathf.Sin(Time.time * RotationSpeed), Mathf.Cos(Time.time * RotationSpeed)) / 10;
+            transform.position = drift + centrPosition;
 
             leftChild.LookAt(leftDirection, Vector3.up);
             rightChild.LookAt(rightDirection, Vector3.up);
@@ -127,34 +127,34 @@ public class MiddleImageAnimator : MonoBehaviour
         }
     }
 
-    public void SetFirstState(int s)  // 0 - 1 - 2
+    public void SetFirstState(int state)  // 0 - 1 - 2
     {
-        if (s < 0)
+        if (state < 0)
         {
             return;
         }
 
-        if (s >= firstImageStates.Length)
+        if (state >= firstImageStates.Length)
         {
             return;
         }
 
-        firstState = s;
+        firstState = state;
     }
 
-    public void SetSecondState(int s) // 0 - 1 - 2
+    public void SetSecondState(int state) // 0 - 1 - 2
     {
-        if (s < 0)
+        if (state < 0)
         {
             return;
         }
 
-        if (s >= secondImageStates.Length)
+        if (state >= secondImageStates.Length)
         {
             return;
         }
 
-        secondState = s;
+        secondState = state;
     }
 
 
