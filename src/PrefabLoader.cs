@@ -12,8 +12,8 @@ public class PrefabLoader : MonoBehaviour {
 		if(Preafab == transform)
 			return;
 		
-		Transform obj = Instantiate(Preafab,transform) as Transform;
-		obj.localPosition = Vector3.zero;//position centr panel 
+		Transform instance = Instantiate(Preafab,transform) as Transform;
+		instance.localPosition = Vector3.zero;//position centr panel 
 
 	}
 	public void OnBeforeSerialize(){}
