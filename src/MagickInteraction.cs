@@ -143,10 +143,10 @@ public class MagickInteraction : MonoBehaviour
 
             // The child name takes only the first digit of i, so this lookup is meant for indices
             // 0 to 9.
-            Transform t = transform.Find("enable (X)".Replace('X', i.ToString()[0]));
-            if (t)
+            Transform enableMark = transform.Find("enable (X)".Replace('X', i.ToString()[0]));
+            if (enableMark)
             {
-                t.gameObject.SetActive(false);
+                enableMark.gameObject.SetActive(false);
             }
 
             ColorBlock cb = Buttons[i].colors;
@@ -164,17 +164,17 @@ public class MagickInteraction : MonoBehaviour
         }
 
         int counter = 0;
-        Transform res_array = transform.Find( "main_image" );
-        for (int i = 0; i < res_array.childCount; i++)
+        Transform mainImage = transform.Find( "main_image" );
+        for (int i = 0; i < mainImage.childCount; i++)
         {
             // Only children whose name contains "Res" take sprites, in child order; more such
             // children than sprites throws.
-            if (!res_array.GetChild(i).name.Contains("Res"))
+            if (!mainImage.GetChild(i).name.Contains("Res"))
             {
                 continue;
             }
 
-            res_array.GetChild(i).GetComponent<SpriteRenderer>().sprite = sprites[counter];
+            mainImage.GetChild(i).GetComponent<SpriteRenderer>().sprite = sprites[counter];
             counter++;
         }
 
@@ -210,8 +210,8 @@ public class MagickInteraction : MonoBehaviour
 
     private void setRes(Stage stage)
     {
-        Transform t = ButtonsParent.transform.Find("res");
-        t.gameObject.SetActive(stage != null);
+        Transform resPanel = ButtonsParent.transform.Find("res");
+        resPanel.gameObject.SetActive(stage != null);
 
         if (stage == null)
         {
@@ -231,15 +231,15 @@ public class MagickInteraction : MonoBehaviour
 
     private void setIncom(string text)
     {
-        Transform t = ButtonsParent.transform.Find("res").Find("incom");
-        t.gameObject.SetActive(text != null);
+        Transform incomPanel = ButtonsParent.transform.Find("res").Find("incom");
+        incomPanel.gameObject.SetActive(text != null);
         if (text == null)
         {
             return;
         }
 
-        Text[] texts = t.GetComponentsInChildren<Text>(true);
-        Image[] images = t.GetComponentsInChildren<Image>(true);
+        Text[] texts = incomPanel.GetComponentsInChildren<Text>(true);
+        Image[] images = incomPanel.GetComponentsInChildren<Image>(true);
 
         for (int i = 0; i < texts.Length; i++)
         {
@@ -253,34 +253,34 @@ public class MagickInteraction : MonoBehaviour
 
     private void setIncom(ResourceList res)
     {
-        Transform t = ButtonsParent.transform.Find("res").Find("incom");
-        t.gameObject.SetActive(res != null);
+        Transform incomPanel = ButtonsParent.transform.Find("res").Find("incom");
+        incomPanel.gameObject.SetActive(res != null);
         if (res == null)
         {
             return;
         }
 
-        Text[] texts = t.GetComponentsInChildren<Text>(true);
-        Image[] images = t.GetComponentsInChildren<Image>(true);
+        Text[] texts = incomPanel.GetComponentsInChildren<Text>(true);
+        Image[] images = incomPanel.GetComponentsInChildren<Image>(true);
 
         int i = 0;
         // Shows the base amount plus any bonus that income bonuses add. Example: base 2,
         // bonus-adjusted 3 shows "2+1".
         ResourceList convertedList = CLevelController.Instance.UseAllIncomeResourcesBonus(res);
         // Assumes at least as many text and image slots as resource entries.
-        foreach (KeyValuePair<Sprite, int> item in res)
+        foreach (KeyValuePair<Sprite, int> resource in res)
         {
             images[i].gameObject.SetActive(true);
-            images[i].sprite = item.Key;
+            images[i].sprite = resource.Key;
 
-            int Bonus = convertedList[item.Key] - item.Value;
+            int Bonus = convertedList[resource.Key] - resource.Value;
             if (Bonus > 0)
             {
-                texts[i].text = item.Value.ToString() + "+" + Bonus;
+                texts[i].text = resource.Value.ToString() + "+" + Bonus;
             }
             else
             {
-                texts[i].text = item.Value.ToString();
+                texts[i].text = resource.Value.ToString();
             }
             i++;
         }
@@ -294,26 +294,26 @@ public class MagickInteraction : MonoBehaviour
 
     private void setNeed(ResourceList res)
     {
-        Transform t = ButtonsParent.transform.Find("res").Find("need");
+        Transform needPanel = ButtonsParent.transform.Find("res").Find("need");
 
-        t.gameObject.SetActive(res != null);
+        needPanel.gameObject.SetActive(res != null);
         if (res == null)
         {
             return;
         }
 
 
-        Text[] texts = t.GetComponentsInChildren<Text>(true);
-        Image[] images = t.GetComponentsInChildren<Image>(true);
+        Text[] texts = needPanel.GetComponentsInChildren<Text>(true);
+        Image[] images = needPanel.GetComponentsInChildren<Image>(true);
 
         int i = 0;
-        foreach (KeyValuePair<Sprite, int> item in res)
+        foreach (KeyValuePair<Sprite, int> resource in res)
         {
             images[i].gameObject.SetActive(true);
-            images[i].sprite = item.Key;
-            texts[i].text = item.Value.ToString();
+            images[i].sprite = resource.Key;
+            texts[i].text = resource.Value.ToString();
 
-            bool EnoughRes = CLevelController.Instance.EnoughResource(item.Key, item.Value);
+            bool EnoughRes = CLevelController.Instance.EnoughResource(resource.Key, resource.Value);
             // Costs the player cannot currently pay are drawn red.
             texts[i].color = EnoughRes ? defaultColor : brightColor;
             i++;
@@ -395,10 +395,10 @@ public class MagickInteraction : MonoBehaviour
     /// </summary>
     private void setWorkerToState(E_PEOPLE_TYPE type)
     {
-        StageNeedWorker[] sqwe = self.config.getCurrentStage().Workers;
-        StageNeedWorker stageNeedWorker = sqwe[0];
+        StageNeedWorker[] workers = self.config.getCurrentStage().Workers;
+        StageNeedWorker stageNeedWorker = workers[0];
         stageNeedWorker.workerType = type;
-        sqwe[0] = stageNeedWorker;
+        workers[0] = stageNeedWorker;
     }
 
     private void setSpriteToIncom(KeyValuePair<Sprite, int> keyValue)
@@ -438,9 +438,9 @@ public class MagickInteraction : MonoBehaviour
         b.interactable = false;
 
         // When every action is used the menu switches off and the object has no next stage.
-        foreach (bool f in ButtonEnable)
+        foreach (bool isEnabled in ButtonEnable)
         {
-            if (f)
+            if (isEnabled)
             {
                 return;
             }
