@@ -105,16 +105,16 @@ public class SodaGangster : MonoBehaviour
     /// </summary>
     private CUniversalObject getTarget()
     {
-        List<CUniversalObject> vars = new List<CUniversalObject>();
+        List<CUniversalObject> readyTargets = new List<CUniversalObject>();
 
-        foreach (var obj in Targets)
-            if (obj.config.current_stage == 2)
-                vars.Add(obj);
+        foreach (var target in Targets)
+            if (target.config.current_stage == 2)
+                readyTargets.Add(target);
 
-        if (vars.Count <= 0)
+        if (readyTargets.Count <= 0)
             return null;
 
-        return vars[Random.Range(0, vars.Count)];
+        return readyTargets[Random.Range(0, readyTargets.Count)];
     }
 
 
@@ -123,11 +123,11 @@ public class SodaGangster : MonoBehaviour
     /// </summary>
     private bool isFinish()
     {
-        var b = self.getVMarkerState() > 0;
+        var finished = self.getVMarkerState() > 0;
 
-        if (b)
+        if (finished)
             animator.SetTrigger(trigerReset);
 
-        return b;
+        return finished;
     }
 }
