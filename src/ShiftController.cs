@@ -9,8 +9,8 @@ public class ShiftController : MonoBehaviour {
 	}
 	void Awake(){
 		Vector2 window = GetComponent<RectTransform>().rect.size;
-		Image[] all = gameObject.GetComponentsInChildren<Image>();
-		foreach (Image image in all) {
+		Image[] images = gameObject.GetComponentsInChildren<Image>();
+		foreach (Image image in images) {
 			// The window's own Image is skipped.
 			if(image.gameObject == gameObject){
 				continue;
