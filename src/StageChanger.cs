@@ -50,8 +50,8 @@ public class StageChanger : MonoBehaviour
 
         Sprite sprite = null;
         // The last key of the entry decides which resource the bubble shows.
-        foreach (var p in AddResource[curentResourcesIndex])
-            sprite = p.Key;
+        foreach (var resource in AddResource[curentResourcesIndex])
+            sprite = resource.Key;
 
         bubbleInfo.buildingIncom = sprite;
 
