@@ -14,9 +14,9 @@ public class StartPanel : MonoBehaviour
     {
         Transform content = transform.Find("content");
 
-        int levelNN = GameController.Current_level_number;
-        content.Find("Episode").GetComponent<Text>().text = TextReplaceController.getTextWithParameter("Episode", levelNN);
-        content.Find("Level_text").GetComponent<Text>().text = TextReplaceController.getTextThroughParametr("ToLevelString", levelNN);
+        int levelNumber = GameController.Current_level_number;
+        content.Find("Episode").GetComponent<Text>().text = TextReplaceController.getTextWithParameter("Episode", levelNumber);
+        content.Find("Level_text").GetComponent<Text>().text = TextReplaceController.getTextThroughParametr("ToLevelString", levelNumber);
         
         Transform goalsParent = content.Find("Goals");
         var objectives = CLevelConfig.Instance.objectives;
