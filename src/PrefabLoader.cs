@@ -12,7 +12,7 @@ public class PrefabLoader : MonoBehaviour {
 		if(Preafab == transform)
 			return;
 		
-		Transform instance = Instantiate(Preafab,transform) as Transform;
+		Transform instance = Instantiate(Preafab,transform);
 		instance.localPosition = Vector3.zero;//position centr panel 
 
 	}
