@@ -199,8 +199,7 @@ public class MagickInteraction : MonoBehaviour
             return;
         }
 
-        Stage currentstage = self.config.arr_stage[index];
-        setRes(currentstage);
+        setRes(self.config.arr_stage[index]);
     }
 
     private void OnMouseOutButton()
@@ -434,8 +433,7 @@ public class MagickInteraction : MonoBehaviour
         }
 
         ButtonEnable[index - 1] = false;
-        Button b = Buttons[index - 1];
-        b.interactable = false;
+        Buttons[index - 1].interactable = false;
 
         // When every action is used the menu switches off and the object has no next stage.
         foreach (bool isEnabled in ButtonEnable)
