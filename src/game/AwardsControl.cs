@@ -61,14 +61,14 @@ namespace game
             {
                 award.parentStart();
                 var awardName = award.gameObject.name;
-                var awardName2 = awardName;
+                var profileKey = awardName;
 
                 // Names with two or more underscores lose their last suffix to form the profile
                 // key, e.g. "a_b_c" reads "a_b"; "a_b" stays unchanged.
                 if (awardName.IndexOf('_', awardName.IndexOf('_') + 1) >= 0)
-                    awardName2 = awardName.Remove(awardName.LastIndexOf('_'));
+                    profileKey = awardName.Remove(awardName.LastIndexOf('_'));
 
-                var SumValue = CProfileManager.getProperty(awardName2);
+                var SumValue = CProfileManager.getProperty(profileKey);
 
                 var rishedAmount = award.setRichedValue(SumValue);
 
@@ -88,7 +88,7 @@ namespace game
                 if (rishedAmount == 0) continue;
 
                 var sprite = award.gameObject.transform.GetChild(0).GetComponent<Image>().sprite;
-                CInGameAwards.Achievments.Add(new Achievment(awardName2, Mathf.Abs(rishedAmount), sprite, tipName));
+                CInGameAwards.Achievments.Add(new Achievment(profileKey, Mathf.Abs(rishedAmount), sprite, tipName));
             }
         }
     }
