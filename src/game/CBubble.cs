@@ -92,8 +92,8 @@ namespace game
       Title.text = TextReplaceController.getTextByKey(bubbleInfo.title);
       TextReplaceController.setTextParametr(Title);
       NeedRow.SetActive(fillBubbleLine(bubbleInfo.needRes, bubbleInfo.needResWithDebuff, needImage, needTexts, true, false));
-      ResourceList workers = CLevelController.Instance.UseAllIncomeResourcesBonus(bubbleInfo.incomRes);
-      IncomeRow.SetActive(fillBubbleLine(bubbleInfo.incomRes, workers, incomeImage, incomeTexts, false, bubbleInfo.isChoice));
+      ResourceList incomeWithBonus = CLevelController.Instance.UseAllIncomeResourcesBonus(bubbleInfo.incomRes);
+      IncomeRow.SetActive(fillBubbleLine(bubbleInfo.incomRes, incomeWithBonus, incomeImage, incomeTexts, false, bubbleInfo.isChoice));
 
       // Two hero types are packed into one int: low byte is the first, the rest the second. With
       // the default 2 the first is slot 2 and the second slot 0, so a null sprite in a slot hides
@@ -226,47 +226,47 @@ namespace game
       {
         return false;
       }
-      int minIndex = System.Math.Min(images.Count, texts.Count);
+      int slotCount = System.Math.Min(images.Count, texts.Count);
       int index = 0;
-      foreach (KeyValuePair<Sprite, int> person in res)
+      foreach (KeyValuePair<Sprite, int> pair in res)
       {
-        if (index >= minIndex)
+        if (index >= slotCount)
         {
           // A clone is made even when this resource is then skipped, so the lists can grow past
           // what is shown; extra slots get hidden below.
-          images.Add(Instantiate(images[minIndex - 1], images[minIndex - 1].transform.parent));
-          texts.Add(Instantiate(texts[minIndex - 1], texts[minIndex - 1].transform.parent));
-          minIndex++;
+          images.Add(Instantiate(images[slotCount - 1], images[slotCount - 1].transform.parent));
+          texts.Add(Instantiate(texts[slotCount - 1], texts[slotCount - 1].transform.parent));
+          slotCount++;
         }
 
-        if (person.Value <= 0)
+        if (pair.Value <= 0)
         {
           continue;
         }
 
-        if (!ResourceList.isNeedShow(person.Key))
+        if (!ResourceList.isNeedShow(pair.Key))
           continue;
 
         // The bonus part is shown after a plus, e.g. base 3 with 5 after bonuses reads "3+2".
-        int addCount = resWithBonus[person.Key] - person.Value;
+        int addCount = resWithBonus[pair.Key] - pair.Value;
         if (addCount <= 0)
         {
-          texts[index].text = person.Value.ToString();
+          texts[index].text = pair.Value.ToString();
         }
         else
         {
-          texts[index].text = person.Value.ToString() + "+" + addCount;
+          texts[index].text = pair.Value.ToString() + "+" + addCount;
         }
         TextReplaceController.setTextParametr(texts[index]);
-        images[index].sprite = person.Key;
+        images[index].sprite = pair.Key;
         if (isChangeColor)
         {
-          bool isEnough = CLevelController.Instance.EnoughResource(person.Key, person.Value);
+          bool isEnough = CLevelController.Instance.EnoughResource(pair.Key, pair.Value);
           texts[index].color = isEnough ? defaultColor : brightColor;
         }
         index++;
       }
-      for (int hideIndex = 0; hideIndex < minIndex; hideIndex++)
+      for (int hideIndex = 0; hideIndex < slotCount; hideIndex++)
       {
         bool enabe = hideIndex < index;
         images[hideIndex].gameObject.SetActive(enabe);
