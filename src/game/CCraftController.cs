@@ -35,24 +35,24 @@ namespace game
       Transform holder = gameObject.transform.Find("buttons_holder");
       for( int object_index = 0; object_index < craft_objects.Count; ++object_index )
       {
-        CCraftConfig cobject = craft_objects[object_index];
+        CCraftConfig craft_object = craft_objects[object_index];
         CraftButton button = Instantiate(craft_button_prefrab);
         buttons.Add(button);
-        button.GetComponentInChildren<Button>().gameObject.name = "craft_button_" + cobject.CraftTitle;
+        button.GetComponentInChildren<Button>().gameObject.name = "craft_button_" + craft_object.CraftTitle;
 
         button.transform.SetParent( holder );
         button.transform.localScale = new Vector3( 1,1,1 );
         button.transform.localPosition = Vector3.zero;
         
-        button.CraftImage.sprite = cobject.Sprite;
+        button.CraftImage.sprite = craft_object.Sprite;
 
         // Each new button goes first, so buttons show in reverse config order.
         button.transform.SetAsFirstSibling();
-        button.CraftName.text = TextReplaceController.getTextByKey(cobject.CraftTitle);
+        button.CraftName.text = TextReplaceController.getTextByKey(craft_object.CraftTitle);
         Text countText = button.Self.GetComponentInChildren<Text>();
         countText.text = TextReplaceController.getText(countText.text);
         int counter = 0;
-        foreach( KeyValuePair<Sprite, int> pair in cobject.NeedObject )
+        foreach( KeyValuePair<Sprite, int> pair in craft_object.NeedObject )
         {
           button.ResImages[counter].sprite = pair.Key;
           ++counter;
@@ -67,8 +67,8 @@ namespace game
         }
 
         // A copy per pass, so each listener keeps its own index.
-        int tmp_res = object_index;
-        button.Self.onClick.AddListener( () => { pressCreateObjectButton( tmp_res ); } );
+        int craft_index = object_index;
+        button.Self.onClick.AddListener( () => { pressCreateObjectButton( craft_index ); } );
       }
       calculateAllCraftObjects();
       gameObject.SetActive(false);
