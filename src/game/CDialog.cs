@@ -143,11 +143,11 @@ namespace game
             // текст без обрезания
             current_string++;
             string key = strings_key + current_string;
-            string text_color = key;
+            string line_text = key;
             if (TextReplaceController.isInstance)
-                text_color = TextReplaceController.getTextByKey(key);
+                line_text = TextReplaceController.getTextByKey(key);
             // если текст вообще кончился
-            if (text_color == key)
+            if (line_text == key)
             {
                 hidePanel();
                 return;
@@ -155,7 +155,7 @@ namespace game
 
             //показываем игрока
             Text tContainer = isLeftActiv ? TextRight : TextLeft;
-            tContainer.text = TextCuter(text_color);
+            tContainer.text = TextCuter(line_text);
 
             // показываем следующие персонажи
             if (current_string <= persSprites.Length)
@@ -169,7 +169,7 @@ namespace game
             LeftPanel.SetActive(!isLeftActiv);
 
             // скипуем пустые фразы
-            if (text_color == "-")
+            if (line_text == "-")
             {
                 showNextString();
                 return;
@@ -183,7 +183,7 @@ namespace game
         /// <summary>
         /// Text over maxLength (150) is cut at the last '.', '!', '?' or ';' at or before index
         /// 150. Failing that it cuts at a comma, or else at a space with "...". For example, a cut
-        /// at n = 120 returns chars 0-119 plus the mark and keeps text from index 121 in textPart.
+        /// at cutIndex = 120 returns chars 0-119 plus the mark and keeps text from index 121 in textPart.
         /// </summary>
         private string TextCuter(string text)
         {
@@ -194,26 +194,26 @@ namespace game
 
             // определяем последний знак окончания
             string suffix;
-            int n = text.LastIndexOfAny(new char[] { '.', '!', '?', ';' }, maxLength);
-            if (n < 0)
+            int cutIndex = text.LastIndexOfAny(new char[] { '.', '!', '?', ';' }, maxLength);
+            if (cutIndex < 0)
             {
-                n = text.LastIndexOf(',', maxLength);
-                if (n < 0)
+                cutIndex = text.LastIndexOf(',', maxLength);
+                if (cutIndex < 0)
                 {
                     // если вообще нет точек - ищем хотябы пробел - точточ
                     suffix = "...";
-                    n = text.LastIndexOf(' ', maxLength);
+                    cutIndex = text.LastIndexOf(' ', maxLength);
                 }
                 else
                     suffix = ",";
             }
             else
-                suffix = text[n].ToString();
+                suffix = text[cutIndex].ToString();
 
 
             // сохраняем остаток
-            textPart = text.Remove(0, n + 1);
-            return text.Substring(0, n) + suffix;
+            textPart = text.Remove(0, cutIndex + 1);
+            return text.Substring(0, cutIndex) + suffix;
         }
 
         private void showNextStringPart()
