@@ -36,8 +36,7 @@ namespace game
     public void UpgradeHero(int offset)
     {
       // Warrior becomes king; any other type becomes queen.
-      E_PEOPLE_TYPE current_hero_type = (hero_type == E_PEOPLE_TYPE.E_HERO_WARRIOR) ? E_PEOPLE_TYPE.E_KING : E_PEOPLE_TYPE.E_QUEEN;
-      hero_type = current_hero_type;
+      hero_type = (hero_type == E_PEOPLE_TYPE.E_HERO_WARRIOR) ? E_PEOPLE_TYPE.E_KING : E_PEOPLE_TYPE.E_QUEEN;
       ToolsActivator activator = GetComponentInChildren<ToolsActivator>();
       activator.setOffset(1);
       activator.setSecondOffset(offset);
@@ -74,10 +73,10 @@ namespace game
         return;
       }
       // The shine effect is hidden with the hero but not brought back with it.
-      Transform t = transform.Find( "shine" );
-      if( t )
+      Transform shine = transform.Find( "shine" );
+      if( shine )
       {
-        t.GetComponent<Renderer>().enabled = b;
+        shine.GetComponent<Renderer>().enabled = b;
       }
     }
   }
