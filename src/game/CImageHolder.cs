@@ -34,11 +34,11 @@ namespace game
             // shown.
             curentIndex = -1;
 
-            Sprite tmp = (spriteRenderer) ? spriteRenderer.sprite : image.sprite;
+            Sprite shownSprite = (spriteRenderer) ? spriteRenderer.sprite : image.sprite;
 
             for (int i = 0; i < Sprites.Count; i++)
             {
-                if (Sprites[i] != tmp) continue;
+                if (Sprites[i] != shownSprite) continue;
                 curentIndex = i;
                 break;
             }
@@ -100,8 +100,7 @@ namespace game
 
         public void RandomSprite()
         {
-            int r = Random.Range(0, Sprites.Count);
-            SetSpriteByIndex(r);
+            SetSpriteByIndex(Random.Range(0, Sprites.Count));
         }
 
         public void autoUpdate(float time)
