@@ -60,8 +60,7 @@ namespace game
 
         public void saveResults()
         {
-            int lvl = GameController.Current_level_number;
-            addExtraAwardProgress(lvl);
+            addExtraAwardProgress(GameController.Current_level_number);
 
             // A level finished with zero "ach_magicWand" counts one step toward
             // "ach_nonMagicHeat"; a negative value is set to 0 so it never lowers the saved total.
