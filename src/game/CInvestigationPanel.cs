@@ -217,9 +217,6 @@ namespace game{
 		void openPanel () {
 			CSoundManager.StartSound (this, audioSource, OpenClip, 0f);
 
-			Transform target = transform;
-			Vector3 baseScale = Vector3.one;
-
 			t = -1f / 3f;
 			float f1 = 0.00999999f;
 			float f2 = -0.014999986f;
