@@ -69,9 +69,7 @@ namespace game
 				}
 
 				DIFFICULTY_NAMES currentDifferm = CProfileManager.CurrentProfileDifficulty;
-				float levelGoldTime = CLevelsConfig.Instance.getGoldTime(GameController.Current_level_number, currentDifferm);
-
-				return levelGoldTime;
+				return CLevelsConfig.Instance.getGoldTime(GameController.Current_level_number, currentDifferm);
 			}
 		}
 
@@ -144,10 +142,10 @@ namespace game
 			{
 			}
 
-			public Skill(E_SKILL_TYPE _skill, int _need_colla)
+			public Skill(E_SKILL_TYPE _skill, int _needTime)
 			{
 				skill = _skill;
-				needTime = _need_colla;
+				needTime = _needTime;
 			}
 		}
 	}
