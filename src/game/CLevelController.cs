@@ -130,8 +130,8 @@ namespace game
         public void AddRandomRes(Vector3 pos)
         {
             int[] res_arr = { 0, 1, 2, 3 };
-            int temp = UnityEngine.Random.Range(0, res_arr.Length);
-            Sprite sprite = ResourceList.BaseResources[res_arr[temp]];
+            int res_index = UnityEngine.Random.Range(0, res_arr.Length);
+            Sprite sprite = ResourceList.BaseResources[res_arr[res_index]];
             // Gives one of 20, 25, 30, 35, 40 or 45.
             int count = UnityEngine.Random.Range(0, 6) * 5 + 20;
             resource.AddResource(sprite, count);
@@ -150,10 +150,10 @@ namespace game
         //добавляет ресурс
         public void AddResource(ResourceList res, Vector3 pos)
         {
-            foreach (var item in res)
+            foreach (var pair in res)
             {
-                if (ResourceList.isNeedShow(item.Key))
-                    resource.AddResource(item.Key, item.Value);
+                if (ResourceList.isNeedShow(pair.Key))
+                    resource.AddResource(pair.Key, pair.Value);
             }
 
             updateResourceStrings();
@@ -164,13 +164,13 @@ namespace game
             if (is_door_pos)
                 pos = CUnitController.Instance.door_position;
 
-            foreach (var item in res)
+            foreach (var pair in res)
             {
-                if (ResourceList.isNeedShow(item.Key))
+                if (ResourceList.isNeedShow(pair.Key))
                 {
-                    showIncomeText(item.Key, item.Value, pos, is_door_pos);
-                    if (!ResourceList.isBase(item.Key))
-                        CUIinventory.ChangeInventoryObject(item.Key, item.Value);
+                    showIncomeText(pair.Key, pair.Value, pos, is_door_pos);
+                    if (!ResourceList.isBase(pair.Key))
+                        CUIinventory.ChangeInventoryObject(pair.Key, pair.Value);
                 }
             }
         }
@@ -182,10 +182,10 @@ namespace game
             // resources are added to the stock here.
             CInGameAwards.Instance.addProgress(res);
 
-            foreach (var item in res)
+            foreach (var pair in res)
             {
-                if (!ResourceList.isNeedShow(item.Key))
-                    resource.AddResource(item.Key, item.Value);
+                if (!ResourceList.isNeedShow(pair.Key))
+                    resource.AddResource(pair.Key, pair.Value);
             }
             OnResourceCountChange.Invoke();
         }
@@ -228,10 +228,10 @@ namespace game
 
             foreach (var item in objects_list)
             {
-                int t = item.getPlacePos().search_type;
+                int search_type = item.getPlacePos().search_type;
                 // A negative search_type marks a place that can't be reached from the unit
                 // position.
-                item.SetReachableMarkActiv(t >= 0);
+                item.SetReachableMarkActiv(search_type >= 0);
             }
         }
 
@@ -419,22 +419,22 @@ namespace game
         //используется при начислении поступлений
         public bool EnoughAndConsiderPrice(ResourceList need)
         {
-            bool b = EnoughResources(need, false);
+            bool isEnough = EnoughResources(need, false);
 
-            if (!b)
-                return b;
+            if (!isEnough)
+                return isEnough;
 
             // Stock is only taken after the full check passes, so a failed check spends nothing.
             resource.RemResourceList(need);
-            foreach (var item in need)
+            foreach (var pair in need)
             {
-                if (ResourceList.isNeedShow(item.Key)
-                    && !ResourceList.isBase(item.Key))
-                    CUIinventory.ChangeInventoryObject(item.Key, -item.Value);
+                if (ResourceList.isNeedShow(pair.Key)
+                    && !ResourceList.isBase(pair.Key))
+                    CUIinventory.ChangeInventoryObject(pair.Key, -pair.Value);
             }
             updateResourceStrings();
             
-            return b;
+            return isEnough;
         }
 
         //использует все бонусы для поступлений ресурсов
@@ -501,10 +501,10 @@ namespace game
         public void showSimplePanel(string scene_name)
         {
             SetButtonsInteractible(false);
-            Transform t = this.transform.Find("simple_panel");
-            t.Find("title").GetComponent<Text>().text = TextReplaceController.getTextByKey(scene_name + "_title");
-            t.gameObject.SetActive(true);
-            UnityEngine.UI.Button.ButtonClickedEvent onClick = t.Find("yes_button").GetComponent<UnityEngine.UI.Button>().onClick;
+            Transform simple_panel = this.transform.Find("simple_panel");
+            simple_panel.Find("title").GetComponent<Text>().text = TextReplaceController.getTextByKey(scene_name + "_title");
+            simple_panel.gameObject.SetActive(true);
+            UnityEngine.UI.Button.ButtonClickedEvent onClick = simple_panel.Find("yes_button").GetComponent<UnityEngine.UI.Button>().onClick;
             onClick.RemoveAllListeners();
             // Old listeners are removed first so a single click moves to one scene only.
             onClick.AddListener(() => moveToScene(scene_name));
