@@ -78,8 +78,6 @@ namespace game
         // Use this for initialization
         void Start()
         {
-            var tutorialObject = GameObject.Find("tutorial");
-
             objectivesController = gameObject.GetComponentInChildren<CObjectivesController>();
 
             CUnitController.Instance.LevelStart();
