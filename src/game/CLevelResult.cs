@@ -20,21 +20,21 @@ namespace game
 
             title.text = TextReplaceController.getLevelName(GameController.Current_level_number);
 
-            int t = 0;
+            int seconds = 0;
             int medal = 0;
             if (CLevelTiming.Instance)
             {
-                t = (int)(CLevelTiming.Instance.game_main_timer + CLevelTiming.Instance.externalChangedTime);
+                seconds = (int)(CLevelTiming.Instance.game_main_timer + CLevelTiming.Instance.externalChangedTime);
                 medal = CLevelTiming.Instance.medal;
             }
             else if(transform.parent.GetComponent<MiniGames.IMiniGameTimer>() != null)
             {
-                t = (int)transform.parent.GetComponent<MiniGames.IMiniGameTimer>().FullTime;
+                seconds = (int)transform.parent.GetComponent<MiniGames.IMiniGameTimer>().FullTime;
                 medal = transform.parent.GetComponent<MiniGames.IMiniGameTimer>().Medal;
             }
 
             // Minutes and two-digit seconds: 125 s shows as "2:05".
-            string time = string.Format("{0}:{1:00}", t / 60, t % 60);
+            string time = string.Format("{0}:{1:00}", seconds / 60, seconds % 60);
             time_text.text = TextReplaceController.getTextWithParameter("Time", time);
 
             var medals_transform = transform.Find("medals");
@@ -48,14 +48,14 @@ namespace game
             }
 
             string property_level_medal = "level" + GameController.Current_level_number + "_medal";
-            int level = CProfileManager.getProperty(property_level_medal);
-            int new_lvl = medal;
+            int saved_medal = CProfileManager.getProperty(property_level_medal);
+            int new_medal = medal;
             // A finished level always records at least one medal, and the saved value only goes
             // up.
-            if (new_lvl <= 0)
-                new_lvl = 1;
-            if (new_lvl > level)
-                CProfileManager.setProperty(property_level_medal, new_lvl);
+            if (new_medal <= 0)
+                new_medal = 1;
+            if (new_medal > saved_medal)
+                CProfileManager.setProperty(property_level_medal, new_medal);
             CProfileManager.saveProfile();
         }
     }
