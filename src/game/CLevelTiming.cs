@@ -117,10 +117,10 @@ namespace game
         }
 
         /// <summary>
-        /// Fades in over about 1 s, holds for delta - 2 s, then fades out over about 1 s, so the
-        /// whole effect lasts about delta seconds.
+        /// Fades in over about 1 s, holds for duration - 2 s, then fades out over about 1 s, so the
+        /// whole effect lasts about duration seconds.
         /// </summary>
-        IEnumerator setFreezePause(float delta)
+        IEnumerator setFreezePause(float duration)
         {
             Color _color = freezeImage.color;
 
@@ -132,7 +132,7 @@ namespace game
                 yield return null;
             }
 
-            yield return new WaitForSeconds(delta - 2);
+            yield return new WaitForSeconds(duration - 2);
 
             snowParticle.SetBool("isWorking", false);
             for (float i = 1; i >= 0; i -= Time.deltaTime)
