@@ -42,8 +42,8 @@ namespace game
 		public void moveToMapSceneCollection()
 		{
 			// The collector set stays locked until the property is positive, unless cheats are on.
-			int cnt = CProfileManager.getProperty("level61_medal");
-			if (cnt <= 0 && !GameController.isGamePlayCheats)
+			int medal = CProfileManager.getProperty("level61_medal");
+			if (medal <= 0 && !GameController.isGamePlayCheats)
 			{
 				collection_close_panel.Open();
 				return;
