@@ -66,22 +66,22 @@ namespace game
             // In cheat mode the buttons keep their default interactability.
             if(GameController.isMapCheats)
                 return;
-            int[] LevelsCact = new int[]{-1, 2, 7, 52};
+            int[] cartoonActivators = new int[]{-1, 2, 7, 52};
             GameObject Cartoons = Move.Find("ColectionsLevels").gameObject;
             // The container is shown for a moment so that GameObject.Find, which skips inactive
             // objects, can locate its buttons.
             Cartoons.SetActive(true);
             int i = 1;
-            while(i < LevelsCact.Length)
+            while(i < cartoonActivators.Length)
             {
-                int level = CProfileManager.getProperty("level" + LevelsCact[i] + "_medal");
+                int medal = CProfileManager.getProperty("level" + cartoonActivators[i] + "_medal");
                 // i is advanced before the name is built, so "Cartoon (2)" to "Cartoon (4)" depend
                 // on levels 2, 7 and 52.
                 i++;
 
                 GameObject button = GameObject.Find("Cartoon ("+i+")");
                 if(button)
-                    button.GetComponent<Button>().interactable = (level > 0);
+                    button.GetComponent<Button>().interactable = (medal > 0);
             }
             Cartoons.SetActive(false);
         }
@@ -156,13 +156,13 @@ namespace game
             }
 
             //kostyl
-            int hack_number = lastLevels[0];
+            int last_level = lastLevels[0];
             // Centres the map on the section's last playable level, or on the highest standard
             // level when none is playable.
-            string level_name = "level (" + hack_number + ")";
-            Vector3 vv = GameObject.Find(level_name).transform.position;
-            vv.z = 0;
-            Move.position = -vv;
+            string level_name = "level (" + last_level + ")";
+            Vector3 levelPosition = GameObject.Find(level_name).transform.position;
+            levelPosition.z = 0;
+            Move.position = -levelPosition;
 
             ScrollRect scrollRect = Move.parent.parent.GetComponent<ScrollRect>();
             Vector2 position = scrollRect.normalizedPosition;
@@ -195,10 +195,10 @@ namespace game
                 if(!levelButton)
                     continue;
 
-                int level = CProfileManager.getProperty("level" + i + "_medal");
-                if(level > 0)
+                int medal = CProfileManager.getProperty("level" + i + "_medal");
+                if(medal > 0)
                     done_levels_count++;
-                if(level == 0)
+                if(medal == 0)
                 {
                     int previous_level = getPreviousIndex(i);
                     int previous_level_status = CProfileManager.getProperty("level" + previous_level + "_medal");
@@ -206,7 +206,7 @@ namespace game
                     // prerequisite. The last such level found gets the pointer.
                     if(previous_level_status > 0 || previous_level == i)
                     {
-                        level = -1;
+                        medal = -1;
                         lastLevelToPlay = i;
                         if(pointer)
                         {
@@ -215,10 +215,10 @@ namespace game
                         }
                     }
                 }
-                if(level == 3)
+                if(medal == 3)
                     gold_star_count++;
 
-                if(level == 0 && !isCheats)
+                if(medal == 0 && !isCheats)
                 {   
                     GameObject dop = GameObject.Find("dop_" + i);
                     if(dop)
@@ -228,40 +228,40 @@ namespace game
                 }
 
                 // Child 0 is skipped. Children 1..3 are the medal marks, and mark z is shown when
-                // z <= level.
+                // z <= medal.
                 for(int z = 1; z < levelButton.transform.childCount; z++)
-                    levelButton.transform.GetChild(z).gameObject.SetActive(z <= level);
+                    levelButton.transform.GetChild(z).gameObject.SetActive(z <= medal);
                 
-                // The sprite index is level + 1: 0 for playable, 1 for locked, and 2..4 for one to
+                // The sprite index is medal + 1: 0 for playable, 1 for locked, and 2..4 for one to
                 // three medals.
-                levelButton.GetComponent<Image>().sprite = sprites[level + 1];
+                levelButton.GetComponent<Image>().sprite = sprites[medal + 1];
                 levelButton.GetComponent<Image>().SetNativeSize();             
                 RectTransform rect = levelButton.GetComponent<RectTransform>();
-                Vector3 p = rect.localPosition;
+                Vector3 localPosition = rect.localPosition;
                 // The pivot is taken from the new sprite and the saved local position is
                 // reapplied, so sprites of different sizes stay on the same map point.
-                Vector2 pMod = sprites[level + 1].pivot;
-                pMod.x /= sprites[level + 1].rect.width;
-                pMod.y /= sprites[level + 1].rect.height;
-                rect.pivot = pMod;
-                rect.localPosition = p;
+                Vector2 pivot = sprites[medal + 1].pivot;
+                pivot.x /= sprites[medal + 1].rect.width;
+                pivot.y /= sprites[medal + 1].rect.height;
+                rect.pivot = pivot;
+                rect.localPosition = localPosition;
 
                 Text numText = levelHolder.GetComponentInChildren<Text>();
                 if(!numText)
                     continue;
 
                 numText.text = i.ToString();
-                numText.gameObject.SetActive(level != 0);
+                numText.gameObject.SetActive(medal != 0);
             }
 
             if(lastLevelToPlay > 0)
             {
                 // The section comes from the hundreds of the level number, clamped to 2. For
                 // example, 105 gives 1 and 1005 gives 10, clamped to 2.
-                int posibleLevel = lastLevelToPlay / 100;
-                posibleLevel = posibleLevel > 2 ? 2 : posibleLevel;
-                lastLevels[posibleLevel] = lastLevelToPlay;
-                Debug.Log(posibleLevel + "  " + lastLevelToPlay);
+                int section = lastLevelToPlay / 100;
+                section = section > 2 ? 2 : section;
+                lastLevels[section] = lastLevelToPlay;
+                Debug.Log(section + "  " + lastLevelToPlay);
             }
 
             return done_levels_count;
@@ -273,10 +273,10 @@ namespace game
         /// </summary>
         int getPreviousIndex(int i)
         {
-            int it = i/100;
+            int hundreds = i/100;
             i %= 100;
-            if (it <= 0) return standartLevelActivators[i];
-            if (it <= 1) return extraLevelActivators[i];
+            if (hundreds <= 0) return standartLevelActivators[i];
+            if (hundreds <= 1) return extraLevelActivators[i];
             return collectionsLevelActivators[i];
         }
 
@@ -394,16 +394,16 @@ namespace game
 
         public void HideGoldStarBubble()
         {
-            var bubble = GameObject.Find("gold_star_buble").gameObject;
-            bubble.SetActive(false);
+            var goldStarBubble = GameObject.Find("gold_star_buble").gameObject;
+            goldStarBubble.SetActive(false);
         }
 
         public void PlayLastLevel()
         {
             // Clicks the first section's remembered button, so that level goes through the normal
             // moveToGame path.
-            int hack_number = lastLevels[0];
-            string level_name = "level (" + hack_number + ")";
+            int last_level = lastLevels[0];
+            string level_name = "level (" + last_level + ")";
             Debug.Log(level_name);
 
             GameObject level = GameObject.Find(level_name);
