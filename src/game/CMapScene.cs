@@ -127,7 +127,7 @@ namespace game
                 if(GameObject.Find("collection_mark"))
                     GameObject.Find("collection_mark").GetComponent<Image>().enabled = true;
                 if(GameObject.Find("collection_bubble"))
-                    GameObject.Find("collection_bubble").gameObject.SetActive(true);
+                    GameObject.Find("collection_bubble").SetActive(true);
             }
 
             int sum_colection_medals = 0;
@@ -143,8 +143,7 @@ namespace game
             }
 
             int[] doors_lvl = { 17, 46};
-            var doors_lvlqwe = doors_lvl.Length;
-            for (int k = 0; k < doors_lvlqwe; k++)
+            for (int k = 0; k < doors_lvl.Length; k++)
             {                
                 GameObject door = GameObject.Find("Crack ("+(k+1)+")");
                 if(!door)
@@ -394,7 +393,7 @@ namespace game
 
         public void HideGoldStarBubble()
         {
-            var goldStarBubble = GameObject.Find("gold_star_buble").gameObject;
+            var goldStarBubble = GameObject.Find("gold_star_buble");
             goldStarBubble.SetActive(false);
         }
 
