@@ -53,36 +53,36 @@ namespace game
 			for (int i = 0; i < count; ++i)
 			{
 				int indexSprite = (int)skills[i].skill;
-				CSkillButton temp = Instantiate(skillButtonPrefrab);
-				skillButtons.Add(temp);
-				temp.name = "BUTTON_"+getFuncName(skills[i].skill);
-				temp.transform.SetParent(transform,true);
-				temp.transform.localScale = new Vector3(1,1,1);
-				var st = skills[i].needTime;
+				CSkillButton skillButton = Instantiate(skillButtonPrefrab);
+				skillButtons.Add(skillButton);
+				skillButton.name = "BUTTON_"+getFuncName(skills[i].skill);
+				skillButton.transform.SetParent(transform,true);
+				skillButton.transform.localScale = new Vector3(1,1,1);
+				var needTime = skills[i].needTime;
 				// Buttons are placed by needTime along a bar centred on the controller: with a bar
 				// 400 wide and maxTimeStore 130, a 65-second skill lands at x = 0 and a 130-second
 				// one at x = 200.
-				temp.GetComponent<RectTransform>().anchoredPosition = new Vector2((st / maxTimeStore - 0.5f) * barsize_x, 42f);
+				skillButton.GetComponent<RectTransform>().anchoredPosition = new Vector2((needTime / maxTimeStore - 0.5f) * barsize_x, 42f);
 				
 				// The skill type's integer value indexes both sprite lists and SkillActiveTime, so
 				// each list needs an entry for every type a level uses.
-				temp.setParametrs(activeSkillSprites[indexSprite],
+				skillButton.setParametrs(activeSkillSprites[indexSprite],
 				                  inactiveSkillSprites[indexSprite],
 				                  skillPress,
 				                  getFuncName(skills[i].skill),
-				                  st,
+				                  needTime,
 				                  SkillActiveTime[indexSprite]);
 
 				if(getFuncName(skills[i].skill) == "SKILL_RANDOM_RES")			                  
 				{
-					random_res_position= transform.gameObject.GetComponent<RectTransform>().localPosition + temp.GetComponent<RectTransform>().anchoredPosition3D;
+					random_res_position= transform.gameObject.GetComponent<RectTransform>().localPosition + skillButton.GetComponent<RectTransform>().anchoredPosition3D;
 				}
 			}
             // Buttons are ordered left to right; the comparison scales the gap by 10000 before
             // truncating so that gaps under one unit still sort rather than compare as equal.
-            skillButtons.Sort(delegate (CSkillButton f, CSkillButton s) 
+            skillButtons.Sort(delegate (CSkillButton first, CSkillButton second) 
 			                  {
-								return (int)(((f.transform.localPosition.x - s.transform.localPosition.x))*10000);
+								return (int)(((first.transform.localPosition.x - second.transform.localPosition.x))*10000);
 							  });
 
 			// Only two or three buttons have their overlaps resolved; with four or more they keep
@@ -100,23 +100,23 @@ namespace game
 
 				float sizeX = RTB0.sizeDelta.x;
                 
-				float x0 = RTB1.anchoredPosition.x - RTB0.anchoredPosition.x;
-				float x1 = RTB2.anchoredPosition.x - RTB1.anchoredPosition.x;
+				float leftGap = RTB1.anchoredPosition.x - RTB0.anchoredPosition.x;
+				float rightGap = RTB2.anchoredPosition.x - RTB1.anchoredPosition.x;
 				
 				// A gap wider than 1.5 button widths on one side leaves room there, so only the
 				// crowded pair is spread; otherwise all three are pushed apart in an order that
 				// keeps the middle button between its neighbours.
-				if (x0 > 1.5f*sizeX)
+				if (leftGap > 1.5f*sizeX)
 					ResolvTwoButtonColision(RTB1, RTB2, 0);
-				else if (x1 > 1.5f*sizeX)
+				else if (rightGap > 1.5f*sizeX)
 					ResolvTwoButtonColision(RTB0, RTB1, 0);
-				else if (x0 > sizeX)
+				else if (leftGap > sizeX)
 				{
 					ResolvTwoButtonColision(RTB1, RTB2, 0);
 					ResolvTwoButtonColision(RTB0, RTB1, 1);
 					ResolvTwoButtonColision(RTB1, RTB2, 1);
 				}
-				else if (x1 > sizeX)
+				else if (rightGap > sizeX)
 				{
 					ResolvTwoButtonColision(RTB0, RTB1, 0);
 					ResolvTwoButtonColision(RTB1, RTB2, -1);
@@ -166,9 +166,9 @@ namespace game
 			}
 		}
 
-		string getFuncName(E_SKILL_TYPE SKILL_TYPE)
+		string getFuncName(E_SKILL_TYPE skillType)
 		{
-			switch(SKILL_TYPE)
+			switch(skillType)
 			{
 			case E_SKILL_TYPE.E_SKILL_FAST_SPEED:  			return "SKILL_SPEED_UP";
 			case E_SKILL_TYPE.E_SKILL_FREEZE: 				return "SKILL_FREEZE";
