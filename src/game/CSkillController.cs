@@ -75,14 +75,14 @@ namespace game
 
 				if(getFuncName(skills[i].skill) == "SKILL_RANDOM_RES")			                  
 				{
-					random_res_position= transform.gameObject.GetComponent<RectTransform>().localPosition + skillButton.GetComponent<RectTransform>().anchoredPosition3D;
+					random_res_position= transform.GetComponent<RectTransform>().localPosition + skillButton.GetComponent<RectTransform>().anchoredPosition3D;
 				}
 			}
             // Buttons are ordered left to right; the comparison scales the gap by 10000 before
             // truncating so that gaps under one unit still sort rather than compare as equal.
             skillButtons.Sort(delegate (CSkillButton first, CSkillButton second) 
 			                  {
-								return (int)(((first.transform.localPosition.x - second.transform.localPosition.x))*10000);
+								return (int)((first.transform.localPosition.x - second.transform.localPosition.x)*10000);
 							  });
 
 			// Only two or three buttons have their overlaps resolved; with four or more they keep
@@ -222,7 +222,7 @@ namespace game
 		IEnumerator SKILL_SPEED_UP()
 		{
 			CUnitController.Instance.speedUp(1.2f, false);
-			yield return new WaitForSeconds(activeTimeWithBonus(SkillActiveTime[0]));
+			yield return new WaitForSeconds(activeTimeWithBonus(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_FAST_SPEED]));
 			// The same step is subtracted afterwards, so the speed change is undone however many
 			// times the skill overlaps.
 			CUnitController.Instance.speedUp(-1.2f, false);
@@ -246,7 +246,7 @@ namespace game
 		{
            
 			CUnitController.Instance.MagickWorkerSetActiv(true);
-			yield return new WaitForSeconds(activeTimeWithBonus(SkillActiveTime[5]));
+			yield return new WaitForSeconds(activeTimeWithBonus(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_PLUS_WORKER]));
 			CUnitController.Instance.MagickWorkerSetActiv(false);
 		}
 
@@ -260,7 +260,7 @@ namespace game
 			{
 				CLevelController.Instance.addBonusIncomeResource(ResourceList.BaseResources[resId],addCount);
 			}
-			yield return new WaitForSeconds(SkillActiveTime[4]);
+			yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_MORE_RES]);
 			
 			foreach (int resId in resourcesSet)
 			{
@@ -297,7 +297,7 @@ namespace game
 			{
 				bres.ChangeGenerateTime(addCount);
 			}
-			yield return new WaitForSeconds(SkillActiveTime[2]);
+			yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_FAST_RES_GENERATE]);
 			foreach(BuildingResource bres in buildingsRes)
 			{
 				bres.ChangeGenerateTime(-addCount);
