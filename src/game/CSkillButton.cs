@@ -66,11 +66,11 @@ namespace game
 			{
 				CSoundManager.StartSound(this, audioSource, skill_press_clip, 0f);
 			});
-			button.interactable = (false);
+			button.interactable = false;
 			setSkillBritenes(false);
 
-			skillImage.sprite = (activeSkill);
-			active.sprite = (activeSkill);
+			skillImage.sprite = activeSkill;
+			active.sprite = activeSkill;
 			skillImage.SetNativeSize();
 		}
 
@@ -81,7 +81,7 @@ namespace game
 			{
 				yield break;
 			}
-			button.interactable = (false);
+			button.interactable = false;
 			isWork = true;
 			GameObject fx = active.transform.GetChild(0).gameObject;
 			fx.SetActive(true);
@@ -100,7 +100,7 @@ namespace game
 			}
 			isWork = false;
 			fx.SetActive(false);
-			active.fillAmount = (1f);
+			active.fillAmount = 1f;
 
 		}
 
