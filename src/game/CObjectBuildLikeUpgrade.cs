@@ -30,8 +30,7 @@ namespace game
 				// Kept in step every frame so the button greys out as soon as resources fall
 				// short.
 				ResourceList toPay = self.config.getCurrentStage().Need.Resources;
-				bool activeButton = CLevelController.Instance.EnoughResources(toPay, false);
-				UpgradeButton.interactable = activeButton;
+				UpgradeButton.interactable = CLevelController.Instance.EnoughResources(toPay, false);
 			}
 
 			reSetButton();
@@ -93,7 +92,7 @@ namespace game
 
 		public void mouseEnterUpgradeButton()
 		{
-			Vector3 position = transform.Find("Canvas").transform.position;
+			Vector3 position = transform.Find("Canvas").position;
 			position += new Vector3(0.05f, 0.2f);
 			Stage toShow = self.config.getCurrentStage();
 			CLevelController.Instance.Bubble.ShowBubble(new BubbleInfo("Upgrade_building", position, toShow.Need.Resources, toShow.Incom.Resources, 2, null));
