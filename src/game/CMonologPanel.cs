@@ -34,15 +34,15 @@ namespace game{
 			}
 
 			index++;
-			string key_tmp = key + index;
-			string result = key_tmp;
+			string text_key = key + index;
+			string result = text_key;
 			if (TextReplaceController.isInstance) {
-				result = TextReplaceController.getTextByKey (key_tmp);
+				result = TextReplaceController.getTextByKey (text_key);
 			}
 
 			// An untranslated key comes back unchanged, which marks the end of the sequence, so
 			// the cycle restarts at index 0.
-			if (result == key_tmp) {
+			if (result == text_key) {
 				index = 0;
 				ShowMonologByIndex(0);
 				return;
@@ -58,13 +58,13 @@ namespace game{
 			if (!text) {
 				initialise();
 			}
-			string key_tmp = key + i;
-			string result = key_tmp;
+			string text_key = key + i;
+			string result = text_key;
 			if (TextReplaceController.isInstance) {
-				result = TextReplaceController.getTextByKey (key_tmp);
+				result = TextReplaceController.getTextByKey (text_key);
 			}
 			
-			if (result == key_tmp) {
+			if (result == text_key) {
 				return;
 			}
 			
