@@ -119,7 +119,6 @@ namespace game
             if(all_colections_done)
                 all_colections_done.GetComponent<Text>().text = done_colections_levels_count + "/" + extra_levels_count;
 
-            int haveOpenLastLevel = CProfileManager.getProperty("level" + debug_levels_count + "_medal");
             // The collection hint shows only when the last standard level has a medal and
             // collection level 1001 has none.
             if (CProfileManager.getProperty("level" + debug_levels_count + "_medal") > 0 && CProfileManager.getProperty("level1001_medal") <= 0 && isCollection)
