@@ -77,11 +77,11 @@ namespace game
 		{
 			foreach (Canvas canvas in FindObjectsOfType<Canvas>())
 			{
-				foreach (Button but in canvas.gameObject.GetComponentsInChildren<Button>(true))
+				foreach (Button button in canvas.gameObject.GetComponentsInChildren<Button>(true))
 				{				
 					// Runs on every scene load, so listeners are added to every button in all
 					// canvases at that point, including inactive ones.
-					but.onClick.AddListener(buttonClick);
+					button.onClick.AddListener(buttonClick);
 				}
 			}
 		}
@@ -103,7 +103,7 @@ namespace game
 			}
 		}
 		
-		public static void SetAllSoundPause(bool b)
+		public static void SetAllSoundPause(bool pause)
 		{
 			GameObject soundManager = Instance ? Instance.gameObject : null;
 			
@@ -114,7 +114,7 @@ namespace game
 				// never touches music and ambient.
 				if (audioObj.gameObject != soundManager)
 				{
-					if (b)
+					if (pause)
 						audioObj.Pause();
 					else
 						audioObj.UnPause();
@@ -205,40 +205,40 @@ namespace game
 			AudioClip mus_audClip = null;
 			AudioClip amb_audClip = null;
 			
-			string name = SceneManager.GetActiveScene().name;
+			string sceneName = SceneManager.GetActiveScene().name;
 
-			if (name == "MainMenuScene")
+			if (sceneName == "MainMenuScene")
 			{
 				mus_audClip = Instance.main_menu;
 			}
-			else if (name == "MapScene")
+			else if (sceneName == "MapScene")
 			{
 				mus_audClip = Instance.map;
 			}
-			else if (name == "LoadingScene")
+			else if (sceneName == "LoadingScene")
 			{
 				mus_audClip = Instance.innerAudio.clip;
 				amb_audClip = Instance.ambient.clip;
 			}
-			else if (name.Contains ("artoon"))
+			else if (sceneName.Contains ("artoon"))
 			{
 				mus_audClip = Instance.main_menu;
 			}
 			else //Level sounds
 			{
-				LEVEL_MUSIC_TYPE MUST = LEVEL_MUSIC_TYPE.RANDOM;
+				LEVEL_MUSIC_TYPE musicType = LEVEL_MUSIC_TYPE.RANDOM;
 				if (CLevelConfig.Instance)
-					MUST = CLevelConfig.Instance.music;
+					musicType = CLevelConfig.Instance.music;
 				
-				if (MUST == LEVEL_MUSIC_TYPE.RANDOM)
-					MUST = (LEVEL_MUSIC_TYPE)Random.Range(1, 6);
+				if (musicType == LEVEL_MUSIC_TYPE.RANDOM)
+					musicType = (LEVEL_MUSIC_TYPE)Random.Range(1, 6);
 				
 				// levelsSounds is laid out in pairs of music then ambient per music type; RANDOM
 				// draws types 1 to 5, so type 3 reads entries 4 and 5 and the list needs ten
 				// clips.
-				int _i = ((int)MUST - 1) * 2;
-				mus_audClip = Instance.levelsSounds[_i];
-				amb_audClip = Instance.levelsSounds[_i + 1];
+				int clipIndex = ((int)musicType - 1) * 2;
+				mus_audClip = Instance.levelsSounds[clipIndex];
+				amb_audClip = Instance.levelsSounds[clipIndex + 1];
 			}
 			
 			setOrContinueAudioClip(Instance.innerAudio, mus_audClip, musicVolume);
@@ -388,9 +388,9 @@ namespace game
 			
 			// time counts as whole clip repeats: with a 2-second clip, 7 seconds gives 3 loops
 			// stopped at 6 seconds, and anything up to 3.99 seconds plays once.
-			int CH = (int)(time / clip.length);
+			int repeats = (int)(time / clip.length);
 			
-			if (CH <= 1)
+			if (repeats <= 1)
 			{
 				audioSorce.loop = false;
 				audioSorce.Play();
@@ -403,7 +403,7 @@ namespace game
 			}
 			
 			if (sender)
-				stopTimers[audioSorce] = sender.StartCoroutine(stopSoundAfter(CH * clip.length, audioSorce));
+				stopTimers[audioSorce] = sender.StartCoroutine(stopSoundAfter(repeats * clip.length, audioSorce));
 		}
 		
 		internal static void StartButtonSound(AudioClip clip)
