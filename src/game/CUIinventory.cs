@@ -23,8 +23,8 @@ public class CUIinventory : MonoBehaviour
         inventoryUI_list = new CInventoryUIObject[inventory_panel.transform.childCount - 2];
         for (int i = 0; i < inventoryUI_list.Length; ++i)
         {
-            Transform objUI = inventory_panel.transform.GetChild(i);
-            inventoryUI_list[i] = new CInventoryUIObject(objUI.gameObject);
+            Transform slot = inventory_panel.transform.GetChild(i);
+            inventoryUI_list[i] = new CInventoryUIObject(slot.gameObject);
         }
     }
 	
@@ -67,10 +67,10 @@ public class CUIinventory : MonoBehaviour
 
     public void ShowBubble(int i)
     {
-        Sprite sp = inventoryUI_list[i].getIconSprite();
-        string descript = TextReplaceController.getTextByKey(sp.name);
-        BubbleInfo bi = new BubbleInfo(descript, inventoryUI_list[i].getPosition() - new Vector2(1.5f, 0.4f), null, null, 2);
-        GetComponent<CBubble>().ShowBubble(bi);
+        Sprite icon = inventoryUI_list[i].getIconSprite();
+        string description = TextReplaceController.getTextByKey(icon.name);
+        BubbleInfo bubble = new BubbleInfo(description, inventoryUI_list[i].getPosition() - new Vector2(1.5f, 0.4f), null, null, 2);
+        GetComponent<CBubble>().ShowBubble(bubble);
     }
 }
 
