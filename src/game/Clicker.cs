@@ -63,8 +63,8 @@ public class Clicker : MonoBehaviour, IUniversalWorker {
 		value += Time.deltaTime * (distinationValue - value + 0.2f) * 5 / allClick;
 		Circle.fillAmount = value;
 		if (value >= 1f) {
-					Sprite spriteReplle = self.config.getCurrentStage ().Need.NeedShow;
-					if (spriteReplle != null) {
+					Sprite needShow = self.config.getCurrentStage ().Need.NeedShow;
+					if (needShow != null) {
 						self.finishWorking(null);
 					} else {
 						self.OnMouseUp();
