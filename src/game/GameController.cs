@@ -22,10 +22,10 @@ namespace game {
         BUILDS_TYPE build_type;
 
         /// <summary>
-        /// Every bit of b must be set; with no instance every mode reads as off.
+        /// Every bit of mode must be set; with no instance every mode reads as off.
         /// </summary>
-        static bool isTypeActiv(BUILDS_TYPE b) {
-            return Instance ? (Instance.build_type & b) == b : false;
+        static bool isTypeActiv(BUILDS_TYPE mode) {
+            return Instance ? (Instance.build_type & mode) == mode : false;
         }
 
         public static bool isGamePlayCheats {
@@ -114,10 +114,10 @@ namespace game {
             is_system_cursor = false;
         }
 
-        public static void setSystemCursor(bool b) {
+        public static void setSystemCursor(bool isOn) {
             if (!Instance) return;
-            Instance.is_system_cursor = b;
-            if (b) {
+            Instance.is_system_cursor = isOn;
+            if (isOn) {
                 // Stops the click animation, which would set its cursor again every frame. A null
                 // texture restores the operating system cursor.
                 Instance.StopAllCoroutines();
