@@ -16,8 +16,8 @@ namespace game {
 
         public void SetButtonsInteractible(bool isOn) {
             Button[] buttons = transform.Find("buttons").GetComponentsInChildren<Button>();
-            foreach (var b in buttons) {
-                b.interactable = isOn;
+            foreach (var button in buttons) {
+                button.interactable = isOn;
             }
         }
 
@@ -50,10 +50,10 @@ namespace game {
             }
         }
 
-        public void showInGameMenu(bool b) {
-            gameObject.SetActive(b);
-            CSoundManager.SetAllSoundPause(b);
-            if (b) {
+        public void showInGameMenu(bool show) {
+            gameObject.SetActive(show);
+            CSoundManager.SetAllSoundPause(show);
+            if (show) {
                 Time.timeScale = 0;
             } else {
                 Time.timeScale = 1;
