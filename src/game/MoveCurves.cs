@@ -6,13 +6,13 @@ namespace game {
 	public class MoveCurves : MonoBehaviour {
 		public static IEnumerator Parabola(Transform obj,Vector3 endPosition,float speed, bool isZ = true){
 			Vector3 Horizontal = endPosition - obj.position;
-			Vector3 tempHorizontal = Horizontal;
+			Vector3 measuredHorizontal = Horizontal;
 			// With isZ false, the arc height and the duration ignore z, but the object still
 			// travels the full offset including z.
 			if(!isZ){
-				tempHorizontal.z = 0;
+				measuredHorizontal.z = 0;
 			}
-			float HorizontalMagnitude = tempHorizontal.magnitude;
+			float HorizontalMagnitude = measuredHorizontal.magnitude;
 
 			Vector3 Vertical = new Vector3(0, 0.8120834f, -0.5835414f);
 			// The arc height grows with distance. The peak offset is a quarter of this vector.
