@@ -276,8 +276,8 @@ public class NewPlayerControl : MonoBehaviour {
 			return;
 		}
 
-		foreach (string item in playersNames) {
-			if(item == createName){
+		foreach (string playerName in playersNames) {
+			if(playerName == createName){
 				return;
 			}
 		}
