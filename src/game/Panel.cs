@@ -31,11 +31,11 @@ namespace game
         {
             if (isIgnorEsc)
                 return;
-            foreach (var item in AllPanels)
+            foreach (var panel in AllPanels)
             {
-                if (item.isCurent)
+                if (panel.isCurent)
                 {
-                    item.Close();
+                    panel.Close();
                     break;
                 }
             }
@@ -53,19 +53,19 @@ namespace game
 
         void Start()
         {
-            bool hide = false;
+            bool hasDestroyedPanel = false;
             isChildIsActiv = false;
 
             // Any destroyed entry, such as one left from an earlier scene, makes the whole static
             // list be cleared before this panel adds itself.
-            foreach (var item in AllPanels)
+            foreach (var panel in AllPanels)
             {
-                if (item)
+                if (panel)
                     continue;
-                hide = true;
+                hasDestroyedPanel = true;
                 break;
             }
-            if (hide)
+            if (hasDestroyedPanel)
                 AllPanels.Clear();
             AllPanels.Add(this);
 
@@ -115,9 +115,9 @@ namespace game
             // inactive.
             if (selfButtons == null)
                 Start();
-            foreach (var item in selfButtons)
+            foreach (var button in selfButtons)
             {
-                item.interactable = isOn;
+                button.interactable = isOn;
             }
         }
 
