@@ -11,9 +11,9 @@ namespace game
             shield_enabled = false;
         }
 
-        public void enableShield(bool b)
+        public void enableShield(bool isOn)
         {
-            shield_enabled = b;
+            shield_enabled = isOn;
         }
     }
 
@@ -35,26 +35,26 @@ namespace game
 
         void addShieldScript()
         {
-            int step = 0;
-            foreach (var item in CUnitController.Instance.getWorkers())
+            int count = 0;
+            foreach (var worker in CUnitController.Instance.getWorkers())
             {
-                if (item.gameObject.GetComponent<WorkerShield>() == null)
-                    item.gameObject.AddComponent<WorkerShield>();
-                step++;
+                if (worker.gameObject.GetComponent<WorkerShield>() == null)
+                    worker.gameObject.AddComponent<WorkerShield>();
+                count++;
             }
-            workers_with_shield_script = step;
+            workers_with_shield_script = count;
         }
 
         /// <summary>
         /// Workers without a WorkerShield are skipped.
         /// </summary>
-        public void enableShields(bool b)
+        public void enableShields(bool isOn)
         {
-            foreach (var item in CUnitController.Instance.getWorkers())
+            foreach (var worker in CUnitController.Instance.getWorkers())
             {
-                if (item.gameObject.GetComponent<WorkerShield>())
+                if (worker.gameObject.GetComponent<WorkerShield>())
                 {
-                    item.gameObject.GetComponent<WorkerShield>().enableShield(b);
+                    worker.gameObject.GetComponent<WorkerShield>().enableShield(isOn);
                 }
             }
         }
