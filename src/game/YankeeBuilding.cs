@@ -77,9 +77,9 @@ namespace game
                 coroutine_worked = false;
                 animation_active = false;
 
-                foreach (var item in work_animations)
+                foreach (var animator in work_animations)
                 {
-                    item.Play("stop");
+                    animator.Play("stop");
                 }
 
                 button_image.color = CommonIncludes.ConvertColor(160, 160, 160);
@@ -101,12 +101,12 @@ namespace game
 
                 // Workers returning with a bag of this resource are redirected to helper_object,
                 // once each.
-                foreach (var item in CUnitController.Instance.getWorkers())
+                foreach (var unit in CUnitController.Instance.getWorkers())
                 {
-                    if (item.getCurrentStateInfo().IsName("GoBackWithBag") &&
-                        item.is_bag && item.bagContainsKey(resource) && item.getTarget() != helper_object)
+                    if (unit.getCurrentStateInfo().IsName("GoBackWithBag") &&
+                        unit.is_bag && unit.bagContainsKey(resource) && unit.getTarget() != helper_object)
                     {
-                        item.addTarget(helper_object);
+                        unit.addTarget(helper_object);
                     }
                 }
                 // coroutine_worked guards against starting a second workUpdate.
@@ -120,9 +120,9 @@ namespace game
                     button_image.color = CommonIncludes.ConvertColor(255, 255, 255);
 
                     animation_active = true;
-                    foreach (var item in work_animations)
+                    foreach (var animator in work_animations)
                     {
-                        item.Play("active");
+                        animator.Play("active");
                     }
                 }
 
@@ -152,7 +152,7 @@ namespace game
 
             while (products.Count > 0)
             {
-                float _product = products.Peek();
+                float productCount = products.Peek();
                 // Takes work_timer seconds per item; the slider shows progress from 0 to 1.
                 while (current_timer < work_timer)
                 {
@@ -168,10 +168,10 @@ namespace game
 
                 ResourceList income_res = new ResourceList();
                 // The income is truncated, e.g. 3 goods at inc_ratio 1.5 give 4.
-                income_res.Add(resource, (int)(_product * inc_ratio));
+                income_res.Add(resource, (int)(productCount * inc_ratio));
 
                 CLevelController.Instance.AddResource(income_res);
-                CLevelController.Instance.showIncomeText(resource, (int)(_product * inc_ratio), transform.position, true);
+                CLevelController.Instance.showIncomeText(resource, (int)(productCount * inc_ratio), transform.position, true);
 
             }
 
