@@ -79,12 +79,12 @@ namespace game {
 			objects.Remove(obj);
 		}
 
-		public void ShowStep(Vector2 to, int i) {
+		public void ShowStep(Vector2 to, int stepNumber) {
 			// Turning it off first restarts any animation on the footstep.
 			step.SetActive(false);
 			step.SetActive(true);
 			// Alternating flips between even and odd step numbers give left and right footprints.
-			step.GetComponentInChildren<SpriteRenderer>().flipX = (i % 2 == 0);
+			step.GetComponentInChildren<SpriteRenderer>().flipX = (stepNumber % 2 == 0);
 			step.transform.LookAt(to, new Vector3(0f, 0f, -1f));
 		}
 	}
