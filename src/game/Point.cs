@@ -64,7 +64,7 @@ namespace game {
 		/// A node with zero or one child counts as a leaf.
 		/// </summary>
 		public bool isListNode() {
-			return childs.Count > 1 ? false : true;
+			return childs.Count <= 1;
 		}
 
 		public override string ToString() {
