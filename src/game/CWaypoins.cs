@@ -22,60 +22,60 @@ namespace game
             // regeneration.
             points.Clear();
             Instance = this;
-            Graf path = gameObject.GetComponent<Graf>();
-            if (!path)
+            Graf graf = gameObject.GetComponent<Graf>();
+            if (!graf)
             {
                 // Without a Graf the graph stays empty and getNearPoint returns null.
                 return;
             }
-            var tmpLadders = new List<Point>(5);
+            var ladders = new List<Point>(5);
             // генерим вэйпоинты
-            for (int i = 0; i < path.points.Count; i++)
+            for (int i = 0; i < graf.points.Count; i++)
             {
                 var step = Instantiate(stepPrefab, this.transform);
 
                 // Graf stores local coordinates; points are kept in world space.
-                var point = new Point(transform.TransformPoint(path.points[i]), i, path.pointProperties[i], step);
+                var point = new Point(transform.TransformPoint(graf.points[i]), i, graf.pointProperties[i], step);
                 points.Add(point);
-                if (path.pointProperties[i].Contains("isLadderUp"))
+                if (graf.pointProperties[i].Contains("isLadderUp"))
                 {
-                    tmpLadders.Add(point);
+                    ladders.Add(point);
                 }
             }
 
             // Edges are stored both ways, so the graph is undirected and every neighbour list is
             // symmetric.
-            for (int i = 0; i < path.edges.Count; i++)
+            for (int i = 0; i < graf.edges.Count; i++)
             {
-                var start = path.edges[i].start;
-                var end = path.edges[i].end;
+                var start = graf.edges[i].start;
+                var end = graf.edges[i].end;
                 points[start].childs.Add(points[end]);
                 points[end].childs.Add(points[start]);
             }
 
             // исправлем точки лесниц
 
-            foreach (var tmpLadder in tmpLadders)
+            foreach (var ladder in ladders)
             {
                 // Of a ladder-up point's neighbours, the one whose height is closest to 1.75 above
                 // it becomes the ladder top. Assumes at least one neighbour, otherwise childs[0]
                 // throws.
-                Point nextPoint = tmpLadder.childs[0];
-                float minDist = Mathf.Abs(nextPoint.position.y - tmpLadder.position.y - 1.75f);
-                for (int i = 1; i < tmpLadder.childs.Count; i++)
+                Point nextPoint = ladder.childs[0];
+                float minDist = Mathf.Abs(nextPoint.position.y - ladder.position.y - 1.75f);
+                for (int i = 1; i < ladder.childs.Count; i++)
                 {
-                    if (Mathf.Abs(tmpLadder.childs[i].position.y - tmpLadder.position.y - 1.75f) < minDist)
+                    if (Mathf.Abs(ladder.childs[i].position.y - ladder.position.y - 1.75f) < minDist)
                     {
-                        minDist = Mathf.Abs(tmpLadder.childs[i].position.y - tmpLadder.position.y - 1.75f);
-                        nextPoint = tmpLadder.childs[i];
+                        minDist = Mathf.Abs(ladder.childs[i].position.y - ladder.position.y - 1.75f);
+                        nextPoint = ladder.childs[i];
                     }
                 }
                 nextPoint.property = "isLadderDown";
 
                 // The top is snapped to 1.48 up and 0.165 sideways, toward the side it was already
                 // on. Example: a neighbour at x+2 lands at x+0.165.
-                float sign = Mathf.Sign(nextPoint.position.x - tmpLadder.position.x);
-                nextPoint.position = tmpLadder.position 
+                float sign = Mathf.Sign(nextPoint.position.x - ladder.position.x);
+                nextPoint.position = ladder.position 
                     + new Vector3(sign * 0.165f, 1.48f);
             }
         }
@@ -181,30 +181,30 @@ namespace game
             return false;
         }
 
-        private void addToList(List<Point> l, Point item)
+        private void addToList(List<Point> queue, Point item)
         {
             // Keeps the queue sorted by cost. The index is found before the item's old entry is
             // removed, so the insert position may be off by one.
-            int i = l.BinarySearch(item, new PointComparer());
-            l.Remove(item);
+            int i = queue.BinarySearch(item, new PointComparer());
+            queue.Remove(item);
             if (i < 0)
             {
-                l.Insert(~i, item);
+                queue.Insert(~i, item);
             }
             else
             {
-                l.Insert(i, item);
+                queue.Insert(i, item);
             }
         }
 
         /// <summary>
-        /// Like the Point overload, but starts from the waypoint nearest StartOffset. That first
+        /// Like the Point overload, but starts from the waypoint nearest startPosition. That first
         /// waypoint is dropped when the start lies on the segment between it and the next one, so
         /// the walker does not step backwards.
         /// </summary>
-        public List<Point> getPath(Vector3 StartOffset, Point to)
+        public List<Point> getPath(Vector3 startPosition, Point to)
         {
-            var from = getNearPoint(StartOffset);
+            var from = getNearPoint(startPosition);
             var way = getPath(from, to);
             if (way.Count < 2)
             {
@@ -212,7 +212,7 @@ namespace game
             }
             Vector2 d = way[0].position - way[1].position;
             float signD = Mathf.Sign(d.x);
-            Vector2 p = StartOffset - way[1].position;
+            Vector2 p = startPosition - way[1].position;
             // A 2D cross product near zero means the start is collinear with the first segment;
             // the x checks keep it between the segment's ends.
             if (Mathf.Abs(p.x * d.y - p.y * d.x) < 0.00001f && (p.x * signD) >= 0 && (p.x * signD) <= Mathf.Abs(d.x))
@@ -272,9 +272,9 @@ namespace game
         {
 
             var queue = new List<Point>(points.Count);
-            foreach (var child in points)
+            foreach (var point in points)
             {
-                child.search_type = int.MaxValue;
+                point.search_type = int.MaxValue;
             }
             startPoint.search_type = 0;
             foreach (var child in startPoint.childs)
@@ -369,23 +369,23 @@ namespace game
         /// </summary>
         public Point getNearPoint(Vector3 vec)
         {
-            Point np = null;
+            Point nearest = null;
             float min = float.MaxValue;
             if (points.Count == 0)
             {
-                return np;
+                return nearest;
             }
             for (int i = 0; i < points.Count; i++)
             {
                 var d = ((Vector2)(points[i].position - vec)).SqrMagnitude();
                 if (min > d)
                 {
-                    np = points[i];
+                    nearest = points[i];
                     min = d;
                 }
             }
 
-            return np;
+            return nearest;
         }
 
         internal bool IsLeaf(int place_pos)
@@ -404,15 +404,15 @@ namespace game
         /// </summary>
         public Point getRandomFreePoint()
         {
-            var tmpProperty = new List<Point>(points);
-            while (tmpProperty.Count > 0)
+            var candidates = new List<Point>(points);
+            while (candidates.Count > 0)
             {
-                Point p = tmpProperty[UnityEngine.Random.Range(0, tmpProperty.Count)];
+                Point p = candidates[UnityEngine.Random.Range(0, candidates.Count)];
                 if (!p.isDanger)
                 {
                     return p;
                 }
-                tmpProperty.Remove(p);
+                candidates.Remove(p);
             }
             return null;
         }
