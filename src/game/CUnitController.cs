@@ -102,8 +102,8 @@ namespace game {
                 default_speed = debug_default_speed;
             }
 
-            foreach(CWorker item in workers) {
-                item.speed = default_speed;
+            foreach(CWorker worker in workers) {
+                worker.speed = default_speed;
             }
 
             CLevelController.Instance.OnResourceCountChange.AddListener( updateButtonState );
@@ -143,7 +143,7 @@ namespace game {
 
             workers[inGameMaxWorkers].starActive = true;
 
-            tempWorkes = new List<CWorker>(workers.Count);
+            freeWorkers = new List<CWorker>(workers.Count);
         }
 
         /// <summary>
@@ -279,10 +279,10 @@ namespace game {
             // Queued jobs are served in order. A job whose worker types are all busy stays queued
             // and is tried again next frame.
             for (int i = 0; i < worker_targets.Count; i++) {
-                Point t_index = worker_targets[i].target.getPlacePos();
-                CWorker _worker = getFreeHero( worker_targets[i].firstWorkerType, t_index );
+                Point targetPoint = worker_targets[i].target.getPlacePos();
+                CWorker _worker = getFreeHero( worker_targets[i].firstWorkerType, targetPoint );
                 if (_worker == null) {
-                    _worker = getFreeHero( worker_targets[i].secondWorkerType, t_index );
+                    _worker = getFreeHero( worker_targets[i].secondWorkerType, targetPoint );
                 }
                 if (_worker == null) continue;
 
@@ -299,16 +299,16 @@ namespace game {
             refreshWorkerIcons();
         }
 
-        private List<CWorker> tempWorkes;
+        private List<CWorker> freeWorkers;
         static System.Predicate<CWorker> reachableDestinationCheck;
 
         /// <summary>
         /// берем 1 рабочего из массива, если массив пуст то NULL
         /// </summary>
         /// <returns>The free hero.</returns>
-        CWorker getFreeHero(E_PEOPLE_TYPE type, Point targetIndex) {
+        CWorker getFreeHero(E_PEOPLE_TYPE type, Point targetPoint) {
 
-            tempWorkes.Clear();
+            freeWorkers.Clear();
             // ищим свободных рабочих
             foreach (CWorker worker in workers) {
                 if (worker.isFreeState() &&
@@ -316,27 +316,27 @@ namespace game {
                     // A worker already out on the road can take a job at any time. A worker at
                     // home is only eligible once the departure delay has passed.
                     if ( !worker.isInHome() || nextWorkerCanLeaveHomeAt < Time.time )
-                        tempWorkes.Add(worker);
+                        freeWorkers.Add(worker);
                 }
             }
 
-            if (tempWorkes.Count <= 0) return null;
+            if (freeWorkers.Count <= 0) return null;
             // A single candidate is returned without any reachability check. Only when there are
             // several is the nearest one chosen.
-            if (tempWorkes.Count == 1) return tempWorkes[0];
+            if (freeWorkers.Count == 1) return freeWorkers[0];
 
             // выбираем куда идти
-                CWaypoins.Instance.MarkAllReachablePointFrom( targetIndex );
-                CWorker N = null;
-                int N_point = int.MaxValue;
-                foreach (var worker in tempWorkes) {
+                CWaypoins.Instance.MarkAllReachablePointFrom( targetPoint );
+                CWorker nearest = null;
+                int nearestHops = int.MaxValue;
+                foreach (var worker in freeWorkers) {
                     var searchType = worker.getLastRoadPoint().search_type;
-                    if (searchType >= 0 && searchType < N_point) {
-                        N_point = searchType;
-                        N = worker;
+                    if (searchType >= 0 && searchType < nearestHops) {
+                        nearestHops = searchType;
+                        nearest = worker;
                     }
                 }
-                return N;
+                return nearest;
         }
 
         void refreshWorkerIcons() {
@@ -438,9 +438,9 @@ namespace game {
         public bool HeroExist(E_PEOPLE_TYPE type) {
             // E_TIME needs no particular hero, so it always counts as present.
             if (type == E_PEOPLE_TYPE.E_TIME) return true;
-            CWorker temp = getWorkerByType(type);
-            if (temp != null)
-                return !temp.isInactiv;
+            CWorker worker = getWorkerByType(type);
+            if (worker != null)
+                return !worker.isInactiv;
             return false;
         }
 
@@ -457,11 +457,11 @@ namespace game {
                 if ( isAlarm && CLevelController.Instance.hero_list.ContainsKey(type) ) CLevelController.Instance.hero_list[type].StartAlarm();
                 return false;
             }
-            Point R_PATH = CWaypoins.Instance.isRoadDanger(hero.homePoint, to, isAlarm);
+            Point dangerPoint = CWaypoins.Instance.isRoadDanger(hero.homePoint, to, isAlarm);
             if (isAlarm)
-                CLevelController.Instance.showDanger(R_PATH);
+                CLevelController.Instance.showDanger(dangerPoint);
             // A null danger point means the road from the hero's home point to the target is open.
-            return R_PATH == null;
+            return dangerPoint == null;
         }
 
         /// <summary>
@@ -508,17 +508,17 @@ namespace game {
         /// </summary>
         public List<CWorker> getWorkersInZone(Bounds zone, bool only_workers=true) {
             List<CWorker> res = new List<CWorker>();
-            foreach(var item in workers) {
-                Vector3 _pos = item.gameObject.transform.position;
+            foreach(var worker in workers) {
+                Vector3 _pos = worker.gameObject.transform.position;
                 // The z value is set to the zone's centre, so only x and y decide membership.
                 _pos.z = zone.center.z;
-                if (zone.Contains(_pos) && item.isVisible())
-                    res.Add(item);
+                if (zone.Contains(_pos) && worker.isVisible())
+                    res.Add(worker);
             }
 
             if (only_workers)
-                res.RemoveAll( item => {
-                    return item.hero_type != E_PEOPLE_TYPE.E_WORKER;
+                res.RemoveAll( worker => {
+                    return worker.hero_type != E_PEOPLE_TYPE.E_WORKER;
                 });
             return res;
         }
@@ -532,13 +532,13 @@ namespace game {
         public E_PEOPLE_TYPE firstWorkerType;
         public E_PEOPLE_TYPE secondWorkerType;
 
-        public WorkerTarget (CUniversalObject _t, E_PEOPLE_TYPE _w, E_PEOPLE_TYPE _sw) {
-            target = _t;
-            firstWorkerType = _w;
-            secondWorkerType = _sw;
+        public WorkerTarget (CUniversalObject _target, E_PEOPLE_TYPE _firstType, E_PEOPLE_TYPE _secondType) {
+            target = _target;
+            firstWorkerType = _firstType;
+            secondWorkerType = _secondType;
         }
-        public void setSecondWorkerType(E_PEOPLE_TYPE _sw) {
-            secondWorkerType = _sw;
+        public void setSecondWorkerType(E_PEOPLE_TYPE _secondType) {
+            secondWorkerType = _secondType;
         }
     }
 
