@@ -58,9 +58,7 @@ namespace game {
 
         void Awake() {
 
-            Vector3 _pos = transform.position;
             worker_targets = new List<WorkerTarget>(10);
-            _pos.z = 5;
 
             Transform workers_icons_container = transform.Find("workers");
             // Icons are looked up by the child names "1", "2", …, and the search stops at the
@@ -221,8 +219,7 @@ namespace game {
 
             CInGameAwards.Instance.addProgress("workers_ready", 1);
 
-            Vector3 _pos;
-            _pos = place_pos.position;
+            Vector3 _pos = place_pos.position;
             _road_worker.setHomePoint(_pos, false);
             // This overwrites the slot at workersCount instead of appending, so the road worker
             // takes the place of the next unused worker.

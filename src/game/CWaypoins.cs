@@ -320,8 +320,7 @@ namespace game
         /// </summary>
         public Point isRoadDanger(Point from, Point to, bool isShow = false)
         {
-            List<Point> road;
-            road = getPath(from, to);
+            List<Point> road = getPath(from, to);
             int index = isRoadDangerIndex(road);
             if (index < 0)
             {
