@@ -157,11 +157,11 @@ namespace game {
 			// <= 0.
 			isDanger = true;
 
-			Vector3 placePosTransform = transform.position;
+			Vector3 placePosition = transform.position;
 			if (transform.Find("offset_point")) {
-				placePosTransform = transform.Find("offset_point").position;
+				placePosition = transform.Find("offset_point").position;
 			}
-			Point placePoint = CWaypoins.Instance.getNearPoint(placePosTransform);
+			Point placePoint = CWaypoins.Instance.getNearPoint(placePosition);
 
 			Transform offset_transform = transform.Find("offset");
 			int offset_index = 1;
@@ -217,8 +217,8 @@ namespace game {
 				// click cancels it (only one when the stage is not parallel).
 				if (current_V_marker_visible > current_workers) {
 					CLevelController.Instance.Bubble.NeedResourcesSound();
-					bool is_serch_one = !config.getCurrentStage().isPapallelWorks;
-					CUnitController.Instance.removeWorkerTarget(this, is_serch_one);
+					bool all_targets = !config.getCurrentStage().isPapallelWorks;
+					CUnitController.Instance.removeWorkerTarget(this, all_targets);
                     return;
 				}
 				ReSetReachableMarkActiv();
@@ -333,8 +333,8 @@ namespace game {
 			else {
 				if (marker_V > 0) return;
 				
-				for (int worker = 0; worker < stage.Workers.Length; ++worker) {
-					StageNeedWorker need_worker = stage.Workers[worker];
+				for (int worker_index = 0; worker_index < stage.Workers.Length; ++worker_index) {
+					StageNeedWorker need_worker = stage.Workers[worker_index];
 					if (need_worker.workerType == E_PEOPLE_TYPE.E_CLICK) continue;
 					CUnitController.Instance.addWorkerTarget(this, need_worker.workerType, E_PEOPLE_TYPE.E_TIME);
 				} 
@@ -516,7 +516,7 @@ namespace game {
         System.Collections.IEnumerator whiten() {
             isWhitenOn = true;
             Color normal_color = main_image.GetNormalColor();
-            for(int __ = 0; __ < 3; __++)
+            for(int pulse = 0; pulse < 3; pulse++)
             {
                 float t = -1;
                 while (t <= 1)
