@@ -262,7 +262,7 @@ namespace game {
 			else {
 				// Type 2 with no resources shows a plain name bubble once all workers are assigned
 				// or no stage remains.
-				BubbleInfo info = new BubbleInfo(nameTitle, transform.position, (ResourceList)null, (ResourceList)null, 2, (Sprite)null);
+				BubbleInfo info = new BubbleInfo(nameTitle, transform.position, null, null, 2, null);
 				OnBubbleInfoApdate.Invoke(info);
 				info.afterCount = 0;
 				info.timesLeft = 0;
@@ -348,7 +348,6 @@ namespace game {
 		}
 
 		System.Collections.IEnumerator mainImageJump() {
-			Vector3 local = main_image.transform.localScale;
 			// One sine wobble of about 2.7% over the half second (w = 8π, t from -0.5 to 0, i.e.
 			// two full periods); the scale is set back to startLocalScale at the end.
 			const float A = -0.027283706f;
