@@ -214,7 +214,7 @@ namespace game {
 
 			if (Input.GetMouseButtonUp(1) && !isClickRedirect) {
 				// More markers than arrived workers means a request is still pending; a right
-				// click cancels it (only one when the stage is not parallel).
+				// click cancels it (only one when the stage is parallel).
 				if (current_V_marker_visible > current_workers) {
 					CLevelController.Instance.Bubble.NeedResourcesSound();
 					bool all_targets = !config.getCurrentStage().isPapallelWorks;
