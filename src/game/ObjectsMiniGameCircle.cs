@@ -26,7 +26,7 @@ namespace game
         private Sprite firstImage;
         private Sprite secondImage;
 
-        private Coroutine light;
+        private Coroutine lightRoutine;
 
         public AudioClip ClickSound;
         public AudioClip EndGameSound;
@@ -154,10 +154,10 @@ namespace game
                 return;
 
             // Restarts the flash if one is already running.
-            if (light != null)
-                StopCoroutine(light);
+            if (lightRoutine != null)
+                StopCoroutine(lightRoutine);
 
-            light = StartCoroutine(lightUp());
+            lightRoutine = StartCoroutine(lightUp());
 
             if(direction != 0)
                 CSoundManager.StartSound(this, audioSource, ClickSound, 0f);
