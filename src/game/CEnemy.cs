@@ -72,7 +72,7 @@ namespace game
         uniObj.getPlacePos().RemoveObject( uniObj );
         uniObj.GetComponent<Collider2D>().enabled = false;
       }
-      fc = isFly;
+      isFlying = isFly;
     }
     #region public functions
     public void setMovePositions( List<Point> path )

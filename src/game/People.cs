@@ -37,7 +37,7 @@ namespace game
         public bool isArrived { private set; get; }
 
         [System.NonSerialized]
-        protected bool fc;
+        protected bool isFlying;
 
         bool isRandomMove = false;
 
@@ -181,7 +181,7 @@ namespace game
 
                 while (moveTime > Time.deltaTime)
                 {
-                    if (!fc)
+                    if (!isFlying)
                         searchColliders();
 
                     moveTime -= Time.deltaTime;
