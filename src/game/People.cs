@@ -61,16 +61,16 @@ namespace game
 
             setHomePoint(transform.position, true);
 
-            Transform IMGtr = transform.Find("image");
-            AllRenderer.AddRange(IMGtr.GetComponentsInChildren<Renderer>());
-            Renderer renderer = IMGtr.GetComponent<Renderer>();
+            Transform imageTransform = transform.Find("image");
+            AllRenderer.AddRange(imageTransform.GetComponentsInChildren<Renderer>());
+            Renderer renderer = imageTransform.GetComponent<Renderer>();
             if (renderer)
                 AllRenderer.Add(renderer);
         }
 
-        public void setHomePoint(Vector3 _new_point_offset, bool isTeleportTo = true)
+        public void setHomePoint(Vector3 _new_home_position, bool isTeleportTo = true)
         {
-            homePoint = CWaypoins.Instance.getNearPoint(_new_point_offset);
+            homePoint = CWaypoins.Instance.getNearPoint(_new_home_position);
             if (!isTeleportTo)
                 return;
             lastRoadPoint = homePoint;
@@ -437,9 +437,9 @@ namespace game
         IEnumerator smoothlyRotation(Quaternion from_rot, Quaternion to_rot)
         {
             float elapsed_time = 0;
-            float rno = 0.72f;
+            float rotationLength = 0.72f;
             // Rotation time is inversely proportional to speed, e.g. 0.72 / 0.03 gives 24 s.
-            float rot_time = rno / speed;
+            float rot_time = rotationLength / speed;
 
             while (elapsed_time < rot_time)
             {
@@ -518,9 +518,9 @@ namespace game
 
         public virtual void setVisible(bool b)
         {
-            foreach (var item in AllRenderer)
+            foreach (var renderer in AllRenderer)
             {
-                item.enabled = b;
+                renderer.enabled = b;
             }
 
             Transform particles = transform.Find("fast_particle");
@@ -582,10 +582,10 @@ namespace game
 
         public bool isInHome()
         {
-            Vector3 len = transform.position - homePoint.position;
-            len.z = 0;
+            Vector3 offset = transform.position - homePoint.position;
+            offset.z = 0;
             // Within about 0.32 units of home in x and y, ignoring z.
-            return len.sqrMagnitude < 0.1f;
+            return offset.sqrMagnitude < 0.1f;
         }
 
         protected virtual void Arrived()
@@ -593,7 +593,7 @@ namespace game
         }
 
         //handle colliders/problem/accident
-        protected virtual bool thisIsProblem(CUniversalObject obj) { return true; }
+        protected virtual bool thisIsProblem(CUniversalObject dangerObject) { return true; }
 
         void searchColliders()
         {
@@ -605,13 +605,13 @@ namespace game
                 if (!road[i].isDanger)
                     continue;
 
-                CUniversalObject obj = road[i].objects[0];
-                if (obj && obj.pointInObjectColliderZone(transform.position) &&
-                        thisIsProblem(obj))
+                CUniversalObject dangerObject = road[i].objects[0];
+                if (dangerObject && dangerObject.pointInObjectColliderZone(transform.position) &&
+                        thisIsProblem(dangerObject))
                 {
-                    if (obj != currentProblemObject)
+                    if (dangerObject != currentProblemObject)
                     {
-                        currentProblemObject = obj;
+                        currentProblemObject = dangerObject;
                         problemOnRoad(currentProblemObject);
                     }
                 }
