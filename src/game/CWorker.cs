@@ -425,12 +425,12 @@ namespace game
             pauseMove(true);
         }
 
-        public override void setVisible(bool b)
+        public override void setVisible(bool visible)
         {
-            base.setVisible(b);
+            base.setVisible(visible);
             if (starRenderer)
             {
-                starRenderer.GetComponent<Renderer>().enabled = b;
+                starRenderer.GetComponent<Renderer>().enabled = visible;
             }
         }
 

@@ -516,18 +516,18 @@ namespace game
             isRandomMove = true;
         }
 
-        public virtual void setVisible(bool b)
+        public virtual void setVisible(bool visible)
         {
             foreach (var renderer in AllRenderer)
             {
-                renderer.enabled = b;
+                renderer.enabled = visible;
             }
 
             Transform particles = transform.Find("fast_particle");
             if (particles)
             {
                 ParticleSystem ps = particles.GetComponent<ParticleSystem>();
-                if (b)
+                if (visible)
                     ps.Play();
                 else
                     ps.Stop();
@@ -540,23 +540,23 @@ namespace game
             return AllRenderer[0].enabled;
         }
 
-        public void setEffectByName(string _name, bool b)
+        public void setEffectByName(string _name, bool isOn)
         {
             Transform particles = transform.Find(_name);
             if (!particles)
                 return;
 
-            particles.gameObject.SetActive(b);
+            particles.gameObject.SetActive(isOn);
 
             if (!isVisible())
                 particles.GetComponent<ParticleSystem>().Stop();
         }
 
-        public void pauseMove(bool b)
+        public void pauseMove(bool isPause)
         {
             if (isArrived)
                 return;
-            isMoving = !b;
+            isMoving = !isPause;
 
             if (isMoving)
             {
