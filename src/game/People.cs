@@ -122,7 +122,7 @@ namespace game
                 Vector3 delta = nextTarget - transform.position;
                 if (activRoadProperty.Contains("isLadder"))
                     nextDirection(transform.position +
-                        new Vector3(Mathf.Sign(delta.x * delta.y), 1)); ;
+                        new Vector3(Mathf.Sign(delta.x * delta.y), 1));
 
                 delta.z = delta.y * Angle;
 
@@ -229,7 +229,6 @@ namespace game
         Vector3 getNextTarget()
         {
             Vector3 nextTarget;
-            nextTarget = new Vector3();
             if (peopleTarget != null)
                 nextTarget = NextTargetFollow();
             else if (isRandomMove)
