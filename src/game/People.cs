@@ -355,12 +355,12 @@ namespace game
             road.Clear();
             road = path;
 
-            string str = "Worker road: ";
+            string roadLog = "Worker road: ";
             for (int i = 0; i < road.Count; i++)
             {
-                str += road[i].ToString() + "; ";
+                roadLog += road[i].ToString() + "; ";
             }
-            Debug.Log(str);
+            Debug.Log(roadLog);
 
             int lastIndex = road.Count - 1;
 
@@ -404,12 +404,12 @@ namespace game
             if (lastMove != null)
                 StopCoroutine(lastMove);
 
-            string str = "Enemy road: ";
+            string roadLog = "Enemy road: ";
             for (int i = 0; i < road.Count; i++)
             {
-                str += road[i].ToString() + "; ";
+                roadLog += road[i].ToString() + "; ";
             }
-            Debug.Log(str);
+            Debug.Log(roadLog);
 
             lastMove = StartCoroutine(move());
         }
