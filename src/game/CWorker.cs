@@ -116,14 +116,14 @@ namespace game
         {
             get
             {
-                return starRenderer ? starRenderer.activeSelf : false;
+                return starObject ? starObject.activeSelf : false;
             }
 
             set
             {
-                if (starRenderer)
+                if (starObject)
                 {
-                    starRenderer.SetActive(value);
+                    starObject.SetActive(value);
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace game
         float workTime;
         float startWorkTime;
 
-        GameObject starRenderer;
+        GameObject starObject;
         CUniversalObject freezObj;
         Quaternion starDirection;
         Animator StateMashine;
@@ -177,9 +177,9 @@ namespace game
             {
                 return;
             }
-            starRenderer = star.gameObject;
+            starObject = star.gameObject;
 
-            starDirection = starRenderer.transform.rotation;
+            starDirection = starObject.transform.rotation;
         }
 
         // Use this for initialization
@@ -428,9 +428,9 @@ namespace game
         public override void setVisible(bool visible)
         {
             base.setVisible(visible);
-            if (starRenderer)
+            if (starObject)
             {
-                starRenderer.GetComponent<Renderer>().enabled = visible;
+                starObject.GetComponent<Renderer>().enabled = visible;
             }
         }
 
