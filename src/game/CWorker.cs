@@ -104,12 +104,12 @@ namespace game
         {
             return StateMashine.GetCurrentAnimatorStateInfo(1);
         }
-        public void setStateTrigger(int t)
+        public void setStateTrigger(int trigger)
         {
             // Every trigger first resets the tools via toolsActivator, which is assigned late in
             // Start.
             toolsActivator.SetReady();
-            StateMashine.SetTrigger(t);
+            StateMashine.SetTrigger(trigger);
         }
 
         public bool starActive
@@ -291,14 +291,14 @@ namespace game
         /// set before goHome, so the carry pose starts with the walk and a worker already at home
         /// hands the bag in at once.
         /// </summary>
-        public void StopWorking(CUniversalObject obj)
+        public void StopWorking(CUniversalObject _target)
         {
             if (!gameObject.activeSelf)
             {
                 return;
             }
 
-            if (obj != target)
+            if (_target != target)
             {
                 return;
             }
@@ -549,12 +549,12 @@ namespace game
         /// </summary>
         public int getBagProductCount(Sprite key)
         {
-            int res = 0;
+            int count = 0;
             if (bag != null)
             {
-                bag.TryGetValue(key, out res);
+                bag.TryGetValue(key, out count);
             }
-            return res;
+            return count;
         }
 
         public void goHome()
