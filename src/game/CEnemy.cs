@@ -120,10 +120,10 @@ namespace game
       base.Update();
       if( isVisible() && !fight_enable && isAlive() && radar_zone )
       {
-        List<CWorker> new_workers = CUnitController.Instance.getWorkersInZone( radar_zone.bounds, false );
-        foreach( var new_worker in new_workers )
+        List<CWorker> workers_in_zone = CUnitController.Instance.getWorkersInZone( radar_zone.bounds, false );
+        foreach( var worker in workers_in_zone )
         {
-          new_worker.ScareMe( this );
+          worker.ScareMe( this );
         }
       }
     }
@@ -317,7 +317,7 @@ namespace game
         StartCoroutine( CancelCheck( uniObj.config.current_stage ) );
       }
     }
-    IEnumerator CancelCheck( int startState )
+    IEnumerator CancelCheck( int startStage )
     {
       // Waits a frame so the object is taken off its place only after the click was handled.
       yield return null;
@@ -326,7 +326,7 @@ namespace game
       {
         yield return null;
       }
-      if( uniObj.config.current_stage == startState )
+      if( uniObj.config.current_stage == startStage )
       {
         ForceStop( false );
         StateMashine.SetTrigger( trigerGo );
