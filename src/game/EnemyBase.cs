@@ -37,9 +37,9 @@ namespace game
 
         public static void DestroyEnemy(CEnemy _enemy)
         {
-            foreach(var b in enemiesBases)
+            foreach(var enemyBase in enemiesBases)
             {
-                if (b.removeEnemy(_enemy))
+                if (enemyBase.removeEnemy(_enemy))
                 {
                     break;
                 }
@@ -48,20 +48,20 @@ namespace game
 
         public static List<CEnemy> GetEnemiesInZone(Bounds zone)
         {
-            var list = new List<CEnemy>();
-            foreach (var b in enemiesBases)
+            var enemiesInZone = new List<CEnemy>();
+            foreach (var enemyBase in enemiesBases)
             {
-                foreach (var e in b.enemies)
+                foreach (var enemy in enemyBase.enemies)
                 {
-                    var pos = e.gameObject.transform.position;
+                    var pos = enemy.gameObject.transform.position;
                     pos.z = zone.center.z;
-                    if (zone.Contains(pos) && e.isVisible() && e.isAlive())
+                    if (zone.Contains(pos) && enemy.isVisible() && enemy.isAlive())
                     {
-                        list.Add(e);
+                        enemiesInZone.Add(enemy);
                     }
                 }
             }
-            return list;
+            return enemiesInZone;
         }
 
         private void Awake()
