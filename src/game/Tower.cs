@@ -48,11 +48,11 @@ namespace game
                 fire_loop = StartCoroutine(fire());
         }
 
-        public void enable(bool b)
+        public void enable(bool isEnabled)
         {
-            if (tower_enabled == b)
+            if (tower_enabled == isEnabled)
                 return;
-            tower_enabled = b;
+            tower_enabled = isEnabled;
             if (tower_enabled)
                 fire_loop = StartCoroutine(fire());
             else if (fire_loop != null)
@@ -117,9 +117,9 @@ namespace game
         {
             List<CWorker> targets = CUnitController.Instance.getWorkersInZone(radar_zone, true);
 
-            targets.RemoveAll((item) =>
+            targets.RemoveAll((worker) =>
             {
-                if (item.GetComponent<WorkerShield>() && item.GetComponent<WorkerShield>().shield_enabled)
+                if (worker.GetComponent<WorkerShield>() && worker.GetComponent<WorkerShield>().shield_enabled)
                     return true;
                 return false;
             });
