@@ -98,24 +98,24 @@ namespace game
         /// Scales only keys listed in ResourceList.BaseResources, in place, and returns the same
         /// list.
         /// </summary>
-        ResourceList divideBy2(ResourceList R)
+        ResourceList divideBy2(ResourceList resources)
         {
-            foreach (Sprite spr in ResourceList.BaseResources)
+            foreach (Sprite resource in ResourceList.BaseResources)
             {
-                if (!R.ContainsKey(spr)) continue;
-                R[spr] /= 2;
+                if (!resources.ContainsKey(resource)) continue;
+                resources[resource] /= 2;
             }
-            return R;
+            return resources;
         }
 
-        ResourceList multuplyBy2(ResourceList R)
+        ResourceList multuplyBy2(ResourceList resources)
         {
-            foreach (Sprite spr in ResourceList.BaseResources)
+            foreach (Sprite resource in ResourceList.BaseResources)
             {
-                if (!R.ContainsKey(spr)) continue;
-                R[spr] *= 2;
+                if (!resources.ContainsKey(resource)) continue;
+                resources[resource] *= 2;
             }
-            return R;
+            return resources;
         }
     }
 }
