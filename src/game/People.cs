@@ -417,7 +417,7 @@ namespace game
         public void nextDirection(Vector3 p_next_position, bool immediately = false)
         {
             Vector2 _direction =
-                (Vector2)(p_next_position - transform.position);
+                p_next_position - transform.position;
 
             if (_direction.sqrMagnitude <= float.Epsilon)
                 return;
