@@ -52,8 +52,7 @@ namespace Majong{
             int colls_count = Collider.OverlapCollider(new ContactFilter2D(), colls);
             // Only up to ten overlaps are read, and only tiles on a higher layer count as blocking.
             for(int i = 0; i < colls_count; ++i) {
-                var c = colls[i];
-                var chip = c.GetComponent<MajongChip>();
+                var chip = colls[i].GetComponent<MajongChip>();
                 if(chip.Layer > Layer) {
                     AddNearChip(chip, SIDE.ABOVE);
                 }
