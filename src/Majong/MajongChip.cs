@@ -97,10 +97,10 @@ namespace Majong{
             }
         }
 
-        public void SetSelected(bool b) {
+        public void SetSelected(bool selected) {
             if(SelectionImage) {
 				SelectionImage.color = disableColor;
-				if (b) {
+				if (selected) {
 					if(selectedCoroutine != null)
                         StopCoroutine(selectedCoroutine); 
 					selectedCoroutine = StartCoroutine(CommonIncludes.universalTimeLerp(0f, 1f, 0.25f, a => SelectionImage.color = new Color(enableColor.r, enableColor.g, enableColor.b, a)));
@@ -141,9 +141,9 @@ namespace Majong{
             yield break;
         }
         void NotificateMe(MajongChip sender) {
-            bool b = horizontalNear.Remove(sender);
-            if(!b) b = verticalNear.Remove(sender);
-            if(!b) b = aboveNear.Remove(sender);
+            bool removed = horizontalNear.Remove(sender);
+            if(!removed) removed = verticalNear.Remove(sender);
+            if(!removed) removed = aboveNear.Remove(sender);
         }
         public void UpdateLayerColor(int currentLayer, int layersCount) {
             if(!isCompleted)
