@@ -48,19 +48,19 @@ namespace Majong
 
             currentLayer = Layers.Count - 1;
 
-            for (int nextLayer = 0; nextLayer < Layers.Count; ++nextLayer)
+            for (int layerIndex = 0; layerIndex < Layers.Count; ++layerIndex)
             {
                 // Inactive children are included so grid indices stay aligned with positions; they
                 // are skipped below but still occupy a slot.
-                var currentChipList = Layers[nextLayer].GetComponentsInChildren<MajongChip>(true);
+                var currentChipList = Layers[layerIndex].GetComponentsInChildren<MajongChip>(true);
                 for (int indexChip = 0; indexChip < currentChipList.Length; indexChip++)
                 {
                     if (!currentChipList[indexChip].transform.gameObject.activeSelf)
                         continue;
                     allChips.Add(currentChipList[indexChip]);
-                    layersSize[nextLayer]++;
+                    layersSize[layerIndex]++;
                     chipCount++;
-                    currentChipList[indexChip].Layer = nextLayer;
+                    currentChipList[indexChip].Layer = layerIndex;
                     currentChipList[indexChip].Controller = this;
  
 
@@ -188,13 +188,13 @@ namespace Majong
         /// Freezes time while the menu is open; ignored once the level is complete so the result
         /// screen cannot be paused.
         /// </summary>
-        public void ShowInGameMenu(bool b)
+        public void ShowInGameMenu(bool show)
         {
             if (LevelCompleted)
                 return;
-            InGameMenuPanel.SetActive(b);
-            Time.timeScale = b ? 0 : 1;
-            Pause = b;
+            InGameMenuPanel.SetActive(show);
+            Time.timeScale = show ? 0 : 1;
+            Pause = show;
         }
 
         void Update()
