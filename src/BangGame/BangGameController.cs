@@ -99,8 +99,8 @@ namespace BangGame{
             // Pushes the next spawn far enough away that no new targets appear after the game
             // ends.
             PatternTimeLeft = 100000;
-            var o = transform.Find("Minigame_Interface").Find("level_result_panel");
-            o.GetComponent<ResultPanel>().show();
+            var resultPanel = transform.Find("Minigame_Interface").Find("level_result_panel");
+            resultPanel.GetComponent<ResultPanel>().show();
 
         }
     }
