@@ -132,18 +132,18 @@ namespace ShardGame{
             GetComponent<ShardTimer>().AddTime(delta);
         }
 
-        public void ShowInGameMenu(bool b) {
+        public void ShowInGameMenu(bool show) {
             if(LevelCompleted)
                 return;
-            InGameMenuPanel.SetActive(b);
-            PauseTime(b);
+            InGameMenuPanel.SetActive(show);
+            PauseTime(show);
         }
 
-        public void PauseTime(bool b) {
+        public void PauseTime(bool pause) {
             // Freezes all scaled time, which also stops spawning, shard lifetimes and the medal
             // timer.
-            Time.timeScale = b ? 0 : 1;
-            Pause = b;
+            Time.timeScale = pause ? 0 : 1;
+            Pause = pause;
         }
     }
 }
