@@ -26,14 +26,14 @@ namespace ShardGame{
         }
 
         public bool ChangeScore(int delta) {
-            bool b = false;
+            bool goalReached = false;
             animator.SetTrigger(delta > 0 ? trigerAddScore : trigerSubScore);
             curentScore += delta;
             // The score is clamped to 0..NeedScore, so overshoot and penalties below zero are
             // lost.
             if (curentScore >= NeedScore) {
                 curentScore = NeedScore;
-                b = true;
+                goalReached = true;
             }
             if(curentScore < 0)
                 curentScore = 0;
@@ -44,7 +44,7 @@ namespace ShardGame{
                 Shards[i].color = Color.Lerp(darkColor, brightColor, t);
                 t -= 1;
             }
-            return b;
+            return goalReached;
         }
     }
 }
