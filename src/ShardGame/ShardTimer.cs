@@ -76,9 +76,9 @@ namespace ShardGame{
         void removeMedal() {
             --currentMedal;
             currentTimer = 0;
-            var stars = Stars[currentMedal];
-            var rect = stars.GetComponent<RectTransform>();
-            var img = stars.GetComponent<Image>();
+            var star = Stars[currentMedal];
+            var rect = star.GetComponent<RectTransform>();
+            var img = star.GetComponent<Image>();
             var pos = rect.localPosition;
             var endPos = new Vector3(pos.x, pos.y - 50, pos.z);
             StartCoroutine(CommonIncludes.universalLerp(pos, endPos, 0.25f, p => rect.localPosition = p));
