@@ -33,10 +33,10 @@ namespace MiniGame
                 NeedToSilver = 0;
             }
 
-            Image[] im = GetComponentsInChildren<Image>();
+            Image[] images = GetComponentsInChildren<Image>();
 
-            SilverStar = im[1];
-            GoldStar = im[2];
+            SilverStar = images[1];
+            GoldStar = images[2];
             Count = GetComponentInChildren<Text>();
         }
 
