@@ -55,7 +55,7 @@ namespace MiniGame
             }
 
             // With NeedToSilver at 0 silver is earned from the start, so its star is full.
-            SilverStar.fillAmount = NeedToSilver > 0 ? (float)curentScore / (float)NeedToSilver : 1f;
+            SilverStar.fillAmount = NeedToSilver > 0 ? (float)curentScore / NeedToSilver : 1f;
             // Gold fills over the 10 points after silver. Example: NeedToGold 30, score 25 gives
             // silver full, gold 0.5.
             GoldStar.fillAmount = ((float)curentScore - NeedToSilver) / deltaSilverGold;
