@@ -35,10 +35,10 @@ namespace MiniGame
             // medal is 0 to 2 here, indexing these keys.
             string[] names = new string[] { "Congrats_nothing", "Congrats_nothing", "Congrats_nothing" };
 
-            Text t = transform.Find("congrats_text").GetComponent<Text>();
-            t.text = TextReplaceController.getTextByKey(names[medal]);
+            Text congratsText = transform.Find("congrats_text").GetComponent<Text>();
+            congratsText.text = TextReplaceController.getTextByKey(names[medal]);
 
-            Transform m = transform.Find("medals");
+            Transform medals = transform.Find("medals");
             for (int i = 0; i < 3; i++)
             {
                 if (i <= medal)
@@ -46,13 +46,13 @@ namespace MiniGame
                     continue;
                 }
 
-                m.GetChild(i).GetComponent<Image>().color = new Color(0, 0, 0, .25f);
+                medals.GetChild(i).GetComponent<Image>().color = new Color(0, 0, 0, .25f);
 
             }
 
-            string name = "level" + GameController.Current_level_number + "_medal";
+            string medalKey = "level" + GameController.Current_level_number + "_medal";
 
-            int medalVal = CProfileManager.getProperty(name);
+            int savedMedal = CProfileManager.getProperty(medalKey);
 
             // Saved medals are 1-based: 1 none, 2 silver, 3 gold; any value above 0 marks the
             // level as passed in the diary.
@@ -61,10 +61,10 @@ namespace MiniGame
             {
                 curentMedal = 1;
             }
-            // if curentMedal < medalVal it means that value was changed during gameplay
-            if (curentMedal > medalVal)
+            // if curentMedal < savedMedal it means that value was changed during gameplay
+            if (curentMedal > savedMedal)
             {
-                CProfileManager.setProperty(name, curentMedal);
+                CProfileManager.setProperty(medalKey, curentMedal);
             }
 
             CProfileManager.saveProfile();
