@@ -8,7 +8,7 @@ namespace game
   {
     public CraftButton craft_button_prefrab;
     /// <summary>
-    /// Unused in the shown code.
+    /// Not read anywhere.
     /// </summary>
     private Vector3 offset = new Vector3(-1.7f, -0.7f);
     private List<CCraftConfig> craft_objects = null;

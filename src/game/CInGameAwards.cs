@@ -52,8 +52,8 @@ namespace game
             level_awards.Add("ach_swordFireIce", 0);
 
 #pragma warning disable 618
-            // Subscribes each time the component is enabled and never unsubscribes in the code
-            // shown, so repeated enables add repeated handlers.
+            // Subscribes each time the component is enabled and never unsubscribes, so repeated
+            // enables add repeated handlers.
             SceneManager.sceneLoaded += OnLevelFinishedLoading;
 #pragma warning restore 618
         }
