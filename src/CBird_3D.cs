@@ -53,7 +53,6 @@ public class CBird_3D : MonoBehaviour {
 
 		Vector3 velocity = interpolation.CurentSpeed;
 		Quaternion q = Quaternion.FromToRotation (Vector3.left, new Vector3 (velocity.x, 0, velocity.y * sqrt2));
-		Quaternion q1 = Quaternion.FromToRotation (Vector3.down, interpolation.CurentAcceliration + Vector3.down);
 		_transform.localRotation = q;
 	}
 
