@@ -339,7 +339,7 @@ inspect MapWorld/Mill/blades", "level_1");
             Assert.Equal(new[] { p[0], p[1], p[5] }, waypoints.getPath(p[0], p[5]));    // the only way
             Assert.Same(p[1], waypoints.isRoadDanger(p[0], p[5]));
             waypoints.MarkAllReachablePointFrom(p[0]);
-            Assert.Equal(-1, p[5].search_type);                                            // not past the danger
+            Assert.Equal(-1, p[5].search_cost);                                            // not past the danger
         }
 
         [Fact]

@@ -226,10 +226,10 @@ namespace game
 
             foreach (var item in objects_list)
             {
-                int search_type = item.getPlacePos().search_type;
-                // A negative search_type marks a place that can't be reached from the unit
+                int search_cost = item.getPlacePos().search_cost;
+                // A negative search_cost marks a place that can't be reached from the unit
                 // position.
-                item.SetReachableMarkActiv(search_type >= 0);
+                item.SetReachableMarkActiv(search_cost >= 0);
             }
         }
 

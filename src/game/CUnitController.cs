@@ -327,9 +327,9 @@ namespace game {
                 CWorker nearest = null;
                 int nearestHops = int.MaxValue;
                 foreach (var worker in freeWorkers) {
-                    var searchType = worker.getLastRoadPoint().search_type;
-                    if (searchType >= 0 && searchType < nearestHops) {
-                        nearestHops = searchType;
+                    var searchCost = worker.getLastRoadPoint().search_cost;
+                    if (searchCost >= 0 && searchCost < nearestHops) {
+                        nearestHops = searchCost;
                         nearest = worker;
                     }
                 }

@@ -130,11 +130,11 @@ namespace game
                 // Subtraction is fine here because costs stay far below int overflow except the
                 // MaxValue sentinel, which is never compared against another MaxValue in the
                 // queue.
-                return x.search_type - y.search_type;
+                return x.search_cost - y.search_cost;
             }
         }
         /// <summary>
-        /// Dijkstra-like search from 'from' that fills search_type with cost and search_parent with
+        /// Dijkstra-like search from 'from' that fills search_cost with cost and search_parent with
         /// the back link. Entering a point costs danger*1000+1, so danger 1 is worth 1000 safe
         /// steps. It stops as soon as 'to' is first relaxed or seen.
         /// </summary>
@@ -147,9 +147,9 @@ namespace game
             var queue = new List<Point>(10);
             foreach (var p in points)
             {
-                p.search_type = int.MaxValue;
+                p.search_cost = int.MaxValue;
             }
-            from.search_type = 0;
+            from.search_cost = 0;
             queue.Add(from);
 
             while (queue.Count > 0)
@@ -162,9 +162,9 @@ namespace game
                     const int dangElement = 1000;
                     var edge = child.danger * dangElement + 1;
 
-                    if (child.search_type > p.search_type + edge)
+                    if (child.search_cost > p.search_cost + edge)
                     {
-                        child.search_type = p.search_type + edge;
+                        child.search_cost = p.search_cost + edge;
                         child.search_parent = p;
                         addToList(queue, child);
                     }
@@ -274,12 +274,12 @@ namespace game
             var queue = new List<Point>(points.Count);
             foreach (var point in points)
             {
-                point.search_type = int.MaxValue;
+                point.search_cost = int.MaxValue;
             }
-            startPoint.search_type = 0;
+            startPoint.search_cost = 0;
             foreach (var child in startPoint.childs)
             {
-                child.search_type = 1;
+                child.search_cost = 1;
                 queue.Add(child);
             }
 
@@ -295,9 +295,9 @@ namespace game
                 
                 foreach (var child in element.childs)
                 {
-                    if (child.search_type > element.search_type + 1)
+                    if (child.search_cost > element.search_cost + 1)
                     {
-                        child.search_type = element.search_type + 1;
+                        child.search_cost = element.search_cost + 1;
                         queue.Add(child);
                     }
 
@@ -307,9 +307,9 @@ namespace game
             // помечаем точки куда не дошли
             foreach (var point in points)
             {
-                if (point.search_type == int.MaxValue)
+                if (point.search_cost == int.MaxValue)
                 {
-                    point.search_type = -1;
+                    point.search_cost = -1;
                 }
             }
         }

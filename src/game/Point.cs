@@ -10,7 +10,7 @@ namespace game {
 		public List<CUniversalObject> objects { get; private set; }
 		public Vector3 position;
 		public int point_number = 0;
-		public int search_type = 0;
+		public int search_cost = 0;
 		public Point search_parent = null;
 		public string property = "";
 		private GameObject step;
@@ -39,7 +39,7 @@ namespace game {
 		public Point() {
 			position = new Vector3(0, 0, 0);
 			point_number = 0;
-			search_type = 0;
+			search_cost = 0;
 			search_parent = null;
 			childs = new List<Point>();
 			property = "";
@@ -49,7 +49,7 @@ namespace game {
 		public Point(Vector3 pos, int number, string prop, GameObject _step) {
 			position = pos;
 			point_number = number;
-			search_type = 0;
+			search_cost = 0;
 			search_parent = null;
 			childs = new List<Point>();
 			property = prop;
